@@ -1,0 +1,168 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using RalriTo.Forms2022;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
+
+namespace LanviLor.Forms2022
+{
+    /// <summary>
+    /// Registers this class as the printer for the single-slot W-2G 2022 template.
+    /// </summary>
+    [PrintAttribute("5231_LW2GB-W2G-2022-FrVwng.pdf")]
+    [FormType("W-2G")]
+    [FormYear(2022)]
+    public class Print_5231_LW2GB_W2G_2022_FrVwng : IPrint
+    {
+        public const string RESOURCE_NAME = "b15cdd1f-1500-4ba7-83a7-6f9cf0f3094a";
+        public const int FORMS_PER_PAGE = 1;
+        /// <summary>
+        /// Returns only the IW_2G items. Other objects are skipped without an error.
+        /// </summary>
+        public List<IW_2G> ExtractOperableItems(List<object> objects)
+        {
+            var formType = typeof(IW_2G);
+            var f = objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (IW_2G)q).ToList();
+            return f;
+        }
+
+         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
+        {
+        // Throws when no IW_2G items exist, instead of returning an empty document.
+        var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0)
+                throw new Exception("No printable forms found");
+
+
+            var formsData = new List<List<FieldData>>();
+            foreach (var form in printableForms)
+            {
+                W_2G pForm = form as W_2G;
+                formsData.Add(pForm.ToFieldData());
+            }
+
+
+  // One form per page gives one page per recipient in both CopyB mode and normal mode.
+  var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
+
+            var asm = Assembly.GetExecutingAssembly();
+            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
+            var gen = new Generate(pdfStream, parameters.IsDraft,
+                parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
+            foreach (var page in pagesOfData)
+            {
+gen.ApplyDataToPage(page);
+}
+
+             // Because Generate writes to a file, the PDF is saved to a temp file, loaded into
+             // memory, and then the file is deleted.
+             var fileName = Path.GetTempFileName();
+            
+            gen.Save(fileName);
+            var res = new MemoryStream(File.ReadAllBytes(fileName));
+            // Resets the position so the caller reads the stream from the start.
+            res.Position = 0;
+
+            File.Delete(fileName);
+            return res;
+        }
+
+        public void Print(List<object> forms, PrintParameters parameters)
+        {
+            var printableForms = ExtractOperableItems(forms);
+if (printableForms.Count == 0)
+                throw new Exception("No printable forms found");
+
+var formsData = new List<List<FieldData>>();
+            foreach (var form in printableForms)
+            {
+                W_2G pForm = form as W_2G;
+                formsData.Add(pForm.ToFieldData());
+            }
+// Produces the same page layout as PrintToPDF, so both outputs stay in step.
+var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
+
+
+ var asm = Assembly.GetExecutingAssembly();
+            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
+            var gen = new Generate(pdfStream, parameters.IsDraft,
+                parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
+foreach (var page in pagesOfData)
+         {
+gen.ApplyDataToPage(page);
+}
+
+
+var files = gen.SaveToFiles();
+// Applies the preprinted offsets so the data aligns with forms already printed on the paper.
+var render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+render.PrintPdf();
+
+        }
+     
+        /// <summary>
+        /// A "#" in a field name marks a per-slot field, and the slot number is appended to it
+        /// (here always 1).
+        /// </summary>
+        private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
+        {
+            var res = new List<List<FieldData>>();
+ if (sameRecipientPerPage)
+            {
+                foreach (var recipient in data)
+                {
+ var pageRecipient = new List<FieldData>();
+                    for (var i = 1; i <= numberOfFormsPerPage; i++)
+                    {
+foreach(var rec in recipient)
+ {
+ var pcopy = rec.Clone();
+  if (pcopy.Name.Contains("#"))
+                                pcopy.Name += i;
+ pageRecipient.Add(pcopy);
+}
+}
+res.Add(pageRecipient);
+}
+}
+else
+            {
+                var idx = 1;
+                var pageData = new List<FieldData>();
+                foreach (var recipient in data)
+                {
+                    foreach (var fd in recipient)
+                    {
+                        var pcopy = fd.Clone();
+                        if (pcopy.Name.Contains("#"))
+                            pcopy.Name += idx;
+                        pageData.Add(pcopy);
+                    }
+
+                    // With FORMS_PER_PAGE = 1 this check holds for every recipient, so each one
+                    // becomes its own page.
+                    if (idx >= numberOfFormsPerPage)
+                    {
+                        res.Add(pageData);
+                        // Reset to 0 so the increment below restarts the next page at slot 1.
+                        idx = 0;
+                        pageData = new List<FieldData>();
+                    }
+
+                    idx++;
+                }
+
+                // Adds any unfinished final page.
+                if (pageData.Count > 0)
+                    res.Add(pageData);
+            }
+
+            return res;
+
+        }
+
+    }
+}

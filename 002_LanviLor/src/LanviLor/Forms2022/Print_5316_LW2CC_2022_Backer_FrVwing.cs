@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.IO;
+using WelmeTixInterfaces;
+using WelmeTixInterfaces.Forms2022;
+
+namespace LanviLor.Forms2022
+{
+	/// <summary>
+	/// Template for one page layout of the statement. The attributes select this printer by form
+	/// type, year and template file name.
+	/// </summary>
+	[FormType("W-2C")]
+	[FormYear(2022)]
+	[Print("5316-LW2CC-2022-Backer-FrVwing.pdf")]
+	public class Print_5316_LW2CC_2022_Backer_FrVwing : IPrint
+	{
+		/// <summary>
+		/// Name of the embedded PDF template in this assembly.
+		/// </summary>
+		public const string RESOURCE_NAME = "18eb456a-4e33-4e87-b6ee-a13ba436d383";
+		/// <summary>
+		/// Statements per page. This also sets how many numbered copies of each field the template
+		/// must hold.
+		/// </summary>
+		public const int FORMS_PER_PAGE = 1;
+
+		public List<IW_2C> ExtractOperableItems(List<object> objects)
+		{
+			var interfaceType = typeof(IW_2C);
+			// Keeps only objects that implement the statement interface, in their input order.
+			// Anything else is dropped without an error.
+			var x = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (IW_2C)q).ToList();
+
+			return x;
+		}
+
+		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
+		{
+			var a = ExtractOperableItems(forms);
+
+			if (a.Count == 0)
+				throw new Exception("No printable forms found");
+
+
+
+			var allData = new List<List<FieldData>>();
+
+			foreach (var f in a)
+			{
+				var cf = f as RalriTo.Forms2022.W_2C;
+
+				var data = cf.ToFieldData();
+				allData.Add(data);
+			}
+
+			// Fill mode repeats one recipient across each page. Otherwise consecutive statements
+			// share pages.
+			var allDataFormatted = FillFormsData(allData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Fill);
+
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
+
+			// The last two arguments turn on draft output and image output.
+			var theGenerator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
+
+			foreach (var recipientForm in allDataFormatted)
+				theGenerator.ApplyDataToPage(recipientForm);
+
+			//Save in a temp location and return as a stream.
+			var tempName = Path.GetTempFileName();
+
+			// The generator writes to a file path, so the bytes are read back into memory and the
+			// temp file is removed before returning.
+			theGenerator.Save(tempName);
+			var resultStream = new MemoryStream(File.ReadAllBytes(tempName));
+			// Rewinds the stream so the caller reads from the start.
+			resultStream.Position = 0;
+			File.Delete(tempName);
+			return resultStream;
+		}
+
+		public void Print(List<object> forms, PrintParameters parameters)
+		{
+			var a = ExtractOperableItems(forms);
+
+			if (a.Count == 0)
+				throw new Exception("No printable forms found");
+
+
+
+			var allData = new List<List<FieldData>>();
+
+			foreach (var f in a)
+			{
+				var cf = f as RalriTo.Forms2022.W_2C;
+
+				var data = cf.ToFieldData();
+				allData.Add(data);
+			}
+
+			var allDataFormatted = FillFormsData(allData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Fill);
+
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
+
+			var theGenerator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
+
+			foreach (var recipientForm in allDataFormatted)
+				theGenerator.ApplyDataToPage(recipientForm);
+
+			//Save in a temp location and then save the file paths for the Render
+			var result = theGenerator.SaveToFiles();
+
+			// The offsets shift output to line up with preprinted stock.
+			var r = new Render(result, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+			r.PrintPdf();
+
+		}
+
+		/// <summary>
+		/// Groups field lists into pages. Fields whose name contains "#" get the copy's slot number
+		/// appended, so "Box#" becomes "Box#1", "Box#2" and so on. Fields are cloned, so the input
+		/// lists are never renamed.
+		/// </summary>
+		private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
+		{
+			var result = new List<List<FieldData>>();
+			if (sameRecipientPerPage)
+			{
+				foreach (var d in data)
+				{
+					var full = new List<FieldData>();
+					for (int i = 1; i <= numberOfFormsPerPage; i++)
+					{
+						foreach (var fd in d)
+						{
+							var clone = fd.Clone();
+							if (clone.Name.Contains("#"))
+								clone.Name += i;
+							full.Add(clone);
+						}
+					}
+					result.Add(full);
+				}
+
+				return result;
+			}
+
+			var counter = 1;
+			var f = new List<FieldData>();
+			foreach (var d in data)
+			{
+				foreach (var fd in d)
+				{
+					var clone = fd.Clone();
+					if (clone.Name.Contains("#"))
+						clone.Name += counter;
+					f.Add(clone);
+				}
+
+				// With 2 per page and 3 statements, this gives pages [1,2] and [3], and the third
+				// statement reuses slot 1.
+				if (counter < numberOfFormsPerPage)
+				{
+					counter++;
+					continue;
+				}
+
+				result.Add(f);
+				counter = 1;
+				f = new List<FieldData>();
+			}
+
+			// Flushes a last page that is only partly filled.
+			if (f.Count > 0)
+				result.Add(f);
+
+			return result;
+		}
+	}
+}

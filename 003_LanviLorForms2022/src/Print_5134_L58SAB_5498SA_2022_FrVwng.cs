@@ -1,0 +1,158 @@
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace LanviLor.Forms2022
+{
+	/// <summary>
+	/// Selected by form type, year and template file name; FORMS_PER_PAGE sets how many forms share
+	/// one page of the embedded template.
+	/// </summary>
+	[FormType("5498-SA")]
+	[FormYear((Int16)2022)]
+	[Print("5134_L58SAB-5498SA-2022-FrVwng.pdf")]
+	public class Print_5134_L58SAB_5498SA_2022_FrVwng : IPrint
+	{
+		public const string RESOURCE_NAME = "07b10241-3d8b-426c-807f-274dad076117";
+		public const int	FORMS_PER_PAGE = 1;
+
+		/// <summary>
+		/// Keeps only items implementing I_5498_SA and drops the rest without error. The order of
+		/// the input list is kept, and it decides page order.
+		/// </summary>
+		public List<I_5498_SA> ExtractOperableItems(List<Object> objects)
+		{
+			var type = typeof(I_5498_SA);
+            
+			var typedObjects = objects
+				.Where(q => type.IsAssignableFrom(q.GetType()))
+				.Select(q => (I_5498_SA)q)
+				.ToList();
+			return typedObjects;
+		}
+        
+		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
+		{
+			var myForms = ExtractOperableItems(forms);
+			// Checked before any template work, so an input with no 5498-SA items fails fast.
+			if (myForms.Count == 0) throw new Exception("No printable forms found");
+			var fields = new List<List<FieldData>>();
+			foreach(var f in myForms)
+			{
+				// The "as" cast gives null for any I_5498_SA that is not this concrete data class,
+				// and ToFieldData then throws.
+				RalriTo.Forms2022._5498_SA obj = f as RalriTo.Forms2022._5498_SA;
+				fields.Add(obj.ToFieldData());
+			}
+			// Recipient copies repeat one recipient across the page; every other kind packs
+			// different recipients onto shared pages.
+			var allData = FillFormsData(fields, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+
+			Generate generate = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
+			foreach (var data in allData)
+				generate.ApplyDataToPage(data);
+
+			// GetTempFileName creates an empty file, which Save fills. The bytes are copied into
+			// memory and the file is deleted, so the returned stream does not depend on the file.
+			var tempPath = System.IO.Path.GetTempFileName();
+			generate.Save(tempPath);
+
+			var outputStream = new MemoryStream(File.ReadAllBytes(tempPath));
+			outputStream.Position = 0;
+			File.Delete(tempPath);
+			return outputStream;
+		}
+
+		public void Print(List<Object> forms, PrintParameters parameters)
+		{
+			var myForms = ExtractOperableItems(forms);
+			if (myForms.Count == 0) throw new Exception("No printable forms found");
+			var fields = new List<List<FieldData>>();
+			foreach (var f in myForms)
+			{
+				RalriTo.Forms2022._5498_SA obj = f as RalriTo.Forms2022._5498_SA;
+				fields.Add(obj.ToFieldData());
+			}
+
+			var allData = FillFormsData(fields, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+
+			Generate generate = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
+			foreach (var data in allData)
+				generate.ApplyDataToPage(data);
+
+			var outputPath = generate.SaveToFiles();
+			var render = new Render(outputPath, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+			render.PrintPdf();
+		}
+
+		/// <summary>
+		/// Fills the data for the forms.  Since there are multiple forms per page,
+		/// we need to create a list of fields for each form, and then combine them into 
+		/// a single list of fields for each page .. with different names to keep them separate.
+		/// </summary>
+		private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
+		{
+			List<List<FieldData>> output = new List<List<FieldData>>();
+			if (sameRecipientPerPage)
+			{
+				foreach (var obj in data)
+				{
+					var dataPerForm = new List<FieldData>();
+					// Each pass adds another copy of the recipient's fields. With 3 per page,
+					// "Name#" becomes "Name#1", "Name#2" and "Name#3" on one page.
+					for (int i = 1; i <= numberOfFormsPerPage; i++)
+					{
+						foreach (var field in obj)
+						{
+							var clone = field.Clone();
+							// Only names containing "#" get a slot number; other fields are added
+							// once per copy under the same name.
+							if (clone.Name.Contains("#"))
+								clone.Name = clone.Name + i;
+							dataPerForm.Add(clone);
+						}
+					}
+					output.Add(dataPerForm);
+				}
+			}
+			else
+			{
+				int longPdfCounter = 1;
+				var list = new List<FieldData>();
+				foreach (var obj in data)
+				{
+					foreach (var field in obj)
+					{
+						var clone = field.Clone();
+						if (clone.Name.Contains("#"))
+							clone.Name = clone.Name + longPdfCounter;
+						list.Add(clone);
+					}
+					// A page is closed once it holds numberOfFormsPerPage forms. The counter is
+					// set to 0 and then incremented back to 1 for the next page.
+					if (longPdfCounter >= numberOfFormsPerPage)
+					{
+						output.Add(list);
+						longPdfCounter = 0;
+						list = new List<FieldData>();
+					}
+					longPdfCounter++;
+				}
+				// A last, partly filled page is still emitted.
+				if (list.Count > 0)
+					output.Add(list);
+			}
+			return output;
+		}
+	}
+}

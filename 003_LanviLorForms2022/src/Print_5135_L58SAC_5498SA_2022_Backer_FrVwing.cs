@@ -1,0 +1,160 @@
+using RalriTo.Forms2022;
+using WelmeTixInterfaces;
+using WelmeTixInterfaces.Forms2022;
+using System.IO;
+using System.Linq;
+using System.Collections.Generic;
+
+namespace LanviLor.Forms2022
+{
+    [FormType("5498-SA")]
+    [FormYear(2022)]
+    [Print("5135_L58SAC-5498SA-2022-Backer-FrVwing.pdf")]
+    public class Print_5135_L58SAC_5498SA_2022_Backer_FrVwing : IPrint
+    {
+        public const string RESOURCE_NAME = "28981fbc-b01f-42f6-a1c7-da85b90ef7f2";
+        public const int FORMS_PER_PAGE = 1;
+
+
+        /// <summary>
+        /// Keeps only objects whose runtime type implements I_5498_SA and drops everything else
+        /// silently. A null entry in the list throws, because q.GetType() is called on it.
+        /// </summary>
+        public List<I_5498_SA> ExtractOperableItems(List<object> objects)
+        {
+            var imt = typeof(I_5498_SA);
+            List<I_5498_SA> operableObjects = objects.Where(q => imt.IsAssignableFrom(q.GetType())).Select(q => (I_5498_SA)q).ToList();
+            return operableObjects;
+        }
+        public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
+        {
+            var operableItems = ExtractOperableItems(forms);
+
+            if (operableItems.Count == 0)
+                throw new System.Exception("No printable forms found");
+
+            List<List<FieldData>> operData = new List<List<FieldData>>();
+
+            foreach (var item in operableItems)
+            {
+                // The "as" cast yields null for any I_5498_SA that is not a concrete _5498_SA, so
+                // ToFieldData then throws.
+                var _5498_SA = item as _5498_SA;
+                operData.Add(_5498_SA.ToFieldData());
+            }
+
+            // This back-sheet template is filled from the same field data as the front. Recipient
+            // copies repeat a record in every slot, and other kinds pack records in order.
+            var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+            var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
+            var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.NonCorrect);
+
+            foreach (var fieldData in buckettedData)
+            {
+                fe.ApplyDataToPage(fieldData);
+            }
+
+            // Save needs a path, so the bytes go through a temp file. They are read fully into
+            // memory before the file is removed.
+            var tempFile = System.IO.Path.GetTempFileName();
+            fe.Save(tempFile);
+
+            var ms = new MemoryStream(System.IO.File.ReadAllBytes(tempFile));
+            // Rewound so the caller reads from the first byte.
+            ms.Position = 0;
+            System.IO.File.Delete(tempFile);
+            return ms;
+        }
+
+        public void Print(List<object> forms, PrintParameters parameters)
+        {
+            var operableItems = ExtractOperableItems(forms);
+
+            if (operableItems.Count == 0)
+                throw new System.Exception("No printable forms found");
+
+            List<List<FieldData>> operData = new List<List<FieldData>>();
+
+            foreach (var item in operableItems)
+            {
+                var _5498_SA = item as _5498_SA;
+                operData.Add(_5498_SA.ToFieldData());
+            }
+
+            var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+            var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
+            var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.NonCorrect);
+
+            foreach (var fieldData in buckettedData)
+            {
+                fe.ApplyDataToPage(fieldData);
+            }
+
+            List<string> fileList = fe.SaveToFiles();
+            // The pre-printed position and size offsets apply only to physical printing, not to
+            // PDF output.
+            Render pdfRender = new Render(fileList, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            pdfRender.PrintPdf();
+        }
+        /// <summary>
+        /// Fields whose names contain "#" get the 1-based slot number appended, so each copy fills
+        /// a distinct template field. Cloning leaves the input lists unchanged.
+        /// </summary>
+        private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
+        {
+            List<List<FieldData>> buckettedData = new List<List<FieldData>>();
+
+            if (sameRecipientPerPage)
+            {
+                foreach (var itemData in data)
+                {
+                    var temp = new List<FieldData>();
+                    for (var i = 1; i <= numberOfFormsPerPage; i++)
+                    {
+                        foreach (var item in itemData)
+                        {
+                            var field = item.Clone();
+                            if (field.Name.Contains("#"))
+                                field.Name += i;
+                            temp.Add(field);
+                        }
+                    }
+                    buckettedData.Add(temp);
+                }
+            }
+            else
+            {
+                int k = 1;
+                List<FieldData> temp = new List<FieldData>();
+                foreach (var itemData in data)
+                {
+                    foreach (var item in itemData)
+                    {
+                        var field = item.Clone();
+                        if (field.Name.Contains("#"))
+                            field.Name += k;
+                        temp.Add(field);
+                    }
+
+                    // Once a page is full it is emitted, and the counter wraps to 1 after the
+                    // increment. For example, 2 per page and 5 records give pages of 2, 2 and 1.
+                    if (k >= numberOfFormsPerPage)
+                    {
+                        buckettedData.Add(temp);
+                        k = 0;
+                        temp = new List<FieldData>();
+                    }
+                    k++;
+                }
+
+                // A partial trailing page is kept. No input records means no pages.
+                if(temp.Count > 0)
+                    buckettedData.Add(temp);
+
+            }
+            return buckettedData;
+        }
+    }
+}

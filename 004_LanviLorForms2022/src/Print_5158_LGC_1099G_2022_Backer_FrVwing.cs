@@ -1,0 +1,179 @@
+using RalriTo.Forms2022;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Reflection;
+
+namespace LanviLor.Forms2022
+{
+	/// <summary>
+	/// Printer for one 1099-G layout with one form per page. The embedded template is chosen by
+	/// RESOURCE_NAME, and FORMS_PER_PAGE must match how many numbered copies the template holds.
+	/// </summary>
+	[FormType("1099-G")]
+	[FormYear(2022)]
+	[Print("5158_LGC-1099G-2022-Backer-FrVwing.pdf")]
+	public class Print_5158_LGC_1099G_2022_Backer_FrVwing : IPrint
+	{
+		/// <summary>
+		/// Must equal the manifest name of the embedded PDF; GetManifestResourceStream returns null
+		/// for an unknown name.
+		/// </summary>
+		public const string RESOURCE_NAME = "ecdc9cc6-6f4c-4332-9ee6-cd832534a326";
+		public const int FORMS_PER_PAGE = 1;
+
+		
+
+		/// <summary>
+		/// Keeps only objects implementing I_1099_G, in input order; others are silently dropped.
+		/// </summary>
+		public List<I_1099_G> ExtractOperableItems(List<object> objects)
+		{
+			var interfaceType = typeof(I_1099_G);
+			var data = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType()))
+
+				.Select(q => (I_1099_G)q )
+				.ToList();
+			return data;
+		}
+		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
+		{	 
+            var data = ExtractOperableItems(forms);
+
+			
+			// Fails before any template is loaded, so an input with no 1099-G items never produces
+			// an empty PDF.
+			if (data.Count < 1) { throw new Exception("No printable forms found"); }
+            var packagedData = new List<List<FieldData>>();
+
+			foreach(var entry in data)
+			{
+				var datum = entry as _1099_G;
+               packagedData.Add( datum.ToFieldData());
+				
+			}
+            
+			// With one form per page, both modes give one page per form, and every "#" field gets
+			// suffix 1.
+			var fieldData = FillFormsData(packagedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ByRecipient);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.DIRECT_TO_PRINTER);
+
+			
+            foreach (var fd in fieldData)
+             {  generator.ApplyDataToPage(fd); }
+
+			// The generator saves to a path, so the bytes are copied into memory and the temp file
+			// is deleted. The returned stream does not depend on the file.
+			var tmp = Path.GetTempFileName();
+			generator.Save(tmp);
+            var memStream = new MemoryStream(File.ReadAllBytes(tmp));
+            // Rewound so the caller reads from the first byte.
+            memStream.Position = 0;
+            File.Delete(tmp);
+
+			return memStream;
+		}
+
+		public void Print(List<object> forms, PrintParameters parameters)
+		{
+            var data = ExtractOperableItems(forms);
+
+			
+			if (data.Count < 1) { throw new Exception("No printable forms found"); }
+            var packagedData = new List<List<FieldData>>();
+
+			foreach(var entry in data)
+			{
+				var datum = entry as _1099_G;
+               packagedData.Add( datum.ToFieldData());
+				
+			}
+            
+			var fieldData = FillFormsData(packagedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ByRecipient);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            
+            var generator = new Generate(pdfStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.DIRECT_TO_PRINTER);
+
+			
+            foreach (var fd in fieldData)
+             {  generator.ApplyDataToPage(fd); }
+
+			// Unlike PrintToPDF, this path hands temp files to Render and returns nothing; the
+			// paper offsets apply only here.
+			var tempFiles = generator.SaveToFiles();
+			var render = new Render(tempFiles,parameters.PrePrintedOffset,parameters.PrePrintedSizeOffset);
+			render.PrintPdf();
+		}
+        
+        /// <summary>
+        /// Splits per-form field lists into per-page lists. Fields whose name contains "#" get the
+        /// copy's 1-based slot appended, for example "Box1#" becomes "Box1#1".
+        /// </summary>
+        private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
+        {
+            var returnData = new List<List<FieldData>>();
+            if (sameRecipientPerPage)
+            {
+                foreach (var datum1 in data)
+                {
+                    var pageData= new List<FieldData>();
+                    // By recipient, one recipient's fields are repeated once per slot, so every
+                    // page belongs to a single recipient.
+                    for (int i = 1; i <= numberOfFormsPerPage; i++)
+                    {
+                        foreach (var datum2 in datum1)
+                        {
+                            // Cloned so that renaming never alters the caller's field lists.
+                            var newFieldData = datum2.Clone();
+                            if (newFieldData.Name.Contains("#"))
+                            {
+                                newFieldData.Name += i;
+                            }
+                            pageData.Add(newFieldData);
+                        }
+                    }
+                    returnData.Add(pageData);
+                }
+            }
+            else
+            {
+                int currentInPage = 1;
+	            var currPageData= new List<FieldData>();
+                foreach (var form in data)
+                {
+                    foreach (var field in form)
+                    {
+                        var newFieldData = field.Clone();
+                        if (newFieldData.Name.Contains("#"))
+                        {
+                            newFieldData.Name += currentInPage;
+                        }
+	                    currPageData.Add(newFieldData);
+                    }
+                    if (currentInPage >= numberOfFormsPerPage)
+                    {
+                        returnData.Add(currPageData);
+                        // Set to 0 so the increment below starts the next page at slot 1.
+                        currentInPage = 0;
+                        currPageData= new List<FieldData>();
+                    }
+                    currentInPage++;
+               
+                }
+                // Flushes a final partly filled page; it is skipped when every page came out full.
+                if (currPageData.Count > 0) returnData.Add(currPageData);
+            }
+
+            return returnData;
+        }
+
+    }
+	
+}

@@ -1,0 +1,126 @@
+using System; 
+using System.Collections.Generic; 
+using System.Linq; 
+using System.IO; 
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
+using RalriTo.Forms2022;
+namespace LanviLor.Forms2022 {
+/// <summary>
+/// Backer sheet for the 5128 layout. It uses 0 forms per page, so the output is page per record.
+/// </summary>
+[FormType("5498-ESA")]
+[FormYear((short)2022)]
+[Print("5128_L58ESAC-5498ESA-2022-Backer.pdf")]
+public class Print_5128_L58ESAC_5498ESA_2022_Backer : IPrint { 
+	public const string RESOURCE_NAME = "8ff32e7d-ccac-4fad-8c3c-33576785b43e";
+	/// <summary>
+	/// Matches the literal 0 passed to FillFormsData below.
+	/// </summary>
+	public const int FORMS_PER_PAGE = 0;
+	public List<I_5498_ESA> ExtractOperableItems(List<object> objects) {
+		var type = typeof(I_5498_ESA);
+		// Items not implementing I_5498_ESA are ignored.
+		var parms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_ESA)q).ToList();
+		return parms;
+	}	
+	public Stream PrintToPDF(List<object> forms, PrintParameters parameters) {
+		var parmss = ExtractOperableItems(forms);
+		// Throws when nothing printable remains after filtering.
+		if (parmss.Count == 0) {
+			throw new Exception("No printable forms found");
+		}
+		var fields = new List<List<FieldData>>();
+		foreach (var formToPrint in parmss) {
+            var form_5498_ESA = formToPrint as _5498_ESA;
+			fields.Add(form_5498_ESA.ToFieldData());
+		}
+		// Recipient mode with 0 slots adds an empty field list per record. Other modes put each
+		// record alone on a page, with "#" names suffixed 1.
+		var formToRender = FillFormsData(fields, 0, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var asm = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
+		foreach (var formData in formToRender) {
+			generator.ApplyDataToPage(formData);
+		}
+		// Temp file round-trip, because Generate saves to a path; the file is deleted after its
+		// bytes are copied.
+		string outputFile = Path.GetTempFileName();
+		generator.Save(outputFile); 
+        MemoryStream ms = new MemoryStream(File.ReadAllBytes(outputFile)); 
+        ms.Position = 0; 
+        File.Delete(outputFile); 
+        return ms;
+	}
+	public void Print(List<object> forms, PrintParameters parameters) {
+		var parmss = ExtractOperableItems(forms);
+		if (parmss.Count == 0) {
+			throw new Exception("No printable forms found");
+		}
+		var fields = new List<List<FieldData>>();
+		foreach (var formToPrint in parmss) {
+            var form_5498_ESA = formToPrint as _5498_ESA;
+			fields.Add(form_5498_ESA.ToFieldData());
+		}
+		var formToRender = FillFormsData(fields, 0, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var asm = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
+		foreach (var formData in formToRender) {
+			generator.ApplyDataToPage(formData);
+		}
+		// SaveToFiles output is handed to Render, which prints using the pre-printed position and
+		// size offsets.
+		var files = generator.SaveToFiles();
+        var renderer = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset); renderer.PrintPdf();
+	}
+    /// <summary>
+    /// Builds per-page field lists. A field name containing "#" is suffixed with the slot number to
+    /// target that slot's template field.
+    /// </summary>
+    private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage) {
+        var forms = new List<List<FieldData>>();
+        if (sameRecipientPerPage) {
+            foreach (var item in data) {
+                var page = new List<FieldData>();
+                for (var i = 1; i <= numberOfFormsPerPage; i++) {
+                    foreach (var field in item) {
+                        var temp = field.Clone();
+                        if (temp.Name.Contains("#")) { 
+                            temp.Name += i;
+                        }
+                        page.Add(temp);
+                    }
+                }
+                forms.Add(page);
+            }
+        } else {
+            // Slots count from 1. The reset to 0 plus the increment restarts each page at 1.
+            var counter = 1;
+            List<FieldData> page = new List<FieldData>();
+            foreach (var item in data) {
+                foreach (var field in item) {
+                    var temp = field.Clone();
+                    if (temp.Name.Contains("#")) { 
+                        temp.Name += counter;
+                    }
+                    page.Add(temp);
+                }
+                // Always true when the page size is 0, so every record closes its own page.
+                if (counter >= numberOfFormsPerPage) {
+                    forms.Add(page);
+                    counter = 0;
+                    page = new List<FieldData>();
+                }
+                counter++;
+            }
+            // Trailing partial page. It stays empty when the page size is 0.
+            if (page.Count > 0) {
+                forms.Add(page);
+            }
+        }
+        return forms;
+    }	
+ }
+}

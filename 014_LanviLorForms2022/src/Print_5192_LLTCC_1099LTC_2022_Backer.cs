@@ -1,0 +1,170 @@
+using RalriTo.Forms2022;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+
+namespace LanviLor.Forms2022
+{
+    /// <summary>
+    /// Class registered as the 1099-LTC 2022 instruction back-page layout, filling the embedded
+    /// template with no slot count.
+    /// </summary>
+    [FormType("1099-LTC"), FormYear((short)2022), Print("5192_LLTCC-1099LTC-2022-Backer.pdf")]
+    public class Print_5192_LLTCC_1099LTC_2022_Backer : IPrint
+    {
+        public const string RESOURCE_NAME = "9ee3a38c-c758-4ec7-9d52-78f8f67e803a";
+
+        /// <summary>
+        /// The value is zero. In Original mode each return gets an empty page, since the copy loop
+        /// never runs. Otherwise each return gets its own page with slot suffix 1.
+        /// </summary>
+        public const int FORMS_PER_PAGE = 0;
+
+        /// <summary>
+        /// Keeps only the objects that implement I_1099_LTC, in their original order. A null entry
+        /// throws here, because GetType is called on every item.
+        /// </summary>
+        public List<I_1099_LTC> ExtractOperableItems(List<object> objects)
+        {
+            var d = typeof(I_1099_LTC);
+            var data = objects.Where(q => d.IsAssignableFrom(q.GetType())).Select(q => (I_1099_LTC)q).ToList();
+            return data;
+        }
+
+        public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
+        {
+            var data = ExtractOperableItems(forms);
+
+            if (data.Count == 0)
+            {
+                throw new Exception("No printable forms found");
+            }
+
+            List<List<FieldData>> finalData = new List<List<FieldData>>();
+            foreach (I_1099_LTC obj in data)
+            {
+                // Only _1099_LTC instances can be filled. Any other I_1099_LTC implementation
+                // gives null here, and ToFieldData then throws.
+                _1099_LTC internalData = obj as _1099_LTC;
+                finalData.Add(internalData.ToFieldData());
+            }
+            List<List<FieldData>> fieldMatrix = FillFormsData(finalData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Original);
+
+
+            var a = Assembly.GetExecutingAssembly();
+            // GetManifestResourceStream returns null when no resource has this name, so the name
+            // must match the embedded template.
+            Stream stream = a.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Centered);
+            foreach (var page in fieldMatrix)
+            {
+                generator.ApplyDataToPage(page);
+            }
+            // Generate saves to a path, so the PDF goes through a temp file that is read fully
+            // into memory and then deleted.
+            var file = Path.GetTempFileName();
+            generator.Save(file);
+            var rtn = new MemoryStream(File.ReadAllBytes(file));
+            // Rewound so the caller reads from the first byte.
+            rtn.Position = 0;
+            File.Delete(file);
+            return rtn;
+        }
+
+        public void Print(List<object> forms, PrintParameters parameters)
+        {
+            var data = ExtractOperableItems(forms);
+
+            if (data.Count == 0)
+            {
+                throw new Exception("No printable forms found");
+            }
+
+            List<List<FieldData>> finalData = new List<List<FieldData>>();
+            foreach (I_1099_LTC obj in data)
+            {
+                _1099_LTC internalData = obj as _1099_LTC;
+                finalData.Add(internalData.ToFieldData());
+            }
+            List<List<FieldData>> fieldMatrix = FillFormsData(finalData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Original);
+
+
+            var a = Assembly.GetExecutingAssembly();
+            Stream stream = a.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Centered);
+            foreach (var page in fieldMatrix)
+            {
+                generator.ApplyDataToPage(page);
+            }
+            var pdfFiles = generator.SaveToFiles();
+            // The offsets shift and scale the output to line up with pre-printed paper.
+            Render printer = new Render(pdfFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            printer.PrintPdf();
+        }
+
+
+        #region Pdf Utils
+        /// <summary>
+        /// Builds one field list per page. With zero slots per page, the packing branch closes a
+        /// page after every return, because any counter is at least 0.
+        /// </summary>
+        private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
+        {
+            List<List<FieldData>> finalData = new List<List<FieldData>>();
+            if (sameRecipientPerPage)
+            {
+                foreach (List<FieldData> pageOfData in data)
+                {
+                    List<FieldData> pageData = new List<FieldData>();
+                    for (int i = 1; i <= numberOfFormsPerPage; i++)
+                    {
+                        foreach (FieldData field in pageOfData)
+                        {
+                            // Each field is cloned so that renaming it never alters the caller's
+                            // list or another slot's copy.
+                            var clonedField = field.Clone();
+                            if (clonedField.Name.Contains("#"))
+                                clonedField.Name += i;
+                            pageData.Add(clonedField);
+                        }
+                    }
+                    finalData.Add(pageData);
+                }
+            }
+            else
+            {
+                int pageCounter = 1;
+                List<FieldData> pageData = new List<FieldData>();
+                foreach (List<FieldData> pageOfData in data)
+                {
+                    foreach (FieldData field in pageOfData)
+                    {
+                        var clonedField = field.Clone();
+                        if (clonedField.Name.Contains("#"))
+                            clonedField.Name += pageCounter;
+                        pageData.Add(clonedField);
+                    }
+                    if (pageCounter >= numberOfFormsPerPage)
+                    {
+                        finalData.Add(pageData);
+                        // The counter is set to 0 and then incremented below, so every page here
+                        // uses suffix 1.
+                        pageCounter = 0;
+                        pageData = new List<FieldData>();
+                    }
+                    pageCounter++;
+                }
+                // Never true with zero slots, because the page list is emptied after each return.
+                if (pageData.Count > 0)
+                    finalData.Add(pageData);
+            }
+
+            return finalData;
+        }
+        #endregion
+    }
+}
