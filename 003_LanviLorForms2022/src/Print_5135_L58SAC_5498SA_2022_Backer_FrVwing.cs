@@ -1,6 +1,6 @@
 using RalriTo.Forms2022;
-using WelmeTixInterfaces;
-using WelmeTixInterfaces.Forms2022;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,5 +1,9 @@
 // Stands in for the missing framework: one interface per 2022 form.
 namespace FireFormInterfaces.Forms2022
 {
+    public interface IW_2G { }
+    public interface I_5498_SA { }
+    public interface I_1099_G { }
+    public interface I_1099_SA { }
     public interface I_1099_Q { }
 }

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Example;
+using FireFormInterfaces;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Each form's PDF job through one of its printers, as the host calls it, on the README's sample records.</summary>
+    public class FormPdfTests
+    {
+        [Theory]
+        [InlineData("W-2G", "5233_LW2GD-W2G-2022-OUTPUT.pdf", 2)]
+        [InlineData("5498-SA", "5133_L58SAA-5498SA-2022-OUTPUT.pdf", 3)]
+        [InlineData("1099-G", "5156_LGA-1099G-2022-OUTPUT.pdf", 3)]
+        [InlineData("1099-SA", "5123_LSAA-1099SA-2022-OUTPUT.pdf", 3)]
+        public void EachRecordsValuesStandOnItsPage(string formType, string template, int formsPerPage)
+        {
+            List<object> records = Program.ReadRecords(formType, Path.Combine(Checkout.Root, "example", "samples", formType + ".json"));
+            List<string> pages;
+            using (Stream pdf = Program.FindPrinter(formType, template).PrintToPDF(records, new PrintParameters { FormKind = PrintParameters.FormKindEnum.Fill }))
+            {
+                pages = Pdf.Pages(pdf);
+            }
+
+            Assert.Equal((records.Count + formsPerPage - 1) / formsPerPage, pages.Count);
+            for (int i = 0; i < records.Count; i++)
+            {
+                List<FieldData> fields = (List<FieldData>)records[i].GetType().GetMethod("ToFieldData").Invoke(records[i], null);
+                Assert.All(fields.Where(f => f.Value != ""), f => Assert.Contains("(" + f.Value + ")", pages[i / formsPerPage]));
+            }
+        }
+    }
+}
