@@ -15,6 +15,10 @@ namespace Tests
         [InlineData("5498-SA", "5133_L58SAA-5498SA-2022-OUTPUT.pdf", 3)]
         [InlineData("1099-G", "5156_LGA-1099G-2022-OUTPUT.pdf", 3)]
         [InlineData("1099-SA", "5123_LSAA-1099SA-2022-OUTPUT.pdf", 3)]
+        [InlineData("5498", "5170_L58A-5498-2022-OUTPUT.pdf", 2)]
+        [InlineData("1099-A", "5148_LAC-1099A-2022-OUTPUT.pdf", 3)]
+        [InlineData("1098-E", "5185_L18EA-1098E-2022-OUTPUT.pdf", 3)]
+        [InlineData("1099-PATR", "5167_LPB-1099PATR-2022-OUTPUT.pdf", 3)]
         public void EachRecordsValuesStandOnItsPage(string formType, string template, int formsPerPage)
         {
             List<object> records = Program.ReadRecords(formType, Path.Combine(Checkout.Root, "example", "samples", formType + ".json"));

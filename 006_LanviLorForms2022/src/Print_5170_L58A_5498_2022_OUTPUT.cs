@@ -5,9 +5,9 @@ namespace LanviLor.Forms2022
     using System.Linq;
     using System.IO;
 
-    using WelmeTixCode;
-    using WelmeTixInterfaces;
-    using WelmeTixInterfaces.Forms2022;
+    using FireFormCode;
+    using FireFormInterfaces;
+    using FireFormInterfaces.Forms2022;
 
     /// <summary>
     /// Printer for form 5498 output with two forms per page, from its own embedded template.

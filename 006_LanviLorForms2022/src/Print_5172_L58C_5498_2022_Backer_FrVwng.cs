@@ -5,9 +5,9 @@ namespace LanviLor.Forms2022
     using System.Linq;
     using System.IO;
 
-    using WelmeTixCode;
-    using WelmeTixInterfaces;
-    using WelmeTixInterfaces.Forms2022;
+    using FireFormCode;
+    using FireFormInterfaces;
+    using FireFormInterfaces.Forms2022;
 
     /// <summary>
     /// Printer for the backer page of form 5498, one form per page; the attributes tie it to form

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using FireForm;
+using FireFormCode;
 using RalriTo;
 using RalriTo.Forms2022;
 using FireFormInterfaces;

@@ -61,7 +61,7 @@ namespace LanviLor.Forms2022
             //print to stream
             var _assembly = Assembly.GetExecutingAssembly();
             var resourceStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var pdfDoc = new LanviLor.Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
+            var pdfDoc = new Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
             foreach (var page in fields)
             {
                 pdfDoc.ApplyDataToPage(page);
@@ -93,7 +93,7 @@ namespace LanviLor.Forms2022
             //print to file 
             var _assembly = Assembly.GetExecutingAssembly();
             var resourceStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var pdfDoc = new LanviLor.Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
+            var pdfDoc = new Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
             foreach (var page in fields)
             {
                 pdfDoc.ApplyDataToPage(page);

@@ -2,7 +2,6 @@ using FireFormCode;
 using RalriTo.Forms2022;
 using FireFormInterfaces;
 using FireFormInterfaces.Forms2022;
-using LanviLor.Render;
 using System;
 using System.Collections.Generic;
 using System.IO;

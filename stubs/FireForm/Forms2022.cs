@@ -5,5 +5,9 @@ namespace FireFormInterfaces.Forms2022
     public interface I_5498_SA { }
     public interface I_1099_G { }
     public interface I_1099_SA { }
+    public interface I_5498 { }
+    public interface I_1099_A { }
+    public interface I_1098_E { }
     public interface I_1099_Q { }
+    public interface I_1099_PATR { }
 }
