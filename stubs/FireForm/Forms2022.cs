@@ -10,4 +10,7 @@ namespace FireFormInterfaces.Forms2022
     public interface I_1098_E { }
     public interface I_1099_Q { }
     public interface I_1099_PATR { }
+    public interface I_1099_CAP { }
+    public interface I_5498_ESA { }
+    public interface I_1099_LTC { }
 }
