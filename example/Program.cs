@@ -36,8 +36,22 @@ namespace Example
                 Console.WriteLine("Sent to the printer: " + Render.SpoolFolder);
                 return 0;
             }
+            if (args.Length == 2 && args[0] == "validate")
+            {
+                foreach (object record in ReadRecords("W-2C", args[1]))
+                {
+                    List<FormValidationResult> failed = ((IFormValidation)record).Validate();
+                    Console.WriteLine("Record " + ((IId)record).Id + (failed.Count == 0 ? ": passes every rule" : ": " + failed.Count + " failed rule(s)"));
+                    foreach (FormValidationResult result in failed)
+                    {
+                        Console.WriteLine("  " + result.Message + " [" + string.Join(", ", result.FieldNames) + "]");
+                    }
+                }
+                return 0;
+            }
             Console.Error.WriteLine("usage: pdf <form type> <template name> <records.json> <out.pdf> [FormKind] [PrintType] [draft]");
             Console.Error.WriteLine("       print <form type> <template name> <records.json> [FormKind] [PrintType] [draft] [x y width height]");
+            Console.Error.WriteLine("       validate <W-2C records.json>");
             return 2;
         }
 

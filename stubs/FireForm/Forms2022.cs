@@ -2,6 +2,7 @@
 namespace FireFormInterfaces.Forms2022
 {
     public interface IW_2G { }
+    public interface IW_2C { }
     public interface I_5498_SA { }
     public interface I_1099_G { }
     public interface I_1099_SA { }

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.IO;
-using WelmeTixInterfaces;
-using WelmeTixInterfaces.Forms2022;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
 
 namespace LanviLor.Forms2022
 {
