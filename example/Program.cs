@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -49,10 +51,50 @@ namespace Example
                 }
                 return 0;
             }
+            if (args.Length == 3 && args[0] == "db")
+            {
+                return Database(args[1], ReadRecords("3921", args[2]));
+            }
             Console.Error.WriteLine("usage: pdf <form type> <template name> <records.json> <out.pdf> [FormKind] [PrintType] [draft]");
             Console.Error.WriteLine("       print <form type> <template name> <records.json> [FormKind] [PrintType] [draft] [x y width height]");
             Console.Error.WriteLine("       validate <W-2C records.json>");
+            Console.Error.WriteLine("       db <insert|select|update|delete> <3921 records.json>   (SQLSERVER_CONNECTION names the server)");
             return 2;
+        }
+
+        /// <summary>Runs one of the 3921 database operations on the records through the host's own connection.</summary>
+        private static int Database(string operation, List<object> records)
+        {
+            IDatabaseOperations operations = FindDataOperations("3921");
+            using (SqlConnection connection = new SqlConnection(Environment.GetEnvironmentVariable("SQLSERVER_CONNECTION")))
+            {
+                operations.SetConnection(new HostConnection { Connection = connection });
+                DatabaseOperationResult result = operation == "insert" ? operations.Insert(records)
+                    : operation == "select" ? operations.Select(records)
+                    : operation == "update" ? operations.Update(records)
+                    : operation == "delete" ? operations.Delete(records)
+                    : throw new ArgumentException("unknown operation " + operation);
+                Console.WriteLine(operation + ": " + (result.Success ? "done" : "failed: " + result.Exception.Message + "\n  " + result.Sql));
+                if (result.Success && operation == "select")
+                {
+                    Console.WriteLine(JsonSerializer.Serialize(records, new JsonSerializerOptions { WriteIndented = true }));
+                }
+                return result.Success ? 0 : 1;
+            }
+        }
+
+        public static IDatabaseOperations FindDataOperations(string formType)
+        {
+            Type operations = Plugin.GetTypes().Single(t => t.GetCustomAttribute<DataOperationsAttribute>() != null
+                && t.GetCustomAttribute<FormTypeAttribute>()?.FormType == formType && t.GetCustomAttribute<FormYearAttribute>()?.Year == 2022);
+            return (IDatabaseOperations)Activator.CreateInstance(operations);
+        }
+
+        /// <summary>The host's connection to its database, handed to the plug-in.</summary>
+        public class HostConnection : IDatabaseConnection
+        {
+            public IDbConnection Connection { get; set; }
+            public IDbTransaction Transaction { get; set; }
         }
 
         public static IPrint FindPrinter(string formType, string templateName)

@@ -20,6 +20,7 @@ namespace Tests
         [InlineData("1098-E", "5185_L18EA-1098E-2022-OUTPUT.pdf", 3)]
         [InlineData("1099-PATR", "5167_LPB-1099PATR-2022-OUTPUT.pdf", 3)]
         [InlineData("W-2C", "5316_LW2CC-2022_OUTPUT.pdf", 1)]
+        [InlineData("3921", "3921A_2022-CopyA-OUTPUT.pdf", 3)]
         [InlineData("1099-CAP", "5197_LCAPA-1099CAP-2022-OUTPUT.pdf", 3)]
         [InlineData("5498-ESA", "5126_L58ESAA-5498ESA-2022-OUTPUT.pdf", 3)]
         [InlineData("1099-LTC", "5190_LLTCA-1099LTC-2022-OUTPUT.pdf", 3)]

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Reflection;
-using WelmeTixCode;
-using WelmeTixInterfaces;
-using WelmeTixInterfaces.Forms2022;
+using FireFormCode;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
 
 namespace LanviLor.Forms2022
 {

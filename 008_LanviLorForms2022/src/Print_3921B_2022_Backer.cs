@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using WelmeTixCode;
+using FireFormCode;
 using RalriTo;
-using WelmeTixInterfaces;
-using WelmeTixInterfaces.Forms2022;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
 
 
 namespace LanviLor.Forms2022

@@ -4,8 +4,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
-using WelmeTixInterfaces;
-using WelmeTixInterfaces.Forms2022;
+using FireFormInterfaces;
+using FireFormInterfaces.Forms2022;
 namespace RalriTo.Forms2022 
 {
 	[FormType("3921"), FormYear(2022)][DataOperations]
