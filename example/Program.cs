@@ -105,11 +105,16 @@ namespace Example
             return (IPrint)Activator.CreateInstance(printer);
         }
 
-        /// <summary>The records as the form's data class: 1099-Q is RalriTo.Forms2022._1099_Q, W-2G is W_2G.</summary>
+        /// <summary>The form's data class: 1099-Q is RalriTo.Forms2022._1099_Q, W-2G is W_2G.</summary>
+        public static Type DataClass(string formType)
+        {
+            return Plugin.GetType("RalriTo.Forms2022." + (char.IsDigit(formType[0]) ? "_" : "") + formType.Replace('-', '_'), true);
+        }
+
+        /// <summary>The records as the form's data class.</summary>
         public static List<object> ReadRecords(string formType, string path)
         {
-            Type data = Plugin.GetType("RalriTo.Forms2022." + (char.IsDigit(formType[0]) ? "_" : "") + formType.Replace('-', '_'), true);
-            IList records = (IList)JsonSerializer.Deserialize(File.ReadAllText(path), typeof(List<>).MakeGenericType(data));
+            IList records = (IList)JsonSerializer.Deserialize(File.ReadAllText(path), typeof(List<>).MakeGenericType(DataClass(formType)));
             return records.Cast<object>().ToList();
         }
 

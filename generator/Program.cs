@@ -32,7 +32,7 @@ namespace Generator
                 string formType = printer.GetCustomAttribute<FormTypeAttribute>().FormType;
                 string resourceName = (string)printer.GetField("RESOURCE_NAME").GetValue(null);
                 int slots = (int)printer.GetField("FORMS_PER_PAGE").GetValue(null);
-                Type data = plugin.GetType("RalriTo.Forms2022." + (char.IsDigit(formType[0]) ? "_" : "") + formType.Replace('-', '_'));
+                Type data = Example.Program.DataClass(formType);
                 List<FieldData> fields = (List<FieldData>)data.GetMethod("ToFieldData").Invoke(Activator.CreateInstance(data), null);
                 string relative = folder + "/templates/" + templateName;
                 Directory.CreateDirectory(Path.Combine(root, folder, "templates"));
@@ -66,6 +66,7 @@ namespace Generator
                     float rowHeight = Math.Min(26f, (slotHeight - 14f) / rows);
                     canvas.Rectangle(32f, top - slotHeight + 4f, 548f, slotHeight - 6f);
                     canvas.Stroke();
+                    float labelSize = Math.Min(6f, rowHeight / 3f);
                     for (int i = 0; i < names.Count; i++)
                     {
                         float left = 36f + (i % columns) * columnWidth;
@@ -73,11 +74,10 @@ namespace Generator
                         canvas.Rectangle(left, boxTop - rowHeight + 1f, columnWidth - 4f, rowHeight - 1f);
                         canvas.Stroke();
                         canvas.BeginText();
-                        canvas.SetFontAndSize(font, Math.Min(6f, rowHeight / 3f));
-                        canvas.ShowTextAligned(Element.ALIGN_LEFT, names[i].TrimEnd('#'), left + 2f, boxTop - Math.Min(6f, rowHeight / 3f) - 0.5f, 0f);
+                        canvas.SetFontAndSize(font, labelSize);
+                        canvas.ShowTextAligned(Element.ALIGN_LEFT, names[i].TrimEnd('#'), left + 2f, boxTop - labelSize - 0.5f, 0f);
                         canvas.EndText();
-                        float fieldTop = boxTop - Math.Min(6f, rowHeight / 3f) - 1f;
-                        TextField field = new TextField(writer, new Rectangle(left + 1f, boxTop - rowHeight + 2f, left + columnWidth - 6f, fieldTop), names[i] + slot);
+                        TextField field = new TextField(writer, new Rectangle(left + 1f, boxTop - rowHeight + 2f, left + columnWidth - 6f, boxTop - labelSize - 1f), names[i] + slot);
                         writer.AddAnnotation(field.GetTextField());
                     }
                 }
