@@ -40,5 +40,27 @@ namespace Tests
                 Assert.All(fields.Where(f => f.Value != ""), f => Assert.Contains("(" + f.Value + ")", pages[i / formsPerPage]));
             }
         }
+
+        [Theory]
+        [InlineData("5133_L58SAA-5498SA-2022-INPUT.pdf", 1)]
+        [InlineData("5133_L58SAA-5498SA-2022-OUTPUT.pdf", 3)]
+        [InlineData("5134_L58SAB-5498SA-2022-Backer.pdf", 0)]
+        [InlineData("5134_L58SAB-5498SA-2022-OUTPUT.pdf", 3)]
+        [InlineData("5135_L58SAC-5498SA-2022-FrVwng.pdf", 1)]
+        [InlineData("5135_L58SAC-5498SA-2022-Backer-FrVwing.pdf", 1)]
+        public void Form5498SaRecipientCopiesRepeatOneRecordAndHighResKeepsTheArtwork(string template, int formsPerPage)
+        {
+            List<object> records = Program.ReadRecords("5498-SA", Path.Combine(Checkout.Root, "example", "samples", "5498-SA.json"));
+            List<string> pages;
+            PrintParameters parameters = new PrintParameters { FormKind = PrintParameters.FormKindEnum.Recipient, PrintType = PrintParameters.PrintTypeEnum.HighRes };
+            using (Stream pdf = Program.FindPrinter("5498-SA", template).PrintToPDF(records, parameters))
+            {
+                pages = Pdf.Pages(pdf);
+            }
+
+            Assert.Equal(records.Count, pages.Count);
+            Assert.All(pages, page => Assert.Contains(" Do", page));
+            Assert.Equal(formsPerPage, pages[1].Split("(Gus Ibarra)").Length - 1);
+        }
     }
 }

@@ -40,10 +40,10 @@ namespace LanviLor.Forms2022
 				var myForm = form as RalriTo.Forms2022._5498_SA;
 				fieldsDataList.Add(myForm.ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5133_L58SAA_5498SA_2022_INPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.W2);
+			var groupedForms = FillFormsData(fieldsDataList, Print_5133_L58SAA_5498SA_2022_INPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
 			Assembly a = Assembly.GetExecutingAssembly();
 			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
-			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.AcroField);
+			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
 				generator.ApplyDataToPage(dataForAPage);
@@ -70,10 +70,10 @@ namespace LanviLor.Forms2022
 				var myForm = form as RalriTo.Forms2022._5498_SA;
 				fieldsDataList.Add(myForm.ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5133_L58SAA_5498SA_2022_INPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.W2);
+			var groupedForms = FillFormsData(fieldsDataList, Print_5133_L58SAA_5498SA_2022_INPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
 			Assembly a = Assembly.GetExecutingAssembly();
 			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
-			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.AcroField);
+			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
 				generator.ApplyDataToPage(dataForAPage);

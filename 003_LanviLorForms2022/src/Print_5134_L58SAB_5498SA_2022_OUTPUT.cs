@@ -43,12 +43,12 @@ namespace LanviLor.Forms2022
 				var myForm = form as RalriTo.Forms2022._5498_SA;
 				fieldsDataList.Add(myForm.ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5134_L58SAB_5498SA_2022_OUTPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.W2);
+			var groupedForms = FillFormsData(fieldsDataList, Print_5134_L58SAB_5498SA_2022_OUTPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
 			Assembly a = Assembly.GetExecutingAssembly();
 			// GetManifestResourceStream returns null if the resource name does not match a
 			// resource embedded in this assembly.
 			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
-			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.AcroField);
+			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
 				generator.ApplyDataToPage(dataForAPage);
@@ -75,10 +75,10 @@ namespace LanviLor.Forms2022
 				var myForm = form as RalriTo.Forms2022._5498_SA;
 				fieldsDataList.Add(myForm.ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5134_L58SAB_5498SA_2022_OUTPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.W2);
+			var groupedForms = FillFormsData(fieldsDataList, Print_5134_L58SAB_5498SA_2022_OUTPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
 			Assembly a = Assembly.GetExecutingAssembly();
 			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
-			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.AcroField);
+			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
 				generator.ApplyDataToPage(dataForAPage);
@@ -98,7 +98,7 @@ namespace LanviLor.Forms2022
 		{
 			// corrects fields according the number of forms on the page
 			var returnData = new List<List<FieldData>>();
-			// W2 kind: each recipient gets a page of their own, and every copy slot repeats that
+			// Recipient kind: each recipient gets a page of their own, and every copy slot repeats that
 			// recipient's data. Fields whose name contains "#" get the slot number added, so "X#"
 			// becomes "X#1", "X#2" and "X#3".
 			if (sameRecipientPerPage)

@@ -48,7 +48,7 @@ namespace LanviLor.Forms2022
             var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
             var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.NonCorrect);
+            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 
             foreach (var fieldData in buckettedData)
             {
@@ -85,7 +85,7 @@ namespace LanviLor.Forms2022
             var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
             var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.NonCorrect);
+            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 
             foreach (var fieldData in buckettedData)
             {

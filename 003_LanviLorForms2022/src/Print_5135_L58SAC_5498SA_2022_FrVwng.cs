@@ -50,7 +50,7 @@ namespace LanviLor.Forms2022
             var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
             var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.NonCorrect);
+            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 
             foreach (var fieldData in buckettedData)
             {
@@ -88,7 +88,7 @@ namespace LanviLor.Forms2022
             var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
             var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.NonCorrect);
+            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 
             foreach (var fieldData in buckettedData)
             {
