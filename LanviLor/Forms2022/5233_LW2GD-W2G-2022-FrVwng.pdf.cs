@@ -12,7 +12,7 @@ namespace LanviLor.Forms2022
     /// <summary>
     /// Registers this class as the printer for the single-slot W-2G 2022 template.
     /// </summary>
-    [PrintAttribute("5233_LW2GD-W2G-2022-FrVwng.pdf")]
+    [Print("5233_LW2GD-W2G-2022-FrVwng.pdf")]
     [FormType("W-2G")]
     [FormYear(2022)]
     public class Print_5233_LW2GD_W2G_2022_FrVwng : IPrint
@@ -25,8 +25,7 @@ namespace LanviLor.Forms2022
         public List<IW_2G> ExtractOperableItems(List<object> objects)
         {
             var formType = typeof(IW_2G);
-            var f = objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (IW_2G)q).ToList();
-            return f;
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (IW_2G)q).ToList();
         }
 
          public Stream PrintToPDF(List<object> forms, PrintParameters parameters)

@@ -13,7 +13,7 @@ namespace LanviLor.Forms2022
     /// Registers this class as the printer for one embedded W-2G 2022 template that holds two form
     /// slots per page.
     /// </summary>
-    [PrintAttribute("5233_LW2GD1-2022-Copy1.pdf")]
+    [Print("5233_LW2GD1-2022-Copy1.pdf")]
     [FormType("W-2G")]
     [FormYear(2022)]
     public class Print_5233_LW2GD1_2022_Copy1 : IPrint
@@ -27,8 +27,7 @@ namespace LanviLor.Forms2022
         public List<IW_2G> ExtractOperableItems(List<object> objects)
         {
             var formType = typeof(IW_2G);
-            var f = objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (IW_2G)q).ToList();
-            return f;
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (IW_2G)q).ToList();
         }
 
          public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
