@@ -32,28 +32,23 @@ namespace LanviLor.Forms2022
 			var interfaceType = typeof(IW_2C);
 			// Keeps only objects that implement the statement interface, in their input order.
 			// Anything else is dropped without an error.
-			var x = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (IW_2C)q).ToList();
-
-			return x;
+			return objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (IW_2C)q).ToList();
 		}
 
 		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
 		{
-			var a = ExtractOperableItems(forms);
+			var printableForms = ExtractOperableItems(forms);
 
-			if (a.Count == 0)
+			if (printableForms.Count == 0)
 				throw new Exception("No printable forms found");
 
 
 
 			var allData = new List<List<FieldData>>();
 
-			foreach (var f in a)
+			foreach (var form in printableForms)
 			{
-				var cf = f as RalriTo.Forms2022.W_2C;
-
-				var data = cf.ToFieldData();
-				allData.Add(data);
+				allData.Add((form as RalriTo.Forms2022.W_2C).ToFieldData());
 			}
 
 			// Fill mode repeats one recipient across each page. Otherwise consecutive statements
@@ -64,17 +59,17 @@ namespace LanviLor.Forms2022
 			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
 			// The last two arguments turn on draft output and image output.
-			var theGenerator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
+			var generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
 
 			foreach (var recipientForm in allDataFormatted)
-				theGenerator.ApplyDataToPage(recipientForm);
+				generator.ApplyDataToPage(recipientForm);
 
 			//Save in a temp location and return as a stream.
 			var tempName = Path.GetTempFileName();
 
 			// The generator writes to a file path, so the bytes are read back into memory and the
 			// temp file is removed before returning.
-			theGenerator.Save(tempName);
+			generator.Save(tempName);
 			var resultStream = new MemoryStream(File.ReadAllBytes(tempName));
 			// Rewinds the stream so the caller reads from the start.
 			resultStream.Position = 0;
@@ -84,21 +79,18 @@ namespace LanviLor.Forms2022
 
 		public void Print(List<object> forms, PrintParameters parameters)
 		{
-			var a = ExtractOperableItems(forms);
+			var printableForms = ExtractOperableItems(forms);
 
-			if (a.Count == 0)
+			if (printableForms.Count == 0)
 				throw new Exception("No printable forms found");
 
 
 
 			var allData = new List<List<FieldData>>();
 
-			foreach (var f in a)
+			foreach (var form in printableForms)
 			{
-				var cf = f as RalriTo.Forms2022.W_2C;
-
-				var data = cf.ToFieldData();
-				allData.Add(data);
+				allData.Add((form as RalriTo.Forms2022.W_2C).ToFieldData());
 			}
 
 			var allDataFormatted = FillFormsData(allData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Fill);
@@ -106,17 +98,17 @@ namespace LanviLor.Forms2022
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-			var theGenerator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
+			var generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
 
 			foreach (var recipientForm in allDataFormatted)
-				theGenerator.ApplyDataToPage(recipientForm);
+				generator.ApplyDataToPage(recipientForm);
 
 			//Save in a temp location and then save the file paths for the Render
-			var result = theGenerator.SaveToFiles();
+			var files = generator.SaveToFiles();
 
 			// The offsets shift output to line up with preprinted stock.
-			var r = new Render(result, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-			r.PrintPdf();
+			var render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+			render.PrintPdf();
 
 		}
 
@@ -130,35 +122,35 @@ namespace LanviLor.Forms2022
 			var result = new List<List<FieldData>>();
 			if (sameRecipientPerPage)
 			{
-				foreach (var d in data)
+				foreach (var recipient in data)
 				{
-					var full = new List<FieldData>();
+					var recipientPage = new List<FieldData>();
 					for (int i = 1; i <= numberOfFormsPerPage; i++)
 					{
-						foreach (var fd in d)
+						foreach (var fd in recipient)
 						{
 							var clone = fd.Clone();
 							if (clone.Name.Contains("#"))
 								clone.Name += i;
-							full.Add(clone);
+							recipientPage.Add(clone);
 						}
 					}
-					result.Add(full);
+					result.Add(recipientPage);
 				}
 
 				return result;
 			}
 
 			var counter = 1;
-			var f = new List<FieldData>();
-			foreach (var d in data)
+			var page = new List<FieldData>();
+			foreach (var recipient in data)
 			{
-				foreach (var fd in d)
+				foreach (var fd in recipient)
 				{
 					var clone = fd.Clone();
 					if (clone.Name.Contains("#"))
 						clone.Name += counter;
-					f.Add(clone);
+					page.Add(clone);
 				}
 
 				// With 2 per page and 3 statements, this gives pages [1,2] and [3], and the third
@@ -169,14 +161,14 @@ namespace LanviLor.Forms2022
 					continue;
 				}
 
-				result.Add(f);
+				result.Add(page);
 				counter = 1;
-				f = new List<FieldData>();
+				page = new List<FieldData>();
 			}
 
 			// Flushes a last page that is only partly filled.
-			if (f.Count > 0)
-				result.Add(f);
+			if (page.Count > 0)
+				result.Add(page);
 
 			return result;
 		}
