@@ -12,7 +12,7 @@ namespace LanviLor.Forms2022
 	/// resource named in RESOURCE_NAME.
 	/// </summary>
 	[FormType("5498-SA")]
-	[FormYear((Int16)2022)]
+	[FormYear(2022)]
 	[Print("5133_L58SAA-5498SA-2022-OUTPUT.pdf")]
 	public class Print_5133_L58SAA_5498SA_2022_OUTPUT : IPrint
 	{
@@ -25,8 +25,7 @@ namespace LanviLor.Forms2022
 		public List<I_5498_SA> ExtractOperableItems(List<Object> objects)
 		{
 			Type type = typeof(I_5498_SA);
-			var returnObject = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_SA)q).ToList();
-			return returnObject;
+			return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_SA)q).ToList();
 		}
 		public System.IO.Stream PrintToPDF(List<Object> forms, PrintParameters parameters)
 		{
@@ -40,12 +39,11 @@ namespace LanviLor.Forms2022
 			{
 				// Only the concrete _5498_SA is accepted. Any other implementation gives null here
 				// and then fails on the next call.
-				var myForm = form as RalriTo.Forms2022._5498_SA;
-				fieldsDataList.Add(myForm.ToFieldData());
+				fieldsDataList.Add((form as RalriTo.Forms2022._5498_SA).ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5133_L58SAA_5498SA_2022_OUTPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-			Assembly a = Assembly.GetExecutingAssembly();
-			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
+			var groupedForms = FillFormsData(fieldsDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
@@ -70,12 +68,11 @@ namespace LanviLor.Forms2022
 			var fieldsDataList = new List<List<FieldData>>();
 			foreach (var form in printableForms)
 			{
-				var myForm = form as RalriTo.Forms2022._5498_SA;
-				fieldsDataList.Add(myForm.ToFieldData());
+				fieldsDataList.Add((form as RalriTo.Forms2022._5498_SA).ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5133_L58SAA_5498SA_2022_OUTPUT.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-			Assembly a = Assembly.GetExecutingAssembly();
-			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
+			var groupedForms = FillFormsData(fieldsDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
@@ -101,7 +98,7 @@ namespace LanviLor.Forms2022
 			{
 				foreach (var person in data)
 				{
-					var theList = new List<FieldData>();
+					var page = new List<FieldData>();
 					// The cloning is needed because each slot renames its own copies. Without it,
 					// the original field names would be changed.
 					for (Int32 i = 1; i <= numberOfFormsPerPage; i++)
@@ -113,17 +110,17 @@ namespace LanviLor.Forms2022
 							{
 								clone.Name += i.ToString();
 							}
-							theList.Add(clone);
+							page.Add(clone);
 						}
 					}
-					returnData.Add(theList);
+					returnData.Add(page);
 				}
 			}
 			else
 			{
 				// forms per page different
-				int itemsPerPage = 1;
-				var theList = new List<FieldData>();
+				int slot = 1;
+				var page = new List<FieldData>();
 				foreach (var person in data)
 				{
 					//form data
@@ -132,25 +129,25 @@ namespace LanviLor.Forms2022
 						var clone = field.Clone();
 						if (clone.Name.Contains("#"))
 						{
-							clone.Name += itemsPerPage.ToString();
+							clone.Name += slot.ToString();
 						}
-						theList.Add(clone);
+						page.Add(clone);
 					}
 					// Recipients are packed in order. For example, four recipients give a page
 					// with slots 1 to 3 and a page with slot 1.
-					if (itemsPerPage >= numberOfFormsPerPage)
+					if (slot >= numberOfFormsPerPage)
 					{
 						//add list to returnData
-						returnData.Add(theList);
-						itemsPerPage = 0;
-						theList = new List<FieldData>();
+						returnData.Add(page);
+						slot = 0;
+						page = new List<FieldData>();
 					}
-					itemsPerPage++;
+					slot++;
 				}
 				//still something there, add to the end
-				if (theList.Count > 0)
+				if (page.Count > 0)
 				{
-					returnData.Add(theList);
+					returnData.Add(page);
 				}
 			}
 			return returnData;

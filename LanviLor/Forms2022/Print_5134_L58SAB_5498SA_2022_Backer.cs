@@ -11,7 +11,7 @@ namespace LanviLor.Forms2022
 	/// Backer layout with FORMS_PER_PAGE of 0. The value of 0 changes how the paging below behaves.
 	/// </summary>
 	[FormType("5498-SA")]
-	[FormYear((Int16)2022)]
+	[FormYear(2022)]
 	[Print("5134_L58SAB-5498SA-2022-Backer.pdf")]
 	public class Print_5134_L58SAB_5498SA_2022_Backer : IPrint
 	{
@@ -24,8 +24,7 @@ namespace LanviLor.Forms2022
 		public List<I_5498_SA> ExtractOperableItems(List<Object> objects)
 		{
 			Type type = typeof(I_5498_SA);
-			var returnObject = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_SA)q).ToList();
-			return returnObject;
+			return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_SA)q).ToList();
 		}
 		public System.IO.Stream PrintToPDF(List<Object> forms, PrintParameters parameters)
 		{
@@ -39,12 +38,11 @@ namespace LanviLor.Forms2022
 			{
 				// The as cast gives null for any I_5498_SA that is not the _5498_SA class, and the
 				// next call then throws.
-				var myForm = form as RalriTo.Forms2022._5498_SA;
-				fieldsDataList.Add(myForm.ToFieldData());
+				fieldsDataList.Add((form as RalriTo.Forms2022._5498_SA).ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5134_L58SAB_5498SA_2022_Backer.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-			Assembly a = Assembly.GetExecutingAssembly();
-			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
+			var groupedForms = FillFormsData(fieldsDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
@@ -68,12 +66,11 @@ namespace LanviLor.Forms2022
 			var fieldsDataList = new List<List<FieldData>>();
 			foreach (var form in printableForms)
 			{
-				var myForm = form as RalriTo.Forms2022._5498_SA;
-				fieldsDataList.Add(myForm.ToFieldData());
+				fieldsDataList.Add((form as RalriTo.Forms2022._5498_SA).ToFieldData());
 			}
-			var groupedForms = FillFormsData(fieldsDataList, Print_5134_L58SAB_5498SA_2022_Backer.FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-			Assembly a = Assembly.GetExecutingAssembly();
-			var stream = a.GetManifestResourceStream(RESOURCE_NAME);
+			var groupedForms = FillFormsData(fieldsDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+			Assembly assembly = Assembly.GetExecutingAssembly();
+			var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var dataForAPage in groupedForms)
 			{
@@ -100,7 +97,7 @@ namespace LanviLor.Forms2022
 			{
 				foreach (var person in data)
 				{
-					var theList = new List<FieldData>();
+					var page = new List<FieldData>();
 					for (Int32 i = 1; i <= numberOfFormsPerPage; i++)
 					{
 						foreach (var field in person)
@@ -110,17 +107,17 @@ namespace LanviLor.Forms2022
 							{
 								clone.Name += i.ToString();
 							}
-							theList.Add(clone);
+							page.Add(clone);
 						}
 					}
-					returnData.Add(theList);
+					returnData.Add(page);
 				}
 			}
 			else
 			{
 				// forms per page different
-				int itemsPerPage = 1;
-				var theList = new List<FieldData>();
+				int slot = 1;
+				var page = new List<FieldData>();
 				foreach (var person in data)
 				{
 					//form data
@@ -129,26 +126,26 @@ namespace LanviLor.Forms2022
 						var clone = field.Clone();
 						if (clone.Name.Contains("#"))
 						{
-							clone.Name += itemsPerPage.ToString();
+							clone.Name += slot.ToString();
 						}
-						theList.Add(clone);
+						page.Add(clone);
 					}
 					// With 0 per page, this test is true for every recipient. Each recipient gets
 					// a page of its own, with "#" fields ending in 1, because the counter goes
 					// back to 0 and is then incremented to 1.
-					if (itemsPerPage >= numberOfFormsPerPage)
+					if (slot >= numberOfFormsPerPage)
 					{
 						//add list to returnData
-						returnData.Add(theList);
-						itemsPerPage = 0;
-						theList = new List<FieldData>();
+						returnData.Add(page);
+						slot = 0;
+						page = new List<FieldData>();
 					}
-					itemsPerPage++;
+					slot++;
 				}
 				//still something there, add to the end
-				if (theList.Count > 0)
+				if (page.Count > 0)
 				{
-					returnData.Add(theList);
+					returnData.Add(page);
 				}
 			}
 			return returnData;

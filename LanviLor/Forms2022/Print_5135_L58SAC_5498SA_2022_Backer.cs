@@ -13,7 +13,7 @@ namespace LanviLor.Forms2022
 	/// how FillFormsData behaves.
 	/// </summary>
 	[FormType("5498-SA")]
-	[FormYear((Int16)2022)]
+	[FormYear(2022)]
 	[Print("5135_L58SAC-5498SA-2022-Backer.pdf")]
 	public class Print_5135_L58SAC_5498SA_2022_Backer : IPrint
 	{
@@ -28,25 +28,23 @@ namespace LanviLor.Forms2022
 		{
 			var type = typeof(I_5498_SA);
             
-			var typedObjects = objects
+			return objects
 				.Where(q => type.IsAssignableFrom(q.GetType()))
 				.Select(q => (I_5498_SA)q)
 				.ToList();
-			return typedObjects;
 		}
         
 		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
 		{
-			var myForms = ExtractOperableItems(forms);
+			var printableForms = ExtractOperableItems(forms);
 			// Checked before any template work, so an input with no 5498-SA items fails fast.
-			if (myForms.Count == 0) throw new Exception("No printable forms found");
+			if (printableForms.Count == 0) throw new Exception("No printable forms found");
 			var fields = new List<List<FieldData>>();
-			foreach(var f in myForms)
+			foreach(var form in printableForms)
 			{
 				// The "as" cast gives null for any I_5498_SA that is not this concrete data class,
 				// and ToFieldData then throws.
-				RalriTo.Forms2022._5498_SA obj = f as RalriTo.Forms2022._5498_SA;
-				fields.Add(obj.ToFieldData());
+				fields.Add((form as RalriTo.Forms2022._5498_SA).ToFieldData());
 			}
 			// With FORMS_PER_PAGE 0, recipient copies yield one empty field list per recipient.
 			// Other kinds yield one page per recipient.
@@ -55,14 +53,14 @@ namespace LanviLor.Forms2022
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-			Generate generate = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
+			Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var data in allData)
-				generate.ApplyDataToPage(data);
+				generator.ApplyDataToPage(data);
 
 			// GetTempFileName creates an empty file, which Save fills. The bytes are copied into
 			// memory and the file is deleted, so the returned stream does not depend on the file.
 			var tempPath = System.IO.Path.GetTempFileName();
-			generate.Save(tempPath);
+			generator.Save(tempPath);
 
 			var outputStream = new MemoryStream(File.ReadAllBytes(tempPath));
 			outputStream.Position = 0;
@@ -72,13 +70,12 @@ namespace LanviLor.Forms2022
 
 		public void Print(List<Object> forms, PrintParameters parameters)
 		{
-			var myForms = ExtractOperableItems(forms);
-			if (myForms.Count == 0) throw new Exception("No printable forms found");
+			var printableForms = ExtractOperableItems(forms);
+			if (printableForms.Count == 0) throw new Exception("No printable forms found");
 			var fields = new List<List<FieldData>>();
-			foreach (var f in myForms)
+			foreach (var form in printableForms)
 			{
-				RalriTo.Forms2022._5498_SA obj = f as RalriTo.Forms2022._5498_SA;
-				fields.Add(obj.ToFieldData());
+				fields.Add((form as RalriTo.Forms2022._5498_SA).ToFieldData());
 			}
 
 			var allData = FillFormsData(fields, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
@@ -86,12 +83,12 @@ namespace LanviLor.Forms2022
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-			Generate generate = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
+			Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 			foreach (var data in allData)
-				generate.ApplyDataToPage(data);
+				generator.ApplyDataToPage(data);
 
-			var outputPath = generate.SaveToFiles();
-			var render = new Render(outputPath, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+			var outputPaths = generator.SaveToFiles();
+			var render = new Render(outputPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
 			render.PrintPdf();
 		}
 
@@ -105,53 +102,53 @@ namespace LanviLor.Forms2022
 			List<List<FieldData>> output = new List<List<FieldData>>();
 			if (sameRecipientPerPage)
 			{
-				foreach (var obj in data)
+				foreach (var recipient in data)
 				{
-					var dataPerForm = new List<FieldData>();
+					var recipientPage = new List<FieldData>();
 					// When numberOfFormsPerPage is 0, this loop never runs, so each page's list
 					// stays empty.
 					for (int i = 1; i <= numberOfFormsPerPage; i++)
 					{
-						foreach (var field in obj)
+						foreach (var field in recipient)
 						{
 							var clone = field.Clone();
 							if (clone.Name.Contains("#"))
 								clone.Name = clone.Name + i;
-							dataPerForm.Add(clone);
+							recipientPage.Add(clone);
 						}
 					}
-					output.Add(dataPerForm);
+					output.Add(recipientPage);
 				}
 			}
 			else
 			{
-				int longPdfCounter = 1;
-				var list = new List<FieldData>();
-				foreach (var obj in data)
+				int slot = 1;
+				var page = new List<FieldData>();
+				foreach (var recipient in data)
 				{
-					foreach (var field in obj)
+					foreach (var field in recipient)
 					{
 						var clone = field.Clone();
 						// The counter is 1 at this point whenever numberOfFormsPerPage is 0 or 1,
 						// so "#" fields always end in 1.
 						if (clone.Name.Contains("#"))
-							clone.Name = clone.Name + longPdfCounter;
-						list.Add(clone);
+							clone.Name = clone.Name + slot;
+						page.Add(clone);
 					}
 					// With 0 per page, 1 >= 0 always holds, so every recipient closes its own
 					// page.
-					if (longPdfCounter >= numberOfFormsPerPage)
+					if (slot >= numberOfFormsPerPage)
 					{
-						output.Add(list);
-						longPdfCounter = 0;
-						list = new List<FieldData>();
+						output.Add(page);
+						slot = 0;
+						page = new List<FieldData>();
 					}
-					longPdfCounter++;
+					slot++;
 				}
 				// The list is always empty here when numberOfFormsPerPage is 0 or 1, so no extra
 				// page is added.
-				if (list.Count > 0)
-					output.Add(list);
+				if (page.Count > 0)
+					output.Add(page);
 			}
 			return output;
 		}

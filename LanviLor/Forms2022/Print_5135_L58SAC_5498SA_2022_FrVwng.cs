@@ -22,9 +22,8 @@ namespace LanviLor.Forms2022
         /// </summary>
         public List<I_5498_SA> ExtractOperableItems(List<object> objects)
         {
-            var imt = typeof(I_5498_SA);
-            List<I_5498_SA> operableObjects = objects.Where(q => imt.IsAssignableFrom(q.GetType())).Select(q => (I_5498_SA)q).ToList();
-            return operableObjects;
+            var formType = typeof(I_5498_SA);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_5498_SA)q).ToList();
         }
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
@@ -33,35 +32,34 @@ namespace LanviLor.Forms2022
             if (operableItems.Count == 0)
                 throw new System.Exception("No printable forms found");
 
-            List<List<FieldData>> operData = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
 
             foreach (var item in operableItems)
             {
                 // The item is cast to the concrete _5498_SA with "as", so an object that
                 // implements I_5498_SA but is not a _5498_SA becomes null and the next line
                 // throws.
-                var _5498_SA = item as _5498_SA;
-                operData.Add(_5498_SA.ToFieldData());
+                formsData.Add((item as _5498_SA).ToFieldData());
             }
 
             // Recipient copies repeat each record in every slot of its own page. Other kinds pack
             // consecutive records into slots. With one form per page, both give one record per
             // page.
-            var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
             var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 
-            foreach (var fieldData in buckettedData)
+            foreach (var fieldData in pages)
             {
-                fe.ApplyDataToPage(fieldData);
+                generator.ApplyDataToPage(fieldData);
             }
 
             // The PDF goes through a temp file because Save takes a path. The bytes are copied to
             // memory before the file is deleted, so the returned stream does not depend on the
             // file.
             var tempFile = System.IO.Path.GetTempFileName();
-            fe.Save(tempFile);
+            generator.Save(tempFile);
 
             var ms = new MemoryStream(System.IO.File.ReadAllBytes(tempFile));
             // Rewound so the caller reads from the first byte.
@@ -77,25 +75,24 @@ namespace LanviLor.Forms2022
             if (operableItems.Count == 0)
                 throw new System.Exception("No printable forms found");
 
-            List<List<FieldData>> operData = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
 
             foreach (var item in operableItems)
             {
-                var _5498_SA = item as _5498_SA;
-                operData.Add(_5498_SA.ToFieldData());
+                formsData.Add((item as _5498_SA).ToFieldData());
             }
 
-            var buckettedData = FillFormsData(operData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
             var resourceAssembly = System.Reflection.Assembly.GetExecutingAssembly();
             var resourceStream = resourceAssembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate fe = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.HighRes);
 
-            foreach (var fieldData in buckettedData)
+            foreach (var fieldData in pages)
             {
-                fe.ApplyDataToPage(fieldData);
+                generator.ApplyDataToPage(fieldData);
             }
 
-            List<string> fileList = fe.SaveToFiles();
+            List<string> fileList = generator.SaveToFiles();
             // The pre-printed offsets are used only when printing, so output on stock can be
             // aligned. PDF output ignores them.
             Render pdfRender = new Render(fileList, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
@@ -108,58 +105,58 @@ namespace LanviLor.Forms2022
         /// </summary>
         private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
         {
-            List<List<FieldData>> buckettedData = new List<List<FieldData>>();
+            List<List<FieldData>> pages = new List<List<FieldData>>();
 
             if (sameRecipientPerPage)
             {
-                foreach (var itemData in data)
+                foreach (var recipient in data)
                 {
-                    var temp = new List<FieldData>();
+                    var page = new List<FieldData>();
                     for (var i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (var item in itemData)
+                        foreach (var item in recipient)
                         {
                             var field = item.Clone();
                             if (field.Name.Contains("#"))
                                 field.Name += i;
-                            temp.Add(field);
+                            page.Add(field);
                         }
                     }
-                    buckettedData.Add(temp);
+                    pages.Add(page);
                 }
             }
             else
             {
-                int k = 1;
-                List<FieldData> temp = new List<FieldData>();
-                foreach (var itemData in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var item in itemData)
+                    foreach (var item in recipient)
                     {
                         var field = item.Clone();
                         if (field.Name.Contains("#"))
-                            field.Name += k;
-                        temp.Add(field);
+                            field.Name += slot;
+                        page.Add(field);
                     }
 
                     // When a page fills, it is emitted and the slot counter restarts at 1 after
                     // the increment below. For example, 3 per page and 7 records give pages of 3,
                     // 3 and 1.
-                    if (k >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        buckettedData.Add(temp);
-                        k = 0;
-                        temp = new List<FieldData>();
+                        pages.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    k++;
+                    slot++;
                 }
 
                 // A partly filled last page is still emitted. An empty input yields no pages.
-                if(temp.Count > 0)
-                    buckettedData.Add(temp);
+                if(page.Count > 0)
+                    pages.Add(page);
 
             }
-            return buckettedData;
+            return pages;
         }
     }
 }
