@@ -34,39 +34,37 @@ namespace LanviLor.Forms2022
 		public List<I_1099_G> ExtractOperableItems(List<object> objects)
 		{
 			var interfaceType = typeof(I_1099_G);
-			var data = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType()))
+			return objects.Where(q => interfaceType.IsAssignableFrom(q.GetType()))
 
 				.Select(q => (I_1099_G)q )
 				.ToList();
-			return data;
 		}
 		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
 		{	 
-            var data = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
 
 			
 			// Fails before any template is loaded, so an input with no 1099-G items never produces
 			// an empty PDF.
-			if (data.Count < 1) { throw new Exception("No printable forms found"); }
+			if (printableForms.Count < 1) { throw new Exception("No printable forms found"); }
             var packagedData = new List<List<FieldData>>();
 
-			foreach(var entry in data)
+			foreach(var entry in printableForms)
 			{
-				var datum = entry as _1099_G;
-               packagedData.Add( datum.ToFieldData());
+				packagedData.Add((entry as _1099_G).ToFieldData());
 				
 			}
             
 			// By recipient, 7 forms give 7 pages, each holding three copies of one recipient. In
 			// sequence, they give pages of 3, 3 and 1 forms.
-			var fieldData = FillFormsData(packagedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ByRecipient);
+			var pages = FillFormsData(packagedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ByRecipient);
             Assembly assembly = Assembly.GetExecutingAssembly();
             Stream pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             var generator = new Generate(pdfStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.DIRECT_TO_PRINTER);
 
 			
-            foreach (var fd in fieldData)
-             {  generator.ApplyDataToPage(fd); }
+            foreach (var page in pages)
+             {  generator.ApplyDataToPage(page); }
 
 			// The generator saves to a path, so the bytes are copied into memory and the temp file
 			// is deleted. The returned stream does not depend on the file.
@@ -82,28 +80,27 @@ namespace LanviLor.Forms2022
 
 		public void Print(List<object> forms, PrintParameters parameters)
 		{
-            var data = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
 
 			
-			if (data.Count < 1) { throw new Exception("No printable forms found"); }
+			if (printableForms.Count < 1) { throw new Exception("No printable forms found"); }
             var packagedData = new List<List<FieldData>>();
 
-			foreach(var entry in data)
+			foreach(var entry in printableForms)
 			{
-				var datum = entry as _1099_G;
-               packagedData.Add( datum.ToFieldData());
+				packagedData.Add((entry as _1099_G).ToFieldData());
 				
 			}
             
-			var fieldData = FillFormsData(packagedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ByRecipient);
+			var pages = FillFormsData(packagedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ByRecipient);
             Assembly assembly = Assembly.GetExecutingAssembly();
             Stream pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             
             var generator = new Generate(pdfStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.DIRECT_TO_PRINTER);
 
 			
-            foreach (var fd in fieldData)
-             {  generator.ApplyDataToPage(fd); }
+            foreach (var page in pages)
+             {  generator.ApplyDataToPage(page); }
 
 			// Unlike PrintToPDF, this path hands temp files to Render and returns nothing; the
 			// paper offsets apply only here.
@@ -121,16 +118,16 @@ namespace LanviLor.Forms2022
             var returnData = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (var datum1 in data)
+                foreach (var recipient in data)
                 {
                     var pageData= new List<FieldData>();
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (var datum2 in datum1)
+                        foreach (var field in recipient)
                         {
                             // Cloned so that the three copies and the caller's lists never share a
                             // renamed object.
-                            var newFieldData = datum2.Clone();
+                            var newFieldData = field.Clone();
                             if (newFieldData.Name.Contains("#"))
                             {
                                 newFieldData.Name += i;
@@ -143,8 +140,8 @@ namespace LanviLor.Forms2022
             }
             else
             {
-                int currentInPage = 1;
-	            var currPageData= new List<FieldData>();
+                int slot = 1;
+	            var page= new List<FieldData>();
                 foreach (var form in data)
                 {
                     foreach (var field in form)
@@ -152,22 +149,22 @@ namespace LanviLor.Forms2022
                         var newFieldData = field.Clone();
                         if (newFieldData.Name.Contains("#"))
                         {
-                            newFieldData.Name += currentInPage;
+                            newFieldData.Name += slot;
                         }
-	                    currPageData.Add(newFieldData);
+	                    page.Add(newFieldData);
                     }
-                    if (currentInPage >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        returnData.Add(currPageData);
+                        returnData.Add(page);
                         // Set to 0 so the increment below starts the next page at slot 1.
-                        currentInPage = 0;
-                        currPageData= new List<FieldData>();
+                        slot = 0;
+                        page= new List<FieldData>();
                     }
-                    currentInPage++;
+                    slot++;
                
                 }
                 // A last page with 1 or 2 forms is still emitted; its unused slots get no data.
-                if (currPageData.Count > 0) returnData.Add(currPageData);
+                if (page.Count > 0) returnData.Add(page);
             }
 
             return returnData;

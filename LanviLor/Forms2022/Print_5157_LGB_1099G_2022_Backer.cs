@@ -36,25 +36,23 @@ namespace LanviLor.Forms2022
         public List<I_1099_G> ExtractOperableItems(List<object> objects)
         {
             //Extract operable items of this type.
-            var operable = objects.Where(q => typeof(I_1099_G).IsAssignableFrom(q.GetType())).Select(q => (I_1099_G)q).ToList();
-            return operable;
+            return objects.Where(q => typeof(I_1099_G).IsAssignableFrom(q.GetType())).Select(q => (I_1099_G)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
             //Filter down
-            var operable = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
             // Stops here when nothing matches, so no empty PDF is made.
-            if (operable.Count == 0)
+            if (printableForms.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             List<List<FieldData>> formData = new List<List<FieldData>>();
-            foreach (var f in operable)
+            foreach (var form in printableForms)
             {
-                var d = (f as _1099_G).ToFieldData();
-                formData.Add(d);
+                formData.Add((form as _1099_G).ToFieldData());
             }
 
             // With per-page 0 and several recipients, currentCount starts at 1, and 1 >= 0 is
@@ -64,37 +62,36 @@ namespace LanviLor.Forms2022
             //Now make a generator.
             Assembly assembly = Assembly.GetExecutingAssembly();
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var fillMethod = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.RegularPrintUSPS);
+            var generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.RegularPrintUSPS);
             foreach (var page in filledData)
             {
-                fillMethod.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
             // GetTempFileName creates an empty file with a unique name. Save writes into it, and
             // the bytes are copied into memory before it is deleted, so the caller never holds a
             // file handle.
-            string tempDirectory = Path.GetTempFileName();
-            fillMethod.Save(tempDirectory);
-            MemoryStream ms = new MemoryStream(File.ReadAllBytes(tempDirectory));
+            string tempFile = Path.GetTempFileName();
+            generator.Save(tempFile);
+            MemoryStream ms = new MemoryStream(File.ReadAllBytes(tempFile));
             // Rewinds so the caller reads from the first byte.
             ms.Position = 0;
-            File.Delete(tempDirectory);
+            File.Delete(tempFile);
             return ms;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
         {
             //Filter down
-            var operable = ExtractOperableItems(forms);
-            if (operable.Count == 0)
+            var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             List<List<FieldData>> formData = new List<List<FieldData>>();
-            foreach (var f in operable)
+            foreach (var form in printableForms)
             {
-                var d = (f as _1099_G).ToFieldData();
-                formData.Add(d);
+                formData.Add((form as _1099_G).ToFieldData());
             }
 
             var filledData = FillFormsData(formData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.OneRecipientPerPage);
@@ -102,19 +99,18 @@ namespace LanviLor.Forms2022
             //Now make a generator.
             Assembly assembly = Assembly.GetExecutingAssembly();
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var fillMethod = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.RegularPrintUSPS);
+            var generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.RegularPrintUSPS);
             foreach (var page in filledData)
             {
-                fillMethod.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
 
             // Print goes through files on disk instead of a stream. The offsets then shift output
             // to line up with the preprinted stock.
-            var useTempFilesThenPrint = fillMethod.SaveToFiles();
+            var tempFiles = generator.SaveToFiles();
 
-            var renderer = new Render(useTempFilesThenPrint, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            var renderer = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             renderer.PrintPdf();
-            return;
         }
 
         /// <summary>
@@ -132,17 +128,17 @@ namespace LanviLor.Forms2022
                 {
                     List<FieldData> copy = new List<FieldData>(); //Make new copy.
                     //Fill this.
-                    for (int a = 1; a <= numberOfFormsPerPage; a++)
+                    for (int slot = 1; slot <= numberOfFormsPerPage; slot++)
                     {
-                        foreach (var z in item)
+                        foreach (var field in item)
                         {
                             // Cloned so renaming never changes the record's own field list.
-                            var y = z.Clone();
-                            if (y.Name.Contains("#"))
+                            var clone = field.Clone();
+                            if (clone.Name.Contains("#"))
                             {
-                                y.Name += a.ToString();
+                                clone.Name += slot.ToString();
                             }
-                            copy.Add(y);
+                            copy.Add(clone);
                         }
                     }
                     ret.Add(copy);
@@ -152,29 +148,29 @@ namespace LanviLor.Forms2022
             {
                 // Slots are numbered from 1. After a page is closed the counter goes to 0 and then
                 // up to 1 again.
-                int currentCount = 1;
+                int slot = 1;
                 List<FieldData> copy = new List<FieldData>(); //Make new change
                 foreach (var item in data)         //data is for each person, item is each field INDEPENDENT of number of forms.
                 {
-                    foreach (var z in item)
+                    foreach (var field in item)
                     {
-                        var y = z.Clone();
+                        var clone = field.Clone();
 
                         //name resolved
-                        if (y.Name.Contains("#"))
+                        if (clone.Name.Contains("#"))
                         {
-                            y.Name += currentCount.ToString();
+                            clone.Name += slot.ToString();
                         }
-                        copy.Add(y); //Add to the data.
+                        copy.Add(clone); //Add to the data.
                     }
 
-                    if (currentCount >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         ret.Add(copy);
-                        currentCount = 0; //Reset
+                        slot = 0; //Reset
                         copy = new List<FieldData>();
                     }
-                    currentCount++;
+                    slot++;
                 }
 
                 //Whoops! Forgot to add any incomplete pages. Add these now.
