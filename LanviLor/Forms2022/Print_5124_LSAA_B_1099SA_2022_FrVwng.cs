@@ -29,68 +29,65 @@ namespace LanviLor.Forms2022
             var type = typeof(I_1099_SA);
             // Objects of other types are dropped silently. A null element throws here, because
             // GetType is called on it.
-            var operable = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1099_SA)q).ToList();
-            return operable;
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_1099_SA)q).ToList();
         }
 
        
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-            var ops = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
             // Rejecting empty input here keeps an empty template from being generated and saved.
-            if (ops.Count == 0) throw new Exception("No printable forms found");
+            if (printableForms.Count == 0) throw new Exception("No printable forms found");
 
             var data = new List<List<FieldData>>();
-            foreach (var q in ops)
+            foreach (var form in printableForms)
             {
                 // Each item is expected to be a concrete _1099_SA. For any other I_1099_SA
                 // implementation the as-cast gives null.
-                var f = q as _1099_SA;
-                data.Add(f.ToFieldData());
+                data.Add((form as _1099_SA).ToFieldData());
             }
-            var f2 = FillFormsData(data, FORMS_PER_PAGE,parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+            var pages = FillFormsData(data, FORMS_PER_PAGE,parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
             
             var assembly = Assembly.GetExecutingAssembly();
-            var s = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var g = new Generate(s, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Typed);
-            foreach (var v in f2)
-                g.ApplyDataToPage(v);
+            var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Typed);
+            foreach (var page in pages)
+                generator.ApplyDataToPage(page);
 
             // Reading the temp file into memory lets it be deleted before the stream is returned.
             var temp = Path.GetTempFileName();
-            g.Save(temp);
+            generator.Save(temp);
 
-            var data2 = new MemoryStream(File.ReadAllBytes(temp));
-            data2.Position = 0;
+            var outputStream = new MemoryStream(File.ReadAllBytes(temp));
+            outputStream.Position = 0;
             File.Delete(temp);
-            return data2;
+            return outputStream;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
         {
-            var ops = ExtractOperableItems(forms);
-            if (ops.Count == 0) throw new Exception("No printable forms found");
+            var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0) throw new Exception("No printable forms found");
 
             var data = new List<List<FieldData>>();
-            foreach (var q in ops)
+            foreach (var form in printableForms)
             {
-                var f = q as _1099_SA;
-                data.Add(f.ToFieldData());
+                data.Add((form as _1099_SA).ToFieldData());
             }
-            var f2 = FillFormsData(data, FORMS_PER_PAGE,parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+            var pages = FillFormsData(data, FORMS_PER_PAGE,parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
             var assembly = Assembly.GetExecutingAssembly();
-            var s = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var g = new Generate(s, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Typed);
-            foreach (var v in f2)
-                g.ApplyDataToPage(v);
+            var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Typed);
+            foreach (var page in pages)
+                generator.ApplyDataToPage(page);
 
-            var temps = g.SaveToFiles();
+            var tempFiles = generator.SaveToFiles();
 
             // The offsets shift output onto pre-printed stock.
-            var p = new Render(temps, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            p.PrintPdf();
+            var render = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
 
         /// <summary>
@@ -103,53 +100,53 @@ namespace LanviLor.Forms2022
 
             if (sameRecipientPerPage)
             {
-                foreach (var data1 in data)
+                foreach (var recipient in data)
                 {
-                    var list = new List<FieldData>();
+                    var page = new List<FieldData>();
                     for (var i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (var fieldData in data1)
+                        foreach (var fieldData in recipient)
                         {
                             // Cloning keeps the source unchanged, so it can be numbered again for
                             // later pages.
-                            var f = fieldData.Clone();
-                            if (f.Name.Contains("#"))
-                                f.Name = f.Name + i;
-                            list.Add(f);
+                            var clone = fieldData.Clone();
+                            if (clone.Name.Contains("#"))
+                                clone.Name = clone.Name + i;
+                            page.Add(clone);
                         }
                     }
 
-                    ret.Add(list);
+                    ret.Add(page);
                 }
             }
             else
             {
-                var index = 1;
-                var list = new List<FieldData>();
-                foreach (var data1 in data)
+                var slot = 1;
+                var page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var fieldData in data1)
+                    foreach (var fieldData in recipient)
                     {
-                        var f = fieldData.Clone();
-                        if (f.Name.Contains("#"))
-                            f.Name = f.Name + index;
-                        list.Add(f);
+                        var clone = fieldData.Clone();
+                        if (clone.Name.Contains("#"))
+                            clone.Name = clone.Name + slot;
+                        page.Add(clone);
                     }
 
                     // With 1 per page, every recipient flushes its own page. Index then goes 1 to
                     // 0 and back to 1.
-                    if (index >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        ret.Add(list);
-                        index = 0;
-                        list = new List<FieldData>();
+                        ret.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
                     
-                    index++;
+                    slot++;
                 }
 
                 // Never true with 1 per page. It only matters for counts above 1.
-                if (list.Count > 0) ret.Add(list);
+                if (page.Count > 0) ret.Add(page);
             }
 
 
