@@ -6,7 +6,6 @@ using FireFormCode;
 using RalriTo.Forms2022;
 using FireFormInterfaces;
 using FireFormInterfaces.Forms2022;
-using _5498 = RalriTo.Forms2022._5498;
 
 namespace LanviLor.Forms2022
 {
@@ -31,12 +30,10 @@ namespace LanviLor.Forms2022
             var target = typeof(I_5498);
 
             // fetch a list of objects that we can use, the rest are not for us. We don't care about the rest
-            List<I_5498> printableObjects = objects
+            return objects
                 .Where(q => target.IsAssignableFrom(q.GetType()))
                 .Select(q => (I_5498)q)
                 .ToList();
-
-            return printableObjects;
         }
 
         /// <summary>
@@ -55,12 +52,11 @@ namespace LanviLor.Forms2022
 
             // Convert to FieldData
             List<List<FieldData>> formsFieldDataList = new List<List<FieldData>>();
-            foreach (var f in printableObjects)
+            foreach (var form in printableObjects)
             {
                 // The "as" cast gives null for an I_5498 that is not a _5498, and the next line
                 // would then throw a NullReferenceException.
-                var ff = f as _5498;
-                formsFieldDataList.Add(ff.ToFieldData());
+                formsFieldDataList.Add((form as _5498).ToFieldData());
             }
 
             // Fill two forms per page
@@ -74,24 +70,24 @@ namespace LanviLor.Forms2022
             );
 
             // Print every set of data
-            foreach (List<FieldData> fdata in filledData)
+            foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(fdata);
+                pdfCreator.ApplyDataToPage(page);
             }
 
             // Save writes to a path, so the document goes through a temporary file and is read
             // back into memory before the file is deleted.
-            string temp_filename = Path.GetTempFileName();
-            pdfCreator.Save(temp_filename);
+            string tempFileName = Path.GetTempFileName();
+            pdfCreator.Save(tempFileName);
 
-            var result = new MemoryStream(File.ReadAllBytes(temp_filename));
+            var result = new MemoryStream(File.ReadAllBytes(tempFileName));
             // The MemoryStream built from a byte array already starts at position 0; this makes
             // the start position explicit for callers.
             result.Position = 0;
 
             // The temporary file is deleted only if every step above succeeds; an exception from
             // Save or ReadAllBytes leaves it on disk.
-            File.Delete(temp_filename);
+            File.Delete(tempFileName);
             return result;
         }
 
@@ -109,10 +105,9 @@ namespace LanviLor.Forms2022
 
             // Convert to FieldData
             List<List<FieldData>> formsFieldDataList = new List<List<FieldData>>();
-            foreach (var f in printableObjects)
+            foreach (var form in printableObjects)
             {
-                var ff = f as _5498;
-                formsFieldDataList.Add(ff.ToFieldData());
+                formsFieldDataList.Add((form as _5498).ToFieldData());
             }
 
             // Fill two forms per page
@@ -126,9 +121,9 @@ namespace LanviLor.Forms2022
             );
 
             // Print every set of data
-            foreach (List<FieldData> fdata in filledData)
+            foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(fdata);
+                pdfCreator.ApplyDataToPage(page);
             }
 
             // The filled pages go to the printer as files here, rather than as one in-memory
@@ -150,7 +145,7 @@ namespace LanviLor.Forms2022
 
             if (sameRecipientPerPage)
             {
-                foreach (var copy in data)
+                foreach (var recipient in data)
                 {
                     List<FieldData> oneSheet = new List<FieldData>();
 
@@ -159,7 +154,7 @@ namespace LanviLor.Forms2022
                     // one recipient twice.
                     for (int j = 1; j <= numberOfFormsPerPage; j++)
                     {
-                        foreach (var oneField in copy)
+                        foreach (var oneField in recipient)
                         {
                             // Fields are cloned before renaming so the source lists from
                             // ToFieldData keep their unsuffixed names.
@@ -183,31 +178,31 @@ namespace LanviLor.Forms2022
             {
                 // Slots are numbered from 1 so they match the "#1", "#2" field suffixes in the
                 // template.
-                int formCount = 1;
+                int slot = 1;
                 List<FieldData> oneSheet = new List<FieldData>();
-                foreach (var copy in data)
+                foreach (var recipient in data)
                 {
-                    foreach (var oneField in copy)
+                    foreach (var oneField in recipient)
                     {
                         var newField = oneField.Clone();
                         
                         if (newField.Name.Contains("#"))
                         {
-                            newField.Name = $"{newField.Name}{formCount}";
+                            newField.Name = $"{newField.Name}{slot}";
                         }
                         oneSheet.Add(newField);
                     }
                     // When the slot just filled is the last on the page, the sheet is closed.
                     // formCount is reset to 0 so the increment below brings it back to 1 for the
                     // next form.
-                    if (formCount >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         filled.Add(oneSheet);
-                        formCount = 0;
+                        slot = 0;
                         oneSheet = new List<FieldData>();
                     }
 
-                    formCount++;
+                    slot++;
                 }
 
                 // A final partly filled page is still emitted. For example, 5 forms at 2 per page
@@ -245,12 +240,10 @@ namespace LanviLor.Forms2022
             var target = typeof(I_5498);
 
             // fetch a list of objects that we can use, the rest are not for us. We don't care about the rest
-            List<I_5498> printableObjects = objects
+            return objects
                 .Where(q => target.IsAssignableFrom(q.GetType()))
                 .Select(q => (I_5498)q)
                 .ToList();
-
-            return printableObjects;
         }
 
         /// <summary>
@@ -266,12 +259,11 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> formsFieldDataList = new List<List<FieldData>>();
-            foreach (var f in printableObjects)
+            foreach (var form in printableObjects)
             {
                 // The "as" cast gives null for an I_5498 that is not a _5498, and the next line
                 // would then throw a NullReferenceException.
-                var ff = f as _5498;
-                formsFieldDataList.Add(ff.ToFieldData());
+                formsFieldDataList.Add((form as _5498).ToFieldData());
             }
 
             List<List<FieldData>> filledData = FillFormsData(formsFieldDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy_A);
@@ -282,22 +274,22 @@ namespace LanviLor.Forms2022
                 parameters.PrintType == PrintParameters.PrintTypeEnum.CorrectedRECIPIENT
             );
 
-            foreach (List<FieldData> fdata in filledData)
+            foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(fdata);
+                pdfCreator.ApplyDataToPage(page);
             }
 
             // Save writes to a path, so the document goes through a temporary file and is read
             // back into memory before the file is deleted.
-            string temp_filename = Path.GetTempFileName();
-            pdfCreator.Save(temp_filename);
+            string tempFileName = Path.GetTempFileName();
+            pdfCreator.Save(tempFileName);
 
-            var result = new MemoryStream(File.ReadAllBytes(temp_filename));
+            var result = new MemoryStream(File.ReadAllBytes(tempFileName));
             result.Position = 0;
 
             // The temporary file is deleted only if every step above succeeds; an exception from
             // Save or ReadAllBytes leaves it on disk.
-            File.Delete(temp_filename);
+            File.Delete(tempFileName);
             return result;
         }
 
@@ -314,10 +306,9 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> formsFieldDataList = new List<List<FieldData>>();
-            foreach (var f in printableObjects)
+            foreach (var form in printableObjects)
             {
-                var ff = f as _5498;
-                formsFieldDataList.Add(ff.ToFieldData());
+                formsFieldDataList.Add((form as _5498).ToFieldData());
             }
 
             List<List<FieldData>> filledData = FillFormsData(formsFieldDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy_A);
@@ -328,9 +319,9 @@ namespace LanviLor.Forms2022
                 parameters.PrintType == PrintParameters.PrintTypeEnum.CorrectedRECIPIENT
             );
 
-            foreach (List<FieldData> fdata in filledData)
+            foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(fdata);
+                pdfCreator.ApplyDataToPage(page);
             }
 
             List<string> fileNames = pdfCreator.SaveToFiles();
@@ -348,13 +339,13 @@ namespace LanviLor.Forms2022
 
             if (sameRecipientPerPage)
             {
-                foreach (var copy in data)
+                foreach (var recipient in data)
                 {
                     List<FieldData> oneSheet = new List<FieldData>();
 
                     for (int j = 1; j <= numberOfFormsPerPage; j++)
                     {
-                        foreach (var oneField in copy)
+                        foreach (var oneField in recipient)
                         {
                             var newField = oneField.Clone();
                             
@@ -372,30 +363,30 @@ namespace LanviLor.Forms2022
             }
             else
             {
-                int formCount = 1;
+                int slot = 1;
                 List<FieldData> oneSheet = new List<FieldData>();
-                foreach (var copy in data)
+                foreach (var recipient in data)
                 {
-                    foreach (var oneField in copy)
+                    foreach (var oneField in recipient)
                     {
                         var newField = oneField.Clone();
                         
                         if (newField.Name.Contains("#"))
                         {
-                            newField.Name = $"{newField.Name}{formCount}";
+                            newField.Name = $"{newField.Name}{slot}";
                         }
                         oneSheet.Add(newField);
                     }
                     // With numberOfFormsPerPage at 1, this is true for every form, so each form
                     // closes its own page.
-                    if (formCount >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         filled.Add(oneSheet);
-                        formCount = 0;
+                        slot = 0;
                         oneSheet = new List<FieldData>();
                     }
 
-                    formCount++;
+                    slot++;
                 }
 
                 if (oneSheet.Count > 0)

@@ -22,10 +22,9 @@ namespace LanviLor.Forms2022
 
         public List<I_5498> ExtractOperableItems(List<object> objects)
         {
-            var printType = typeof(I_5498);
+            var formType = typeof(I_5498);
             // Filters by runtime type and silently skips anything not I_5498.
-            var operables = objects.Where(q => printType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
-            return operables;
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -38,8 +37,7 @@ namespace LanviLor.Forms2022
             foreach (var form in operableForms)
             {
                 // Null for other I_5498 implementations, which then fails in ToFieldData.
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             // Single repeats one recipient in both slots; otherwise recipients fill slots in turn.
@@ -49,8 +47,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
             
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             // The PDF is staged in a temp file because Save takes a path, then loaded into memory
             // and deleted.
@@ -73,8 +71,7 @@ namespace LanviLor.Forms2022
             var data = new List<List<FieldData>>();
             foreach (var form in operableForms)
             {
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             var filledData = FillFormsData(data, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Single));
@@ -83,8 +80,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
 
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             var files = generator.SaveToFiles();
             var renderer = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
@@ -100,7 +97,7 @@ namespace LanviLor.Forms2022
         {
             var pages = new List<List<FieldData>>();
 
-            if (sameRecipientPerPage == true)
+            if (sameRecipientPerPage)
             {
                 /*
                  * A, A, A
@@ -158,7 +155,7 @@ namespace LanviLor.Forms2022
                 }
 
                 // Adds the half-filled final page when the recipient count is odd.
-                if (page.Count() > 0)
+                if (page.Count > 0)
                     pages.Add(page);
             }
 

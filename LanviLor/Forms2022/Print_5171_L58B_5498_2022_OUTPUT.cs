@@ -22,10 +22,9 @@ namespace LanviLor.Forms2022
 
         public List<I_5498> ExtractOperableItems(List<object> objects)
         {
-            var printType = typeof(I_5498);
+            var formType = typeof(I_5498);
             // Only objects whose runtime type implements I_5498 are kept, in their original order.
-            var operables = objects.Where(q => printType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
-            return operables;
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -39,8 +38,7 @@ namespace LanviLor.Forms2022
             foreach (var form in operableForms)
             {
                 // Other I_5498 implementations give null here and fail in ToFieldData.
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             // Single repeats one recipient in both slots; otherwise recipients pair up across each
@@ -51,8 +49,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
             
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             // Saving requires a file path, so the temp file is read into memory and removed before
             // returning.
@@ -75,8 +73,7 @@ namespace LanviLor.Forms2022
             var data = new List<List<FieldData>>();
             foreach (var form in operableForms)
             {
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             var filledData = FillFormsData(data, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Single));
@@ -85,8 +82,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
 
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             var files = generator.SaveToFiles();
             var renderer = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
@@ -102,7 +99,7 @@ namespace LanviLor.Forms2022
         {
             var pages = new List<List<FieldData>>();
 
-            if (sameRecipientPerPage == true)
+            if (sameRecipientPerPage)
             {
                 /*
                  * A, A, A
@@ -161,7 +158,7 @@ namespace LanviLor.Forms2022
                 }
 
                 // With an odd recipient count the last page holds only slot 1 and is added here.
-                if (page.Count() > 0)
+                if (page.Count > 0)
                     pages.Add(page);
             }
 

@@ -27,9 +27,8 @@ namespace LanviLor.Forms2022
         /// </summary>
         public List<I_5498> ExtractOperableItems(List<object> objects)
         {
-            var printType = typeof(I_5498);
-            var operables = objects.Where(q => printType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
-            return operables;
+            var formType = typeof(I_5498);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -45,8 +44,7 @@ namespace LanviLor.Forms2022
             {
                 // The "as" cast yields null for an I_5498 that is not this concrete type, and
                 // ToFieldData would then throw.
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             // FormKind Single means every page repeats one recipient; otherwise recipients fill
@@ -59,8 +57,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
             
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             // The generator saves only to a path, so the PDF goes through a temp file, is read
             // fully into memory, then deleted before the stream is returned.
@@ -84,8 +82,7 @@ namespace LanviLor.Forms2022
             var data = new List<List<FieldData>>();
             foreach (var form in operableForms)
             {
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             var filledData = FillFormsData(data, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Single));
@@ -94,8 +91,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
 
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             // Here pages go to files for the renderer, and the pre-printed offsets shift output to
             // line up with pre-printed stock.
@@ -114,7 +111,7 @@ namespace LanviLor.Forms2022
         {
             var pages = new List<List<FieldData>>();
 
-            if (sameRecipientPerPage == true)
+            if (sameRecipientPerPage)
             {
                 /*
                  * A, A, A
@@ -176,7 +173,7 @@ namespace LanviLor.Forms2022
                 }
 
                 // Flushes a partly filled last page; with no recipients no page is added.
-                if (page.Count() > 0)
+                if (page.Count > 0)
                     pages.Add(page);
             }
 

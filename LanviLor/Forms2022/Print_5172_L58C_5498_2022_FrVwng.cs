@@ -22,10 +22,9 @@ namespace LanviLor.Forms2022
 
         public List<I_5498> ExtractOperableItems(List<object> objects)
         {
-            var printType = typeof(I_5498);
+            var formType = typeof(I_5498);
             // Filters by runtime type, keeping order; non-I_5498 objects are ignored.
-            var operables = objects.Where(q => printType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
-            return operables;
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_5498)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -40,8 +39,7 @@ namespace LanviLor.Forms2022
             {
                 // A null from this cast, for another I_5498 implementation, makes ToFieldData
                 // throw.
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             var filledData = FillFormsData(data,  FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Single));
@@ -52,8 +50,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
             
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             // The generator writes to a path, so output is staged in a temp file and read back
             // whole before the file is deleted.
@@ -77,8 +75,7 @@ namespace LanviLor.Forms2022
             var data = new List<List<FieldData>>();
             foreach (var form in operableForms)
             {
-                var stronglyType = form as RalriTo.Forms2022._5498;
-                data.Add(stronglyType.ToFieldData());
+                data.Add((form as RalriTo.Forms2022._5498).ToFieldData());
             }
 
             var filledData = FillFormsData(data, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Single));
@@ -87,8 +84,8 @@ namespace LanviLor.Forms2022
 
             var generator = new Generate(input, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.PrePrinted));
 
-            foreach (var record in filledData)
-                generator.ApplyDataToPage(record);
+            foreach (var page in filledData)
+                generator.ApplyDataToPage(page);
 
             var files = generator.SaveToFiles();
             // The offsets let pre-printed stock be aligned when printing.
@@ -105,7 +102,7 @@ namespace LanviLor.Forms2022
         {
             var pages = new List<List<FieldData>>();
 
-            if (sameRecipientPerPage == true)
+            if (sameRecipientPerPage)
             {
                 /*
                  * A, A, A
@@ -165,7 +162,7 @@ namespace LanviLor.Forms2022
                 }
 
                 // Adds the trailing partial page, if any.
-                if (page.Count() > 0)
+                if (page.Count > 0)
                     pages.Add(page);
             }
 
