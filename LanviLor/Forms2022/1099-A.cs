@@ -39,9 +39,8 @@ namespace LanviLor.Forms2022
         /// </summary>
         public List<I_1099_A> ExtractOperableItems (List<object> objects)
         {
-            Type mine = typeof(I_1099_A);
-            List<I_1099_A> list = objects.Where(q => mine.IsAssignableFrom(q.GetType())).Select(q=> (I_1099_A)q).ToList();
-            return list;
+            Type formType = typeof(I_1099_A);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q=> (I_1099_A)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -59,31 +58,30 @@ namespace LanviLor.Forms2022
             foreach (var operableItem in operableItems)
             {
                 // Every item must be a concrete _1099_A; any other I_1099_A makes f null here.
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
             // Generate 3 copies for each recipient
             List<List<FieldData>> adjustedList = FillFormsData(allRecipients, FORMS_PER_PAGE,
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
             // Assemble the PDF
-            Assembly _assembly = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // Open the template fresh on every call, because Generate consumes this stream.
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
             // The last argument is true only for the IRS print type; the draft flag comes straight
             // from the parameters.
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
             // Each inner list becomes one filled page, in the order FillFormsData produced them.
-            foreach (var data in adjustedList)
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
             // Return the memory Stream
             string tempFile = Path.GetTempFileName();
             // GetTempFileName has already created an empty file; Save overwrites it with the
             // finished PDF.
-            generate.Save(tempFile);
+            generator.Save(tempFile);
 
             // The whole file is copied into memory so it can be deleted before returning. The
             // caller owns the returned stream.
@@ -106,8 +104,7 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allRecipients = new List<List<FieldData>>();
             foreach (var operableItem in operableItems)
             {
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
 
             // Generate 3 copies for each recipient
@@ -115,15 +112,15 @@ namespace LanviLor.Forms2022
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
 
-            Assembly _assembly = Assembly.GetExecutingAssembly();
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
-            foreach (var data in adjustedList)
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
             // Printing works from the saved page files, not from a single PDF stream.
-            List<string> files = generate.SaveToFiles();
+            List<string> files = generator.SaveToFiles();
 
             // The offsets shift output to line up with preprinted stock.
             Render render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
@@ -142,61 +139,61 @@ namespace LanviLor.Forms2022
             // packed onto each page.
             if (sameRecipientPerPage)
             {
-                foreach (var item in data)
+                foreach (var recipient in data)
                 {
 
-                    List<FieldData> currItem = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
                     // For 3 per page, "X#" becomes "X#1", "X#2", "X#3" on the same page. A field
                     // without '#' is added three times under the same name.
-                    for (int cpCount = 1; cpCount <= numberOfFormsPerPage; ++cpCount)
+                    for (int slot = 1; slot <= numberOfFormsPerPage; ++slot)
                     {
-                        foreach (var field in item)
+                        foreach (var field in recipient)
                         {
                             // Clone before renaming, so the recipient's original fields and the
                             // other copies keep their own names.
                             FieldData newField = field.Clone();
                             if (newField.Name.Contains("#"))
                             {
-                                newField.Name = newField.Name + cpCount;
+                                newField.Name = newField.Name + slot;
                             }
-                            currItem.Add(newField);
+                            page.Add(newField);
                         }
                     }
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             else
             {
                 // fCount is the 1-based slot for the next recipient on the current page.
-                int fCount = 1;
-                List<FieldData> currItem = new List<FieldData>();
-                foreach (var item in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var field in item)
+                    foreach (var field in recipient)
                     {
                         FieldData newField = field.Clone();
                         if (newField.Name.Contains("#"))
                         {
-                            newField.Name = newField.Name + fCount;
+                            newField.Name = newField.Name + slot;
                         }
-                        currItem.Add(newField);
+                        page.Add(newField);
                     }
                     // When the page is full, close it. fCount is set to 0 because the increment
                     // below brings it back to slot 1.
-                    if (fCount >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        adjustedList.Add(currItem);
-                        fCount = 0;
-                        currItem = new List<FieldData>();
+                        adjustedList.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    fCount++;
+                    slot++;
                 }
                 // Adds the final part-filled page. For example, 7 recipients at 3 per page give
                 // pages of 3, 3 and 1, and the last page fills only slot #1. An empty input adds
                 // nothing.
-                if (currItem.Count > 0)
+                if (page.Count > 0)
                 {
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             return adjustedList;
@@ -225,9 +222,8 @@ namespace LanviLor.Forms2022
 
         public List<I_1099_A> ExtractOperableItems(List<object> objects)
         {
-            Type mine = typeof(I_1099_A);
-            List<I_1099_A> list = objects.Where(q => mine.IsAssignableFrom(q.GetType())).Select(q => (I_1099_A)q).ToList();
-            return list;
+            Type formType = typeof(I_1099_A);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_1099_A)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -242,25 +238,24 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allRecipients = new List<List<FieldData>>();
             foreach (var operableItem in operableItems)
             {
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
             // Generate 1 copy for each recipient
             List<List<FieldData>> adjustedList = FillFormsData(allRecipients, FORMS_PER_PAGE,
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
             // Assemble the PDF
-            Assembly _assembly = Assembly.GetExecutingAssembly();
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
-            foreach (var data in adjustedList)
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
             // Return the memory Stream
             string tempFile = Path.GetTempFileName();
-            generate.Save(tempFile);
+            generator.Save(tempFile);
 
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempFile));
             stream.Position = 0;
@@ -281,8 +276,7 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allRecipients = new List<List<FieldData>>();
             foreach (var operableItem in operableItems)
             {
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
 
             // Generate 1 copy for each recipient
@@ -290,14 +284,14 @@ namespace LanviLor.Forms2022
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
 
-            Assembly _assembly = Assembly.GetExecutingAssembly();
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
-            foreach (var data in adjustedList)
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
-            List<string> files = generate.SaveToFiles();
+            List<string> files = generator.SaveToFiles();
 
             Render render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
@@ -311,53 +305,53 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> adjustedList = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (var item in data)
+                foreach (var recipient in data)
                 {
 
-                    List<FieldData> currItem = new List<FieldData>();
-                    for (int cpCount = 1; cpCount <= numberOfFormsPerPage; ++cpCount)
+                    List<FieldData> page = new List<FieldData>();
+                    for (int slot = 1; slot <= numberOfFormsPerPage; ++slot)
                     {
-                        foreach (var field in item)
+                        foreach (var field in recipient)
                         {
                             FieldData newField = field.Clone();
                             if (newField.Name.Contains("#"))
                             {
-                                newField.Name = newField.Name + cpCount;
+                                newField.Name = newField.Name + slot;
                             }
-                            currItem.Add(newField);
+                            page.Add(newField);
                         }
                     }
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             else
             {
-                int fCount = 1;
-                List<FieldData> currItem = new List<FieldData>();
-                foreach (var item in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var field in item)
+                    foreach (var field in recipient)
                     {
                         FieldData newField = field.Clone();
                         if (newField.Name.Contains("#"))
                         {
-                            newField.Name = newField.Name + fCount;
+                            newField.Name = newField.Name + slot;
                         }
-                        currItem.Add(newField);
+                        page.Add(newField);
                     }
                     // With one slot, every recipient closes its own page and no partial page
                     // remains.
-                    if (fCount >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        adjustedList.Add(currItem);
-                        fCount = 0;
-                        currItem = new List<FieldData>();
+                        adjustedList.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    fCount++;
+                    slot++;
                 }
-                if (currItem.Count > 0)
+                if (page.Count > 0)
                 {
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             return adjustedList;
@@ -386,9 +380,8 @@ namespace LanviLor.Forms2022
 
         public List<I_1099_A> ExtractOperableItems(List<object> objects)
         {
-            Type mine = typeof(I_1099_A);
-            List<I_1099_A> list = objects.Where(q => mine.IsAssignableFrom(q.GetType())).Select(q => (I_1099_A)q).ToList();
-            return list;
+            Type formType = typeof(I_1099_A);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_1099_A)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -403,25 +396,24 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allRecipients = new List<List<FieldData>>();
             foreach (var operableItem in operableItems)
             {
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
             // Generate 1 copy for each recipient
             List<List<FieldData>> adjustedList = FillFormsData(allRecipients, FORMS_PER_PAGE,
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
             // Assemble the PDF
-            Assembly _assembly = Assembly.GetExecutingAssembly();
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
-            foreach (var data in adjustedList)
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
             // Return the memory Stream
             string tempFile = Path.GetTempFileName();
-            generate.Save(tempFile);
+            generator.Save(tempFile);
 
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempFile));
             stream.Position = 0;
@@ -442,8 +434,7 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allRecipients = new List<List<FieldData>>();
             foreach (var operableItem in operableItems)
             {
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
 
             // Generate 1 copy for each recipient
@@ -451,15 +442,15 @@ namespace LanviLor.Forms2022
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
 
-            Assembly _assembly = Assembly.GetExecutingAssembly();
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             // The last argument is true only for the IRS print type.
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
-            foreach (var data in adjustedList)
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
-            List<string> files = generate.SaveToFiles();
+            List<string> files = generator.SaveToFiles();
 
             Render render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
@@ -470,52 +461,52 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> adjustedList = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (var item in data)
+                foreach (var recipient in data)
                 {
 
-                    List<FieldData> currItem = new List<FieldData>();
-                    for (int cpCount = 1; cpCount <= numberOfFormsPerPage; ++cpCount)
+                    List<FieldData> page = new List<FieldData>();
+                    for (int slot = 1; slot <= numberOfFormsPerPage; ++slot)
                     {
-                        foreach (var field in item)
+                        foreach (var field in recipient)
                         {
                             FieldData newField = field.Clone();
                             if (newField.Name.Contains("#"))
                             {
-                                newField.Name = newField.Name + cpCount;
+                                newField.Name = newField.Name + slot;
                             }
-                            currItem.Add(newField);
+                            page.Add(newField);
                         }
                     }
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             else
             {
-                int fCount = 1;
-                List<FieldData> currItem = new List<FieldData>();
-                foreach (var item in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var field in item)
+                    foreach (var field in recipient)
                     {
                         FieldData newField = field.Clone();
                         if (newField.Name.Contains("#"))
                         {
-                            newField.Name = newField.Name + fCount;
+                            newField.Name = newField.Name + slot;
                         }
-                        currItem.Add(newField);
+                        page.Add(newField);
                     }
                     // With one slot per page, this is true for every recipient.
-                    if (fCount >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        adjustedList.Add(currItem);
-                        fCount = 0;
-                        currItem = new List<FieldData>();
+                        adjustedList.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    fCount++;
+                    slot++;
                 }
-                if (currItem.Count > 0)
+                if (page.Count > 0)
                 {
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             return adjustedList;

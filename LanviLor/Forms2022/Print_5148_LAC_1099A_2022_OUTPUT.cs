@@ -35,10 +35,9 @@ namespace LanviLor.Forms2022
 
         public List<I_1099_A> ExtractOperableItems (List<object> objects)
         {
-            Type mine = typeof(I_1099_A);
+            Type formType = typeof(I_1099_A);
             // A null element throws here, because GetType is called on it.
-            List<I_1099_A> list = objects.Where(q => mine.IsAssignableFrom(q.GetType())).Select(q=> (I_1099_A)q).ToList();
-            return list;
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q=> (I_1099_A)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -54,26 +53,25 @@ namespace LanviLor.Forms2022
             foreach (var operableItem in operableItems)
             {
                 // Every item must be a concrete _1099_A; any other I_1099_A makes f null here.
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
             // Generate 3 copies for each recipient
             List<List<FieldData>> adjustedList = FillFormsData(allRecipients, FORMS_PER_PAGE,
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
             // Assemble the PDF
-            Assembly _assembly = Assembly.GetExecutingAssembly();
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
-            foreach (var data in adjustedList)
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
             // Return the memory Stream
             string tempFile = Path.GetTempFileName();
             // Save fills the empty temp file that GetTempFileName created.
-            generate.Save(tempFile);
+            generator.Save(tempFile);
 
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempFile));
             stream.Position = 0;
@@ -96,8 +94,7 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allRecipients = new List<List<FieldData>>();
             foreach (var operableItem in operableItems)
             {
-                _1099_A f = operableItem as _1099_A;
-                allRecipients.Add(f.ToFieldData());
+                allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
 
             // Generate 3 copies for each recipient
@@ -105,14 +102,14 @@ namespace LanviLor.Forms2022
                 parameters.FormKind == PrintParameters.FormKindEnum.CopyA);
 
 
-            Assembly _assembly = Assembly.GetExecutingAssembly();
-            Stream inputStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate generate = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
-            foreach (var data in adjustedList)
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream inputStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(inputStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.IRS);
+            foreach (var page in adjustedList)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
-            List<string> files = generate.SaveToFiles();
+            List<string> files = generator.SaveToFiles();
 
             // The offsets shift output to line up with preprinted stock.
             Render render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
@@ -124,58 +121,58 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> adjustedList = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (var item in data)
+                foreach (var recipient in data)
                 {
 
-                    List<FieldData> currItem = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
                     // For Copy A, "X#" becomes "X#1" to "X#3" on one page. Fields without '#' are
                     // added three times under the same name.
-                    for (int cpCount = 1; cpCount <= numberOfFormsPerPage; ++cpCount)
+                    for (int slot = 1; slot <= numberOfFormsPerPage; ++slot)
                     {
-                        foreach (var field in item)
+                        foreach (var field in recipient)
                         {
                             // Clone so that renaming one copy does not change the source or the
                             // other copies.
                             FieldData newField = field.Clone();
                             if (newField.Name.Contains("#"))
                             {
-                                newField.Name = newField.Name + cpCount;
+                                newField.Name = newField.Name + slot;
                             }
-                            currItem.Add(newField);
+                            page.Add(newField);
                         }
                     }
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             else
             {
-                int fCount = 1;
-                List<FieldData> currItem = new List<FieldData>();
-                foreach (var item in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var field in item)
+                    foreach (var field in recipient)
                     {
                         FieldData newField = field.Clone();
                         if (newField.Name.Contains("#"))
                         {
-                            newField.Name = newField.Name + fCount;
+                            newField.Name = newField.Name + slot;
                         }
-                        currItem.Add(newField);
+                        page.Add(newField);
                     }
-                    if (fCount >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        adjustedList.Add(currItem);
+                        adjustedList.Add(page);
                         // Set to 0 so the increment below starts the next page at slot 1.
-                        fCount = 0;
-                        currItem = new List<FieldData>();
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    fCount++;
+                    slot++;
                 }
                 // A part-filled last page is kept. For example, 4 recipients give pages of 3 and
                 // 1.
-                if (currItem.Count > 0)
+                if (page.Count > 0)
                 {
-                    adjustedList.Add(currItem);
+                    adjustedList.Add(page);
                 }
             }
             return adjustedList;
