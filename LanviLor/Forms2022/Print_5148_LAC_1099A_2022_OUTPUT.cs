@@ -52,7 +52,7 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allRecipients = new List<List<FieldData>>();
             foreach (var operableItem in operableItems)
             {
-                // Every item must be a concrete _1099_A; any other I_1099_A makes f null here.
+                // Every item must be a concrete _1099_A; any other I_1099_A casts to null here.
                 allRecipients.Add((operableItem as _1099_A).ToFieldData());
             }
             // Generate 3 copies for each recipient
