@@ -14,7 +14,7 @@ namespace Tests
     /// <summary>3921 records through _3921_DatabaseOperations, as the host calls it, against the SQL Server stand-in.</summary>
     public class DatabaseTests : IDisposable
     {
-        private readonly TdsServer _server = new TdsServer(0, File.ReadAllText(Path.Combine(Checkout.Root, "008_LanviLorForms2022", "sql", "Forms2022_3921.sql")));
+        private readonly TdsServer _server = new TdsServer(0, File.ReadAllText(Path.Combine(Checkout.Root, "sql", "Forms2022_3921.sql")));
         private readonly SqlConnection _connection;
         private readonly IDatabaseOperations _operations = Program.FindDataOperations("3921");
 
