@@ -25,40 +25,39 @@ namespace LanviLor.Forms2022
         public const int FORMS_PER_PAGE = 1;
         public List<I_3921> ExtractOperableItems(List<object> objects)
         {
-            Type t = typeof(I_3921);
-            return objects.Where(q => t.IsAssignableFrom(q.GetType()))
+            Type formType = typeof(I_3921);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType()))
                 .Select(q => (I_3921)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-            var operable = ExtractOperableItems(forms);
-            if(operable.Count == 0) { throw new Exception("No printable forms found"); }
+            var printableForms = ExtractOperableItems(forms);
+            if(printableForms.Count == 0) { throw new Exception("No printable forms found"); }
 
             List<List<FieldData>> formGroups = new List<List<FieldData>>();
-            foreach (var form in operable)
+            foreach (var form in printableForms)
             {
-                var data = (form as RalriTo.Forms2022._3921);
-                formGroups.Add(data.ToFieldData());
+                formGroups.Add((form as RalriTo.Forms2022._3921).ToFieldData());
             }
             // Regular copies repeat one recipient across the page. Any other FormKind packs
             // different recipients into consecutive slots.
-            List<List<FieldData>> formData = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
+            List<List<FieldData>> pages = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
 
-            Assembly a = Assembly.GetExecutingAssembly();
-            Stream f = a.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(f, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
 
-            foreach (var datas in formData)
+            foreach (var page in pages)
             {
-                generate.ApplyDataToPage(datas);
+                generator.ApplyDataToPage(page);
             }
 
             // The PDF is saved to a temp file, copied into memory and then deleted, so the
             // returned stream does not depend on the file.
             string resultPath = Path.GetTempFileName();
-            generate.Save(resultPath);
+            generator.Save(resultPath);
 
             var result = new MemoryStream(File.ReadAllBytes(resultPath));
             result.Position = 0;
@@ -69,29 +68,28 @@ namespace LanviLor.Forms2022
 
         public void Print(List<object> forms, PrintParameters parameters)
         {
-            var operable = ExtractOperableItems(forms);
-            if(operable.Count == 0) { throw new Exception("No printable forms found"); }
+            var printableForms = ExtractOperableItems(forms);
+            if(printableForms.Count == 0) { throw new Exception("No printable forms found"); }
 
             List<List<FieldData>> formGroups = new List<List<FieldData>>();
-            foreach (var form in operable)
+            foreach (var form in printableForms)
             {
-                var data = (form as RalriTo.Forms2022._3921);
-                formGroups.Add(data.ToFieldData());
+                formGroups.Add((form as RalriTo.Forms2022._3921).ToFieldData());
             }
-            List<List<FieldData>> formData = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
+            List<List<FieldData>> pages = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
 
-            Assembly a = Assembly.GetExecutingAssembly();
-            Stream f = a.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(f, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
             
-            foreach (var data in formData)
+            foreach (var page in pages)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
 
             // The renderer takes file paths, so the pages are saved to files first.
-            var paths = generate.SaveToFiles();
+            var paths = generator.SaveToFiles();
             Render render = new Render(paths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
         }
@@ -104,50 +102,50 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allData = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (var dt in data)
+                foreach (var recipient in data)
                 {
-                    List<FieldData> perPage = new List<FieldData>();
-                    for (int x = 1; x <= numberOfFormsPerPage; x++)
+                    List<FieldData> page = new List<FieldData>();
+                    for (int slot = 1; slot <= numberOfFormsPerPage; slot++)
                     {
-                        foreach (var dat in dt)
+                        foreach (var field in recipient)
                         {
-                            FieldData clone = dat.Clone();
+                            FieldData clone = field.Clone();
                             if (clone.Name.Contains("#"))
                             {
-                                clone.Name += x;
+                                clone.Name += slot;
                             }
-                            perPage.Add(clone);
+                            page.Add(clone);
                         }
                     }
-                    allData.Add(perPage);
+                    allData.Add(page);
                 }
             }
             else
             {
-                int cnt = 1;
-                List<FieldData> perPage = new List<FieldData>();
-                foreach (var dt in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var dat in dt)
+                    foreach (var field in recipient)
                     {
-                        FieldData clone = dat.Clone();
+                        FieldData clone = field.Clone();
                         if (clone.Name.Contains("#"))
                         {
-                            clone.Name += cnt;
+                            clone.Name += slot;
                         }
-                        perPage.Add(clone);
+                        page.Add(clone);
                     }
-                    if (cnt >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        allData.Add(perPage);
-                        cnt = 0;
-                        perPage = new List<FieldData>();
+                        allData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    cnt++;
+                    slot++;
                 }
-                if (perPage.Count > 0)
+                if (page.Count > 0)
                 {
-                    allData.Add(perPage);
+                    allData.Add(page);
                 }
             }
             return allData;
@@ -169,40 +167,39 @@ namespace LanviLor.Forms2022
         public const int FORMS_PER_PAGE = 1;
         public List<I_3921> ExtractOperableItems(List<object> objects)
         {
-            Type t = typeof(I_3921);
-            return objects.Where(q => t.IsAssignableFrom(q.GetType()))
+            Type formType = typeof(I_3921);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType()))
                 .Select(q => (I_3921)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-            var operable = ExtractOperableItems(forms);
-            if(operable.Count == 0) { throw new Exception("No printable forms found"); }
+            var printableForms = ExtractOperableItems(forms);
+            if(printableForms.Count == 0) { throw new Exception("No printable forms found"); }
 
             List<List<FieldData>> formGroups = new List<List<FieldData>>();
-            foreach (var form in operable)
+            foreach (var form in printableForms)
             {
-                var data = (form as RalriTo.Forms2022._3921);
-                formGroups.Add(data.ToFieldData());
+                formGroups.Add((form as RalriTo.Forms2022._3921).ToFieldData());
             }
             // Regular copies repeat one recipient across the page. Any other FormKind packs
             // different recipients into consecutive slots.
-            List<List<FieldData>> formData = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
+            List<List<FieldData>> pages = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
 
-            Assembly a = Assembly.GetExecutingAssembly();
-            Stream f = a.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(f, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
 
-            foreach (var datas in formData)
+            foreach (var page in pages)
             {
-                generate.ApplyDataToPage(datas);
+                generator.ApplyDataToPage(page);
             }
 
             // The PDF is saved to a temp file, copied into memory and then deleted, so the
             // returned stream does not depend on the file.
             string resultPath = Path.GetTempFileName();
-            generate.Save(resultPath);
+            generator.Save(resultPath);
 
             var result = new MemoryStream(File.ReadAllBytes(resultPath));
             result.Position = 0;
@@ -213,28 +210,27 @@ namespace LanviLor.Forms2022
 
         public void Print(List<object> forms, PrintParameters parameters)
         {
-            var operable = ExtractOperableItems(forms);
-            if(operable.Count == 0) { throw new Exception("No printable forms found"); }
+            var printableForms = ExtractOperableItems(forms);
+            if(printableForms.Count == 0) { throw new Exception("No printable forms found"); }
 
             List<List<FieldData>> formGroups = new List<List<FieldData>>();
-            foreach (var form in operable)
+            foreach (var form in printableForms)
             {
-                var data = (form as RalriTo.Forms2022._3921);
-                formGroups.Add(data.ToFieldData());
+                formGroups.Add((form as RalriTo.Forms2022._3921).ToFieldData());
             }
-            List<List<FieldData>> formData = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
+            List<List<FieldData>> pages = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
 
-            Assembly a = Assembly.GetExecutingAssembly();
-            Stream f = a.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(f, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
             
-            foreach (var data in formData)
+            foreach (var page in pages)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
 
-            var paths = generate.SaveToFiles();
+            var paths = generator.SaveToFiles();
             Render render = new Render(paths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
         }
@@ -247,50 +243,50 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allData = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (var dt in data)
+                foreach (var recipient in data)
                 {
-                    List<FieldData> perPage = new List<FieldData>();
-                    for (int x = 1; x <= numberOfFormsPerPage; x++)
+                    List<FieldData> page = new List<FieldData>();
+                    for (int slot = 1; slot <= numberOfFormsPerPage; slot++)
                     {
-                        foreach (var dat in dt)
+                        foreach (var field in recipient)
                         {
-                            FieldData clone = dat.Clone();
+                            FieldData clone = field.Clone();
                             if (clone.Name.Contains("#"))
                             {
-                                clone.Name += x;
+                                clone.Name += slot;
                             }
-                            perPage.Add(clone);
+                            page.Add(clone);
                         }
                     }
-                    allData.Add(perPage);
+                    allData.Add(page);
                 }
             }
             else
             {
-                int cnt = 1;
-                List<FieldData> perPage = new List<FieldData>();
-                foreach (var dt in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var dat in dt)
+                    foreach (var field in recipient)
                     {
-                        FieldData clone = dat.Clone();
+                        FieldData clone = field.Clone();
                         if (clone.Name.Contains("#"))
                         {
-                            clone.Name += cnt;
+                            clone.Name += slot;
                         }
-                        perPage.Add(clone);
+                        page.Add(clone);
                     }
-                    if (cnt >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        allData.Add(perPage);
-                        cnt = 0;
-                        perPage = new List<FieldData>();
+                        allData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    cnt++;
+                    slot++;
                 }
-                if (perPage.Count > 0)
+                if (page.Count > 0)
                 {
-                    allData.Add(perPage);
+                    allData.Add(page);
                 }
             }
             return allData;
@@ -315,8 +311,8 @@ namespace LanviLor.Forms2022
         public const int FORMS_PER_PAGE = 3;
         public List<I_3921> ExtractOperableItems(List<object> objects)
         {
-            Type t = typeof(I_3921);
-            return objects.Where(q => t.IsAssignableFrom(q.GetType()))
+            Type formType = typeof(I_3921);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType()))
                 .Select(q => (I_3921)q).ToList();
         }
 
@@ -328,36 +324,35 @@ namespace LanviLor.Forms2022
         {
             // Objects not implementing I_3921 are dropped silently. The call fails only when
             // nothing is left.
-            var operable = ExtractOperableItems(forms);
-            if(operable.Count == 0) { throw new Exception("No printable forms found"); }
+            var printableForms = ExtractOperableItems(forms);
+            if(printableForms.Count == 0) { throw new Exception("No printable forms found"); }
 
             List<List<FieldData>> formGroups = new List<List<FieldData>>();
-            foreach (var form in operable)
+            foreach (var form in printableForms)
             {
                 // The cast below relies on every I_3921 item here being the concrete
                 // RalriTo.Forms2022._3921 type.
-                var data = (form as RalriTo.Forms2022._3921);
-                formGroups.Add(data.ToFieldData());
+                formGroups.Add((form as RalriTo.Forms2022._3921).ToFieldData());
             }
-            List<List<FieldData>> formData = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
+            List<List<FieldData>> pages = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
 
-            Assembly a = Assembly.GetExecutingAssembly();
-            Stream f = a.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
             // The template comes from an embedded resource named by RESOURCE_NAME, so it must be
             // present in this assembly under exactly that name.
-            Generate generate = new Generate(f, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
 
-            foreach (var datas in formData)
+            foreach (var page in pages)
             {
-                generate.ApplyDataToPage(datas);
+                generator.ApplyDataToPage(page);
             }
 
             // The generator writes to a path, so the PDF goes through a temp file. Its bytes are
             // copied into memory before the file is deleted, so the returned stream does not
             // depend on the file.
             string resultPath = Path.GetTempFileName();
-            generate.Save(resultPath);
+            generator.Save(resultPath);
 
             var result = new MemoryStream(File.ReadAllBytes(resultPath));
             // Rewound so the caller reads from the first byte.
@@ -373,32 +368,31 @@ namespace LanviLor.Forms2022
         /// </summary>
         public void Print(List<object> forms, PrintParameters parameters)
         {
-            var operable = ExtractOperableItems(forms);
-            if(operable.Count == 0) { throw new Exception("No printable forms found"); }
+            var printableForms = ExtractOperableItems(forms);
+            if(printableForms.Count == 0) { throw new Exception("No printable forms found"); }
 
             List<List<FieldData>> formGroups = new List<List<FieldData>>();
-            foreach (var form in operable)
+            foreach (var form in printableForms)
             {
-                var data = (form as RalriTo.Forms2022._3921);
-                formGroups.Add(data.ToFieldData());
+                formGroups.Add((form as RalriTo.Forms2022._3921).ToFieldData());
             }
             // Regular copies repeat one recipient across the page. Any other FormKind packs
             // different recipients into consecutive slots.
-            List<List<FieldData>> formData = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
+            List<List<FieldData>> pages = FillFormsData(formGroups, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.REGULAR_COPY);
 
-            Assembly a = Assembly.GetExecutingAssembly();
-            Stream f = a.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate generate = new Generate(f, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.PRINT_IMAGE);
             
-            foreach (var data in formData)
+            foreach (var page in pages)
             {
-                generate.ApplyDataToPage(data);
+                generator.ApplyDataToPage(page);
             }
 
             // The renderer takes file paths rather than a stream, so the pages are saved to files
             // first.
-            var paths = generate.SaveToFiles();
+            var paths = generator.SaveToFiles();
             Render render = new Render(paths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
         }
@@ -414,66 +408,66 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> allData = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (var dt in data)
+                foreach (var recipient in data)
                 {
-                    List<FieldData> perPage = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
                     // Every form becomes its own page, with its fields repeated in each slot. With
                     // 3 per page, one recipient yields fields suffixed 1, 2 and 3 on a single
                     // page.
-                    for (int x = 1; x <= numberOfFormsPerPage; x++)
+                    for (int slot = 1; slot <= numberOfFormsPerPage; slot++)
                     {
-                        foreach (var dat in dt)
+                        foreach (var field in recipient)
                         {
                             // Each slot gets its own clone, so renaming it leaves the caller's
                             // FieldData and the other slots unchanged.
-                            FieldData clone = dat.Clone();
+                            FieldData clone = field.Clone();
                             // Only names containing "#" are slot-specific. Other fields are added
                             // once per copy under the same name, so a page can hold duplicates of
                             // them.
                             if (clone.Name.Contains("#"))
                             {
-                                clone.Name += x;
+                                clone.Name += slot;
                             }
-                            perPage.Add(clone);
+                            page.Add(clone);
                         }
                     }
-                    allData.Add(perPage);
+                    allData.Add(page);
                 }
             }
             else
             {
-                int cnt = 1;
-                List<FieldData> perPage = new List<FieldData>();
-                foreach (var dt in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
-                    foreach (var dat in dt)
+                    foreach (var field in recipient)
                     {
-                        FieldData clone = dat.Clone();
+                        FieldData clone = field.Clone();
                         if (clone.Name.Contains("#"))
                         {
-                            clone.Name += cnt;
+                            clone.Name += slot;
                         }
-                        perPage.Add(clone);
+                        page.Add(clone);
                     }
-                    if (cnt >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        allData.Add(perPage);
+                        allData.Add(page);
                         // Reset to 0 so the increment after this block starts the next page's slot
                         // at 1. The "#" suffixes on every page therefore run 1..N rather than
                         // continuing across pages.
-                        cnt = 0;
+                        slot = 0;
                         // Starting a fresh list after a full page means the trailing partial page
                         // is handled separately below. With 3 per page and 7 forms the pages hold
                         // 3, 3 and 1 forms.
-                        perPage = new List<FieldData>();
+                        page = new List<FieldData>();
                     }
-                    cnt++;
+                    slot++;
                 }
                 // Emits the final page when the form count is not a multiple of the page size. A
                 // page with unused slots is still sent, and those slots get no field data.
-                if (perPage.Count > 0)
+                if (page.Count > 0)
                 {
-                    allData.Add(perPage);
+                    allData.Add(page);
                 }
             }
             return allData;

@@ -30,11 +30,9 @@ namespace LanviLor.Forms2022
         public List<I_3921> ExtractOperableItems(List<object> objects)
         {
             Type formType = typeof(I_3921);
-            var forms = objects
+            return objects
                 .Where(q => formType.IsAssignableFrom(q.GetType()))
                 .Select(q => (I_3921)q).ToList();
-
-            return forms;
         }
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
@@ -59,18 +57,18 @@ namespace LanviLor.Forms2022
             // a page in input order.
             var filledData = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
 
-            var thisExecutingAssembly = Assembly.GetExecutingAssembly();
-            var resource = thisExecutingAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            var assembly = Assembly.GetExecutingAssembly();
+            var resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            var generatedPdf = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FullSize);
+            var generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FullSize);
             foreach (var pageData in filledData)
             {
-                generatedPdf.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
             // The generated document is saved to a temporary file and read back fully before
             // deletion, so the stream returned does not depend on that file.
             var filename = Path.GetTempFileName();
-            generatedPdf.Save(filename);
+            generator.Save(filename);
 
             MemoryStream output = new MemoryStream(File.ReadAllBytes(filename));
             // Rewind so the caller reads from the start of the document.
@@ -100,15 +98,15 @@ namespace LanviLor.Forms2022
             }
             var filledData = FillFormsData(data, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Recipient));
 
-            var thisExecutingAssembly = Assembly.GetExecutingAssembly();
-            var resource = thisExecutingAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            var assembly = Assembly.GetExecutingAssembly();
+            var resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
             
-            var generatedPdf = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FullSize);
+            var generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.FullSize);
             foreach (var pageData in filledData)
             {
-                generatedPdf.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
-            var filenames = generatedPdf.SaveToFiles();
+            var filenames = generator.SaveToFiles();
             var render = new Render(filenames, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
         }
@@ -119,56 +117,55 @@ namespace LanviLor.Forms2022
             if (sameRecipientPerPage)
             {
                 // Since there may be multiple recipients for the same print item we need to create a full data set for each recipient data.
-                var recipientData = data;
-                foreach (var forms in recipientData)
+                foreach (var recipient in data)
                 {
-                    var oneFormOfData = new List<FieldData>();
+                    var page = new List<FieldData>();
                     // For each form fill add the forms with the adjusted names
-                    for (int index = 1; index <= numberOfFormsPerPage; index++)
+                    for (int slot = 1; slot <= numberOfFormsPerPage; slot++)
                     {
-                        foreach (var form in forms)
+                        foreach (var field in recipient)
                         {
-                            FieldData value = form.Clone();
-                            if (value.Name.Contains("#"))
+                            FieldData clone = field.Clone();
+                            if (clone.Name.Contains("#"))
                             {
-                                value.Name = value.Name + index;
+                                clone.Name = clone.Name + slot;
                             }
-                            oneFormOfData.Add(value);
+                            page.Add(clone);
                         }
                     }
-                    filledData.Add(oneFormOfData);
+                    filledData.Add(page);
                 }
             }
             else
             {
-                int index = 1;
-                List<FieldData> oneFormOfData = new List<FieldData>();
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
                 // Fill all the data per page
-                foreach (var forms in data)
+                foreach (var recipient in data)
                 {
-                    foreach (var form in forms)
+                    foreach (var field in recipient)
                     {
-                        FieldData value = form.Clone();
-                        if (value.Name.Contains("#"))
+                        FieldData clone = field.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            value.Name += index;
+                            clone.Name += slot;
                         }
-                        oneFormOfData.Add(value);
+                        page.Add(clone);
                     }
                     // With three per page, returns 1, 2 and 3 get suffixes 1, 2 and 3 and close
                     // the page; index is then reset to 0 so the increment below restarts at 1.
-                    if (index >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        filledData.Add(oneFormOfData);
-                        index = 0;
-                        oneFormOfData = new List<FieldData>();
+                        filledData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    index++;
+                    slot++;
                 }
                 // There may be remaining fields that have not been completed
-                if (oneFormOfData.Count > 0)
+                if (page.Count > 0)
                 {
-                    filledData.Add(oneFormOfData);
+                    filledData.Add(page);
                 }
             }
 

@@ -35,25 +35,22 @@ namespace LanviLor.Forms2022
         public List<I_3921> ExtractOperableItems(List<object> objects)
 		{
 			var type = typeof(I_3921);
-			var forms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_3921)q).ToList();
-
-			return forms;
+			return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_3921)q).ToList();
 		}
 
         public System.IO.Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-            var iforms = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
             // Throws when nothing is printable, so no empty PDF is produced.
-            if (iforms.Count == 0)
+            if (printableForms.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
             var data = new List<List<FieldData>>();
-            foreach (var iform in iforms)
+            foreach (var form in printableForms)
             {
-                _3921 form = iform as _3921;
-                data.Add(form.ToFieldData());
+                data.Add((form as _3921).ToFieldData());
             }
 
             // Combine repeats each record in all three slots of its own page. Otherwise records
@@ -62,16 +59,16 @@ namespace LanviLor.Forms2022
 
             var assembly = Assembly.GetExecutingAssembly();
             var baseStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var generate = new Generate(baseStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Overlay);
+            var generator = new Generate(baseStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Overlay);
             foreach (var pageData in filledData)
             {
-                generate.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
             // The generated document is saved to a path. Its bytes are read into memory, and the
             // file is deleted before returning.
             var tempFile = System.IO.Path.GetTempFileName();
-            generate.Save(tempFile);
+            generator.Save(tempFile);
             var stream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(tempFile));
             // Rewinds the stream so the caller reads it from the first byte.
             stream.Position = 0;
@@ -81,32 +78,31 @@ namespace LanviLor.Forms2022
 
 		public void Print(List<object> forms, PrintParameters parameters)
 		{
-			var iforms = ExtractOperableItems(forms);
-			if (iforms.Count == 0)
+			var printableForms = ExtractOperableItems(forms);
+			if (printableForms.Count == 0)
 			{
 				throw new Exception("No printable forms found");
 			}
 
 			var data = new List<List<FieldData>>();
-			foreach (var iform in iforms)
+			foreach (var form in printableForms)
 			{
-				_3921 form = iform as _3921;
-				data.Add(form.ToFieldData());
+				data.Add((form as _3921).ToFieldData());
 			}
 
 			var filledData = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Combine);
 
 			var assembly = Assembly.GetExecutingAssembly();
 			var baseStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-			var generate = new Generate(baseStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Overlay);
+			var generator = new Generate(baseStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Overlay);
 			foreach (var pageData in filledData)
 			{
-				generate.ApplyDataToPage(pageData);
+				generator.ApplyDataToPage(pageData);
 			}
 
 			// Pages go to the printer, shifted by the pre-printed offsets, rather than being
 			// returned.
-			var tempFiles = generate.SaveToFiles();
+			var tempFiles = generator.SaveToFiles();
 			var render = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
 			render.PrintPdf();
 		}
@@ -120,57 +116,57 @@ namespace LanviLor.Forms2022
 			List<List<FieldData>> result = new List<List<FieldData>>();
 			if (sameRecipientPerPage)
 			{
-				foreach (var formData in data)
+				foreach (var recipient in data)
 				{
-					List<FieldData> newFormData = new List<FieldData>();
+					List<FieldData> page = new List<FieldData>();
 					// Slots are numbered from 1, matching the suffixes on the template.
 					for (var i = 1; i <= numberOfFormsPerPage; i++)
 					{
-						foreach (var fieldData in formData)
+						foreach (var field in recipient)
 						{
-							FieldData newFieldData = fieldData.Clone();
-							if (newFieldData.Name.Contains("#"))
+							FieldData clone = field.Clone();
+							if (clone.Name.Contains("#"))
 							{
-								newFieldData.Name = newFieldData.Name + i;
+								clone.Name = clone.Name + i;
 							}
-							newFormData.Add(newFieldData);
+							page.Add(clone);
 						}
 					}
-					result.Add(newFormData);
+					result.Add(page);
 				}
 			}
 			else
 			{
-				int recipientCounter = 1;
-				List<FieldData> newFormData = new List<FieldData>();
-				foreach (var formData in data)
+				int slot = 1;
+				List<FieldData> page = new List<FieldData>();
+				foreach (var recipient in data)
 				{
-					foreach (var fieldData in formData)
+					foreach (var field in recipient)
 					{
-						FieldData newFieldData = fieldData.Clone();
-						if (newFieldData.Name.Contains("#"))
+						FieldData clone = field.Clone();
+						if (clone.Name.Contains("#"))
 						{
-							newFieldData.Name = newFieldData.Name + recipientCounter;
+							clone.Name = clone.Name + slot;
 						}
-						newFormData.Add(newFieldData);
+						page.Add(clone);
 					}
 
 					// With 7 records, the pages hold records 1–3, then 4–6, then 7.
-					if (recipientCounter >= numberOfFormsPerPage)
+					if (slot >= numberOfFormsPerPage)
 					{
-						result.Add(newFormData);
+						result.Add(page);
 						// Set to 0 because the increment below makes it 1 for the next page.
-						recipientCounter = 0;
-						newFormData = new List<FieldData>();
+						slot = 0;
+						page = new List<FieldData>();
 					}
 
-					recipientCounter++;
+					slot++;
 				}
 
 				// Adds a partly filled last page. An empty list is never added here.
-				if (newFormData.Count > 0)
+				if (page.Count > 0)
 				{
-					result.Add(newFormData);
+					result.Add(page);
 				}
 			}
 			return result;

@@ -110,16 +110,14 @@ namespace RalriTo.Forms2022
 			var type = typeof(I_3921); 
 			// Items that do not implement I_3921 are dropped without notice. A null element would
 			// throw on GetType, because the filter does not guard against it.
-			List<I_3921> subListType = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_3921)q).ToList();
-			return subListType; 
+			return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_3921)q).ToList(); 
 		}
         public List<Object> ExtractOperableItems(List<Object> objects)
         {
 			var type = typeof(I_3921);
 			// This uses the same filter as ChangeListType but keeps the items typed as Object, so
 			// callers can route a mixed list to this form's operations.
-			List<Object> subListType = objects.Where(q => type.IsAssignableFrom(q.GetType())).ToList();
-			return subListType;
+			return objects.Where(q => type.IsAssignableFrom(q.GetType())).ToList();
 		}
 		private void CheckConnection()
 		{
@@ -213,162 +211,162 @@ namespace RalriTo.Forms2022
 			// GetSelectSql put in the SELECT. A column read here but left out of the SELECT would
 			// make row.Field throw.
 			List<string> dataColumns = GetTableParameterColumnNames("Forms2022", "3921_tbl");
-			HashSet<string> hs = new HashSet<string>();
+			HashSet<string> columnNames = new HashSet<string>();
 			foreach (var column in dataColumns)
 			{
-				hs.Add(column);
+				columnNames.Add(column);
 			}
 			// Id is set from the row, which repeats the value the object was looked up by.
 			dataObject.Id = (Int64)row["Id"]; 
 			//VOID_
-			if(hs.Contains("VOID_"))
+			if(columnNames.Contains("VOID_"))
 			{
 				// row.Field<T> turns DBNull into null, so nullable properties and strings receive
 				// null for empty database values.
 				dataObject.VOID_ = row.Field<Nullable<bool>>("VOID_");
 			}
 			//TRANSFERORS_phone_
-			if(hs.Contains("TRANSFERORS_phone_"))
+			if(columnNames.Contains("TRANSFERORS_phone_"))
 			{
 				dataObject.TRANSFERORS_phone_ = row.Field<string>("TRANSFERORS_phone_");
 			}
 			//CORRECTED_
-			if(hs.Contains("CORRECTED_"))
+			if(columnNames.Contains("CORRECTED_"))
 			{
 				dataObject.CORRECTED_ = row.Field<Nullable<bool>>("CORRECTED_");
 			}
 			//TRANSFERORS_Name1_
-			if(hs.Contains("TRANSFERORS_Name1_"))
+			if(columnNames.Contains("TRANSFERORS_Name1_"))
 			{
 				dataObject.TRANSFERORS_Name1_ = row.Field<string>("TRANSFERORS_Name1_");
 			}
 			//TRANSFERORS_address_1_
-			if(hs.Contains("TRANSFERORS_address_1_"))
+			if(columnNames.Contains("TRANSFERORS_address_1_"))
 			{
 				dataObject.TRANSFERORS_address_1_ = row.Field<string>("TRANSFERORS_address_1_");
 			}
 			//TRANSFERORS_address_2_
-			if(hs.Contains("TRANSFERORS_address_2_"))
+			if(columnNames.Contains("TRANSFERORS_address_2_"))
 			{
 				dataObject.TRANSFERORS_address_2_ = row.Field<string>("TRANSFERORS_address_2_");
 			}
 			//TRANSFERORS_city_
-			if(hs.Contains("TRANSFERORS_city_"))
+			if(columnNames.Contains("TRANSFERORS_city_"))
 			{
 				dataObject.TRANSFERORS_city_ = row.Field<string>("TRANSFERORS_city_");
 			}
 			//TRANSFERORS_country_code_
-			if(hs.Contains("TRANSFERORS_country_code_"))
+			if(columnNames.Contains("TRANSFERORS_country_code_"))
 			{
 				dataObject.TRANSFERORS_country_code_ = row.Field<string>("TRANSFERORS_country_code_");
 			}
 			//TRANSFERORS_ZIP_code_
-			if(hs.Contains("TRANSFERORS_ZIP_code_"))
+			if(columnNames.Contains("TRANSFERORS_ZIP_code_"))
 			{
 				dataObject.TRANSFERORS_ZIP_code_ = row.Field<string>("TRANSFERORS_ZIP_code_");
 			}
 			//TRANSFERORS_TIN_
-			if(hs.Contains("TRANSFERORS_TIN_"))
+			if(columnNames.Contains("TRANSFERORS_TIN_"))
 			{
 				dataObject.TRANSFERORS_TIN_ = row.Field<string>("TRANSFERORS_TIN_");
 			}
 			//EMPLOYEES_TIN_
-			if(hs.Contains("EMPLOYEES_TIN_"))
+			if(columnNames.Contains("EMPLOYEES_TIN_"))
 			{
 				dataObject.EMPLOYEES_TIN_ = row.Field<string>("EMPLOYEES_TIN_");
 			}
 			//EMPLOYEES_Name1_
-			if(hs.Contains("EMPLOYEES_Name1_"))
+			if(columnNames.Contains("EMPLOYEES_Name1_"))
 			{
 				dataObject.EMPLOYEES_Name1_ = row.Field<string>("EMPLOYEES_Name1_");
 			}
 			//EMPLOYEES_Name2_
-			if(hs.Contains("EMPLOYEES_Name2_"))
+			if(columnNames.Contains("EMPLOYEES_Name2_"))
 			{
 				dataObject.EMPLOYEES_Name2_ = row.Field<string>("EMPLOYEES_Name2_");
 			}
 			//EMPLOYEES_address_1_
-			if(hs.Contains("EMPLOYEES_address_1_"))
+			if(columnNames.Contains("EMPLOYEES_address_1_"))
 			{
 				dataObject.EMPLOYEES_address_1_ = row.Field<string>("EMPLOYEES_address_1_");
 			}
 			//EMPLOYEES_city_
-			if(hs.Contains("EMPLOYEES_city_"))
+			if(columnNames.Contains("EMPLOYEES_city_"))
 			{
 				dataObject.EMPLOYEES_city_ = row.Field<string>("EMPLOYEES_city_");
 			}
 			//EMPLOYEES_state_
-			if(hs.Contains("EMPLOYEES_state_"))
+			if(columnNames.Contains("EMPLOYEES_state_"))
 			{
 				dataObject.EMPLOYEES_state_ = row.Field<string>("EMPLOYEES_state_");
 			}
 			//EMPLOYEES_country_
-			if(hs.Contains("EMPLOYEES_country_"))
+			if(columnNames.Contains("EMPLOYEES_country_"))
 			{
 				dataObject.EMPLOYEES_country_ = row.Field<string>("EMPLOYEES_country_");
 			}
 			//EMPLOYEES_ZIP_
-			if(hs.Contains("EMPLOYEES_ZIP_"))
+			if(columnNames.Contains("EMPLOYEES_ZIP_"))
 			{
 				dataObject.EMPLOYEES_ZIP_ = row.Field<string>("EMPLOYEES_ZIP_");
 			}
 			//Date_option_granted_
-			if(hs.Contains("Date_option_granted_"))
+			if(columnNames.Contains("Date_option_granted_"))
 			{
 				dataObject.Date_option_granted_ = row.Field<Nullable<DateTime>>("Date_option_granted_");
 			}
 			//Date_option_exercised_
-			if(hs.Contains("Date_option_exercised_"))
+			if(columnNames.Contains("Date_option_exercised_"))
 			{
 				dataObject.Date_option_exercised_ = row.Field<Nullable<DateTime>>("Date_option_exercised_");
 			}
 			//Exercise_price_PerShare_
-			if(hs.Contains("Exercise_price_PerShare_"))
+			if(columnNames.Contains("Exercise_price_PerShare_"))
 			{
 				dataObject.Exercise_price_PerShare_ = row.Field<Nullable<Decimal>>("Exercise_price_PerShare_");
 			}
 			//FMV_PerShare_exercise_date_
-			if(hs.Contains("FMV_PerShare_exercise_date_"))
+			if(columnNames.Contains("FMV_PerShare_exercise_date_"))
 			{
 				dataObject.FMV_PerShare_exercise_date_ = row.Field<Nullable<Decimal>>("FMV_PerShare_exercise_date_");
 			}
 			//No_shares_transferred_
-			if(hs.Contains("No_shares_transferred_"))
+			if(columnNames.Contains("No_shares_transferred_"))
 			{
 				dataObject.No_shares_transferred_ = row.Field<string>("No_shares_transferred_");
 			}
 			//Other_than_transferor_info_
-			if(hs.Contains("Other_than_transferor_info_"))
+			if(columnNames.Contains("Other_than_transferor_info_"))
 			{
 				dataObject.Other_than_transferor_info_ = row.Field<string>("Other_than_transferor_info_");
 			}
 			//Account_number_
-			if(hs.Contains("Account_number_"))
+			if(columnNames.Contains("Account_number_"))
 			{
 				dataObject.Account_number_ = row.Field<string>("Account_number_");
 			}
 			//TRANSFERORS_telephone_number_
-			if(hs.Contains("TRANSFERORS_telephone_number_"))
+			if(columnNames.Contains("TRANSFERORS_telephone_number_"))
 			{
 				dataObject.TRANSFERORS_telephone_number_ = row.Field<string>("TRANSFERORS_telephone_number_");
 			}
 			//TRANSFERORS_state_
-			if(hs.Contains("TRANSFERORS_state_"))
+			if(columnNames.Contains("TRANSFERORS_state_"))
 			{
 				dataObject.TRANSFERORS_state_ = row.Field<string>("TRANSFERORS_state_");
 			}
 			//TRANSFERORS_email_
-			if(hs.Contains("TRANSFERORS_email_"))
+			if(columnNames.Contains("TRANSFERORS_email_"))
 			{
 				dataObject.TRANSFERORS_email_ = row.Field<string>("TRANSFERORS_email_");
 			}
 			//EMPLOYEES_email_
-			if(hs.Contains("EMPLOYEES_email_"))
+			if(columnNames.Contains("EMPLOYEES_email_"))
 			{
 				dataObject.EMPLOYEES_email_ = row.Field<string>("EMPLOYEES_email_");
 			}
 			//EMPLOYEES_phone_
-			if(hs.Contains("EMPLOYEES_phone_"))
+			if(columnNames.Contains("EMPLOYEES_phone_"))
 			{
 				dataObject.EMPLOYEES_phone_ = row.Field<string>("EMPLOYEES_phone_");
 			}
@@ -412,7 +410,7 @@ namespace RalriTo.Forms2022
 		{
 			DataTable parameterTable = new DataTable();
 			List<string> dataColumns = GetTableParameterColumnNames("Forms2022", "3921_tbl");
-			HashSet<string> hs = new HashSet<string>(); 
+			HashSet<string> columnNames = new HashSet<string>(); 
 			foreach (var column in dataColumns)
 			{
 				// Columns.Add(name) creates string-typed columns, so every value is stored as text
@@ -420,7 +418,7 @@ namespace RalriTo.Forms2022
 				// column is added here out of column_id order, values land in the wrong TVP
 				// column.
 				parameterTable.Columns.Add(column);
-				hs.Add(column); 
+				columnNames.Add(column); 
 			}
 			foreach (var item in dataItems)
 			{
@@ -429,7 +427,7 @@ namespace RalriTo.Forms2022
 				// Otherwise the DataRow indexer throws before any SQL is sent.
 				newRow["Id"] = item.Id;
 				//VOID_
-				if(hs.Contains("VOID_"))
+				if(columnNames.Contains("VOID_"))
 				{
 					if (item.VOID_.HasValue)
 					{
@@ -441,7 +439,7 @@ namespace RalriTo.Forms2022
 					}
 				}
 				//CORRECTED_
-				if(hs.Contains("CORRECTED_"))
+				if(columnNames.Contains("CORRECTED_"))
 				{
 					if (item.CORRECTED_.HasValue)
 					{
@@ -453,142 +451,142 @@ namespace RalriTo.Forms2022
 					}
 				}
 				//TRANSFERORS_Name1_
-				if(hs.Contains("TRANSFERORS_Name1_"))
+				if(columnNames.Contains("TRANSFERORS_Name1_"))
 				{
 					newRow["TRANSFERORS_Name1_"] = item.TRANSFERORS_Name1_;
 				}
 				//TRANSFERORS_address_1_
-				if(hs.Contains("TRANSFERORS_address_1_"))
+				if(columnNames.Contains("TRANSFERORS_address_1_"))
 				{
 					newRow["TRANSFERORS_address_1_"] = item.TRANSFERORS_address_1_;
 				}
 				//TRANSFERORS_address_2_
-				if(hs.Contains("TRANSFERORS_address_2_"))
+				if(columnNames.Contains("TRANSFERORS_address_2_"))
 				{
 					newRow["TRANSFERORS_address_2_"] = item.TRANSFERORS_address_2_;
 				}
 				//TRANSFERORS_city_
-				if(hs.Contains("TRANSFERORS_city_"))
+				if(columnNames.Contains("TRANSFERORS_city_"))
 				{
 					newRow["TRANSFERORS_city_"] = item.TRANSFERORS_city_;
 				}
 				//TRANSFERORS_country_code_
-				if(hs.Contains("TRANSFERORS_country_code_"))
+				if(columnNames.Contains("TRANSFERORS_country_code_"))
 				{
 					newRow["TRANSFERORS_country_code_"] = item.TRANSFERORS_country_code_;
 				}
 				//TRANSFERORS_ZIP_code_
-				if(hs.Contains("TRANSFERORS_ZIP_code_"))
+				if(columnNames.Contains("TRANSFERORS_ZIP_code_"))
 				{
 					newRow["TRANSFERORS_ZIP_code_"] = item.TRANSFERORS_ZIP_code_;
 				}
 				//TRANSFERORS_TIN_
-				if(hs.Contains("TRANSFERORS_TIN_"))
+				if(columnNames.Contains("TRANSFERORS_TIN_"))
 				{
 					newRow["TRANSFERORS_TIN_"] = item.TRANSFERORS_TIN_;
 				}
 				//EMPLOYEES_TIN_
-				if(hs.Contains("EMPLOYEES_TIN_"))
+				if(columnNames.Contains("EMPLOYEES_TIN_"))
 				{
 					newRow["EMPLOYEES_TIN_"] = item.EMPLOYEES_TIN_;
 				}
 				//EMPLOYEES_Name1_
-				if(hs.Contains("EMPLOYEES_Name1_"))
+				if(columnNames.Contains("EMPLOYEES_Name1_"))
 				{
 					newRow["EMPLOYEES_Name1_"] = item.EMPLOYEES_Name1_;
 				}
 				//EMPLOYEES_Name2_
-				if(hs.Contains("EMPLOYEES_Name2_"))
+				if(columnNames.Contains("EMPLOYEES_Name2_"))
 				{
 					newRow["EMPLOYEES_Name2_"] = item.EMPLOYEES_Name2_;
 				}
 				//EMPLOYEES_address_1_
-				if(hs.Contains("EMPLOYEES_address_1_"))
+				if(columnNames.Contains("EMPLOYEES_address_1_"))
 				{
 					newRow["EMPLOYEES_address_1_"] = item.EMPLOYEES_address_1_;
 				}
 				//EMPLOYEES_city_
-				if(hs.Contains("EMPLOYEES_city_"))
+				if(columnNames.Contains("EMPLOYEES_city_"))
 				{
 					newRow["EMPLOYEES_city_"] = item.EMPLOYEES_city_;
 				}
 				//EMPLOYEES_state_
-				if(hs.Contains("EMPLOYEES_state_"))
+				if(columnNames.Contains("EMPLOYEES_state_"))
 				{
 					newRow["EMPLOYEES_state_"] = item.EMPLOYEES_state_;
 				}
 				//EMPLOYEES_country_
-				if(hs.Contains("EMPLOYEES_country_"))
+				if(columnNames.Contains("EMPLOYEES_country_"))
 				{
 					newRow["EMPLOYEES_country_"] = item.EMPLOYEES_country_;
 				}
 				//EMPLOYEES_ZIP_
-				if(hs.Contains("EMPLOYEES_ZIP_"))
+				if(columnNames.Contains("EMPLOYEES_ZIP_"))
 				{
 					newRow["EMPLOYEES_ZIP_"] = item.EMPLOYEES_ZIP_;
 				}
 				//Date_option_granted_
-				if(hs.Contains("Date_option_granted_"))
+				if(columnNames.Contains("Date_option_granted_"))
 				{
 					newRow["Date_option_granted_"] = item.Date_option_granted_;
 				}
 				//Date_option_exercised_
-				if(hs.Contains("Date_option_exercised_"))
+				if(columnNames.Contains("Date_option_exercised_"))
 				{
 					newRow["Date_option_exercised_"] = item.Date_option_exercised_;
 				}
 				//Exercise_price_PerShare_
-				if(hs.Contains("Exercise_price_PerShare_"))
+				if(columnNames.Contains("Exercise_price_PerShare_"))
 				{
 					newRow["Exercise_price_PerShare_"] = item.Exercise_price_PerShare_;
 				}
 				//FMV_PerShare_exercise_date_
-				if(hs.Contains("FMV_PerShare_exercise_date_"))
+				if(columnNames.Contains("FMV_PerShare_exercise_date_"))
 				{
 					newRow["FMV_PerShare_exercise_date_"] = item.FMV_PerShare_exercise_date_;
 				}
 				//No_shares_transferred_
-				if(hs.Contains("No_shares_transferred_"))
+				if(columnNames.Contains("No_shares_transferred_"))
 				{
 					newRow["No_shares_transferred_"] = item.No_shares_transferred_;
 				}
 				//Other_than_transferor_info_
-				if(hs.Contains("Other_than_transferor_info_"))
+				if(columnNames.Contains("Other_than_transferor_info_"))
 				{
 					newRow["Other_than_transferor_info_"] = item.Other_than_transferor_info_;
 				}
 				//Account_number_
-				if(hs.Contains("Account_number_"))
+				if(columnNames.Contains("Account_number_"))
 				{
 					newRow["Account_number_"] = item.Account_number_;
 				}
 				//TRANSFERORS_telephone_number_
-				if(hs.Contains("TRANSFERORS_telephone_number_"))
+				if(columnNames.Contains("TRANSFERORS_telephone_number_"))
 				{
 					newRow["TRANSFERORS_telephone_number_"] = item.TRANSFERORS_telephone_number_;
 				}
 				//TRANSFERORS_state_
-				if(hs.Contains("TRANSFERORS_state_"))
+				if(columnNames.Contains("TRANSFERORS_state_"))
 				{
 					newRow["TRANSFERORS_state_"] = item.TRANSFERORS_state_;
 				}
 				//TRANSFERORS_email_
-				if(hs.Contains("TRANSFERORS_email_"))
+				if(columnNames.Contains("TRANSFERORS_email_"))
 				{
 					newRow["TRANSFERORS_email_"] = item.TRANSFERORS_email_;
 				}
 				//EMPLOYEES_email_
-				if(hs.Contains("EMPLOYEES_email_"))
+				if(columnNames.Contains("EMPLOYEES_email_"))
 				{
 					newRow["EMPLOYEES_email_"] = item.EMPLOYEES_email_;
 				}
 				//EMPLOYEES_phone_
-				if(hs.Contains("EMPLOYEES_phone_"))
+				if(columnNames.Contains("EMPLOYEES_phone_"))
 				{
 					newRow["EMPLOYEES_phone_"] = item.EMPLOYEES_phone_;
 				}
 				//TRANSFERORS_phone_
-				if(hs.Contains("TRANSFERORS_phone_"))
+				if(columnNames.Contains("TRANSFERORS_phone_"))
 				{
 					newRow["TRANSFERORS_phone_"] = item.TRANSFERORS_phone_;
 				}
@@ -599,10 +597,10 @@ namespace RalriTo.Forms2022
 		private string GetInsertSql()
 		{
 			List<string> dataColumns = GetTableParameterColumnNames("Forms2022", "3921_tbl");
-			HashSet<string> hs = new HashSet<string>(); 
+			HashSet<string> columnNames = new HashSet<string>(); 
 			foreach (var column in dataColumns)
 			{
-				hs.Add(column); 
+				columnNames.Add(column); 
 			}
 			// The column list and the SELECT list are built in step so that both carry the same
 			// columns in the same order. Adding a column to only one of them breaks positional
@@ -614,181 +612,181 @@ namespace RalriTo.Forms2022
 			sql += "[Id], ";
 			selectSql += "[Id], ";
 			//VOID_
-			if(hs.Contains("VOID_"))
+			if(columnNames.Contains("VOID_"))
 			{
 				sql += "[VOID_], ";
 				selectSql += "[VOID_], ";
 			}
 			//CORRECTED_
-			if(hs.Contains("CORRECTED_"))
+			if(columnNames.Contains("CORRECTED_"))
 			{
 				sql += "[CORRECTED_], ";
 				selectSql += "[CORRECTED_], ";
 			}
 			//TRANSFERORS_Name1_
-			if(hs.Contains("TRANSFERORS_Name1_"))
+			if(columnNames.Contains("TRANSFERORS_Name1_"))
 			{
 				sql += "[TRANSFERORS_Name1_], ";
 				selectSql += "[TRANSFERORS_Name1_], ";
 			}
 			//TRANSFERORS_address_1_
-			if(hs.Contains("TRANSFERORS_address_1_"))
+			if(columnNames.Contains("TRANSFERORS_address_1_"))
 			{
 				sql += "[TRANSFERORS_address_1_], ";
 				selectSql += "[TRANSFERORS_address_1_], ";
 			}
 			//TRANSFERORS_address_2_
-			if(hs.Contains("TRANSFERORS_address_2_"))
+			if(columnNames.Contains("TRANSFERORS_address_2_"))
 			{
 				sql += "[TRANSFERORS_address_2_], ";
 				selectSql += "[TRANSFERORS_address_2_], ";
 			}
 			//TRANSFERORS_city_
-			if(hs.Contains("TRANSFERORS_city_"))
+			if(columnNames.Contains("TRANSFERORS_city_"))
 			{
 				sql += "[TRANSFERORS_city_], ";
 				selectSql += "[TRANSFERORS_city_], ";
 			}
 			//TRANSFERORS_country_code_
-			if(hs.Contains("TRANSFERORS_country_code_"))
+			if(columnNames.Contains("TRANSFERORS_country_code_"))
 			{
 				sql += "[TRANSFERORS_country_code_], ";
 				selectSql += "[TRANSFERORS_country_code_], ";
 			}
 			//TRANSFERORS_ZIP_code_
-			if(hs.Contains("TRANSFERORS_ZIP_code_"))
+			if(columnNames.Contains("TRANSFERORS_ZIP_code_"))
 			{
 				sql += "[TRANSFERORS_ZIP_code_], ";
 				selectSql += "[TRANSFERORS_ZIP_code_], ";
 			}
 			//TRANSFERORS_TIN_
-			if(hs.Contains("TRANSFERORS_TIN_"))
+			if(columnNames.Contains("TRANSFERORS_TIN_"))
 			{
 				sql += "[TRANSFERORS_TIN_], ";
 				selectSql += "[TRANSFERORS_TIN_], ";
 			}
 			//EMPLOYEES_TIN_
-			if(hs.Contains("EMPLOYEES_TIN_"))
+			if(columnNames.Contains("EMPLOYEES_TIN_"))
 			{
 				sql += "[EMPLOYEES_TIN_], ";
 				selectSql += "[EMPLOYEES_TIN_], ";
 			}
 			//EMPLOYEES_Name1_
-			if(hs.Contains("EMPLOYEES_Name1_"))
+			if(columnNames.Contains("EMPLOYEES_Name1_"))
 			{
 				sql += "[EMPLOYEES_Name1_], ";
 				selectSql += "[EMPLOYEES_Name1_], ";
 			}
 			//EMPLOYEES_Name2_
-			if(hs.Contains("EMPLOYEES_Name2_"))
+			if(columnNames.Contains("EMPLOYEES_Name2_"))
 			{
 				sql += "[EMPLOYEES_Name2_], ";
 				selectSql += "[EMPLOYEES_Name2_], ";
 			}
 			//EMPLOYEES_address_1_
-			if(hs.Contains("EMPLOYEES_address_1_"))
+			if(columnNames.Contains("EMPLOYEES_address_1_"))
 			{
 				sql += "[EMPLOYEES_address_1_], ";
 				selectSql += "[EMPLOYEES_address_1_], ";
 			}
 			//EMPLOYEES_city_
-			if(hs.Contains("EMPLOYEES_city_"))
+			if(columnNames.Contains("EMPLOYEES_city_"))
 			{
 				sql += "[EMPLOYEES_city_], ";
 				selectSql += "[EMPLOYEES_city_], ";
 			}
 			//EMPLOYEES_state_
-			if(hs.Contains("EMPLOYEES_state_"))
+			if(columnNames.Contains("EMPLOYEES_state_"))
 			{
 				sql += "[EMPLOYEES_state_], ";
 				selectSql += "[EMPLOYEES_state_], ";
 			}
 			//EMPLOYEES_country_
-			if(hs.Contains("EMPLOYEES_country_"))
+			if(columnNames.Contains("EMPLOYEES_country_"))
 			{
 				sql += "[EMPLOYEES_country_], ";
 				selectSql += "[EMPLOYEES_country_], ";
 			}
 			//EMPLOYEES_ZIP_
-			if(hs.Contains("EMPLOYEES_ZIP_"))
+			if(columnNames.Contains("EMPLOYEES_ZIP_"))
 			{
 				sql += "[EMPLOYEES_ZIP_], ";
 				selectSql += "[EMPLOYEES_ZIP_], ";
 			}
 			//Date_option_granted_
-			if(hs.Contains("Date_option_granted_"))
+			if(columnNames.Contains("Date_option_granted_"))
 			{
 				sql += "[Date_option_granted_], ";
 				selectSql += "[Date_option_granted_], ";
 			}
 			//Date_option_exercised_
-			if(hs.Contains("Date_option_exercised_"))
+			if(columnNames.Contains("Date_option_exercised_"))
 			{
 				sql += "[Date_option_exercised_], ";
 				selectSql += "[Date_option_exercised_], ";
 			}
 			//Exercise_price_PerShare_
-			if(hs.Contains("Exercise_price_PerShare_"))
+			if(columnNames.Contains("Exercise_price_PerShare_"))
 			{
 				sql += "[Exercise_price_PerShare_], ";
 				selectSql += "[Exercise_price_PerShare_], ";
 			}
 			//FMV_PerShare_exercise_date_
-			if(hs.Contains("FMV_PerShare_exercise_date_"))
+			if(columnNames.Contains("FMV_PerShare_exercise_date_"))
 			{
 				sql += "[FMV_PerShare_exercise_date_], ";
 				selectSql += "[FMV_PerShare_exercise_date_], ";
 			}
 			//No_shares_transferred_
-			if(hs.Contains("No_shares_transferred_"))
+			if(columnNames.Contains("No_shares_transferred_"))
 			{
 				sql += "[No_shares_transferred_], ";
 				selectSql += "[No_shares_transferred_], ";
 			}
 			//Other_than_transferor_info_
-			if(hs.Contains("Other_than_transferor_info_"))
+			if(columnNames.Contains("Other_than_transferor_info_"))
 			{
 				sql += "[Other_than_transferor_info_], ";
 				selectSql += "[Other_than_transferor_info_], ";
 			}
 			//Account_number_
-			if(hs.Contains("Account_number_"))
+			if(columnNames.Contains("Account_number_"))
 			{
 				sql += "[Account_number_], ";
 				selectSql += "[Account_number_], ";
 			}
 			//TRANSFERORS_telephone_number_
-			if(hs.Contains("TRANSFERORS_telephone_number_"))
+			if(columnNames.Contains("TRANSFERORS_telephone_number_"))
 			{
 				sql += "[TRANSFERORS_telephone_number_], ";
 				selectSql += "[TRANSFERORS_telephone_number_], ";
 			}
 			//TRANSFERORS_state_
-			if(hs.Contains("TRANSFERORS_state_"))
+			if(columnNames.Contains("TRANSFERORS_state_"))
 			{
 				sql += "[TRANSFERORS_state_], ";
 				selectSql += "[TRANSFERORS_state_], ";
 			}
 			//TRANSFERORS_email_
-			if(hs.Contains("TRANSFERORS_email_"))
+			if(columnNames.Contains("TRANSFERORS_email_"))
 			{
 				sql += "[TRANSFERORS_email_], ";
 				selectSql += "[TRANSFERORS_email_], ";
 			}
 			//EMPLOYEES_email_
-			if(hs.Contains("EMPLOYEES_email_"))
+			if(columnNames.Contains("EMPLOYEES_email_"))
 			{
 				sql += "[EMPLOYEES_email_], ";
 				selectSql += "[EMPLOYEES_email_], ";
 			}
 			//EMPLOYEES_phone_
-			if(hs.Contains("EMPLOYEES_phone_"))
+			if(columnNames.Contains("EMPLOYEES_phone_"))
 			{
 				sql += "[EMPLOYEES_phone_], ";
 				selectSql += "[EMPLOYEES_phone_], ";
 			}
 			//TRANSFERORS_phone_
-			if(hs.Contains("TRANSFERORS_phone_"))
+			if(columnNames.Contains("TRANSFERORS_phone_"))
 			{
 				sql += "[TRANSFERORS_phone_], ";
 				selectSql += "[TRANSFERORS_phone_], ";
@@ -799,16 +797,15 @@ namespace RalriTo.Forms2022
 			sql = sql.Substring(0, sql.Length - 2);
 			selectSql = selectSql.Substring(0, selectSql.Length - 2);
 
-			string completeSql = sql + selectSql + " FROM @rows";
-			return completeSql; 
+			return sql + selectSql + " FROM @rows"; 
 		}
 		private string GetUpdateSql()
 		{
 			List<string> dataColumns = GetTableParameterColumnNames("Forms2022", "3921_tbl");
-			HashSet<string> hs = new HashSet<string>(); 
+			HashSet<string> columnNames = new HashSet<string>(); 
 			foreach (var column in dataColumns)
 			{
-				hs.Add(column); 
+				columnNames.Add(column); 
 			}
 			// Rows are matched by Id through the join. Every column known to the table type is
 			// overwritten, including with nulls, so a partially filled object clears the database
@@ -817,167 +814,166 @@ namespace RalriTo.Forms2022
 			string fromSql = " FROM [Forms2022].[3921] a INNER JOIN @rows b "; 
 			string onSql = "ON a.[Id] = b.Id";
 			//VOID_
-			if(hs.Contains("VOID_"))
+			if(columnNames.Contains("VOID_"))
 			{
 				sql += "a.[VOID_] = b.[VOID_], ";
 			}
 			//CORRECTED_
-			if(hs.Contains("CORRECTED_"))
+			if(columnNames.Contains("CORRECTED_"))
 			{
 				sql += "a.[CORRECTED_] = b.[CORRECTED_], ";
 			}
 			//TRANSFERORS_Name1_
-			if(hs.Contains("TRANSFERORS_Name1_"))
+			if(columnNames.Contains("TRANSFERORS_Name1_"))
 			{
 				sql += "a.[TRANSFERORS_Name1_] = b.[TRANSFERORS_Name1_], ";
 			}
 			//TRANSFERORS_address_1_
-			if(hs.Contains("TRANSFERORS_address_1_"))
+			if(columnNames.Contains("TRANSFERORS_address_1_"))
 			{
 				sql += "a.[TRANSFERORS_address_1_] = b.[TRANSFERORS_address_1_], ";
 			}
 			//TRANSFERORS_address_2_
-			if(hs.Contains("TRANSFERORS_address_2_"))
+			if(columnNames.Contains("TRANSFERORS_address_2_"))
 			{
 				sql += "a.[TRANSFERORS_address_2_] = b.[TRANSFERORS_address_2_], ";
 			}
 			//TRANSFERORS_city_
-			if(hs.Contains("TRANSFERORS_city_"))
+			if(columnNames.Contains("TRANSFERORS_city_"))
 			{
 				sql += "a.[TRANSFERORS_city_] = b.[TRANSFERORS_city_], ";
 			}
 			//TRANSFERORS_country_code_
-			if(hs.Contains("TRANSFERORS_country_code_"))
+			if(columnNames.Contains("TRANSFERORS_country_code_"))
 			{
 				sql += "a.[TRANSFERORS_country_code_] = b.[TRANSFERORS_country_code_], ";
 			}
 			//TRANSFERORS_ZIP_code_
-			if(hs.Contains("TRANSFERORS_ZIP_code_"))
+			if(columnNames.Contains("TRANSFERORS_ZIP_code_"))
 			{
 				sql += "a.[TRANSFERORS_ZIP_code_] = b.[TRANSFERORS_ZIP_code_], ";
 			}
 			//TRANSFERORS_TIN_
-			if(hs.Contains("TRANSFERORS_TIN_"))
+			if(columnNames.Contains("TRANSFERORS_TIN_"))
 			{
 				sql += "a.[TRANSFERORS_TIN_] = b.[TRANSFERORS_TIN_], ";
 			}
 			//EMPLOYEES_TIN_
-			if(hs.Contains("EMPLOYEES_TIN_"))
+			if(columnNames.Contains("EMPLOYEES_TIN_"))
 			{
 				sql += "a.[EMPLOYEES_TIN_] = b.[EMPLOYEES_TIN_], ";
 			}
 			//EMPLOYEES_Name1_
-			if(hs.Contains("EMPLOYEES_Name1_"))
+			if(columnNames.Contains("EMPLOYEES_Name1_"))
 			{
 				sql += "a.[EMPLOYEES_Name1_] = b.[EMPLOYEES_Name1_], ";
 			}
 			//EMPLOYEES_Name2_
-			if(hs.Contains("EMPLOYEES_Name2_"))
+			if(columnNames.Contains("EMPLOYEES_Name2_"))
 			{
 				sql += "a.[EMPLOYEES_Name2_] = b.[EMPLOYEES_Name2_], ";
 			}
 			//EMPLOYEES_address_1_
-			if(hs.Contains("EMPLOYEES_address_1_"))
+			if(columnNames.Contains("EMPLOYEES_address_1_"))
 			{
 				sql += "a.[EMPLOYEES_address_1_] = b.[EMPLOYEES_address_1_], ";
 			}
 			//EMPLOYEES_city_
-			if(hs.Contains("EMPLOYEES_city_"))
+			if(columnNames.Contains("EMPLOYEES_city_"))
 			{
 				sql += "a.[EMPLOYEES_city_] = b.[EMPLOYEES_city_], ";
 			}
 			//EMPLOYEES_state_
-			if(hs.Contains("EMPLOYEES_state_"))
+			if(columnNames.Contains("EMPLOYEES_state_"))
 			{
 				sql += "a.[EMPLOYEES_state_] = b.[EMPLOYEES_state_], ";
 			}
 			//EMPLOYEES_country_
-			if(hs.Contains("EMPLOYEES_country_"))
+			if(columnNames.Contains("EMPLOYEES_country_"))
 			{
 				sql += "a.[EMPLOYEES_country_] = b.[EMPLOYEES_country_], ";
 			}
 			//EMPLOYEES_ZIP_
-			if(hs.Contains("EMPLOYEES_ZIP_"))
+			if(columnNames.Contains("EMPLOYEES_ZIP_"))
 			{
 				sql += "a.[EMPLOYEES_ZIP_] = b.[EMPLOYEES_ZIP_], ";
 			}
 			//Date_option_granted_
-			if(hs.Contains("Date_option_granted_"))
+			if(columnNames.Contains("Date_option_granted_"))
 			{
 				sql += "a.[Date_option_granted_] = b.[Date_option_granted_], ";
 			}
 			//Date_option_exercised_
-			if(hs.Contains("Date_option_exercised_"))
+			if(columnNames.Contains("Date_option_exercised_"))
 			{
 				sql += "a.[Date_option_exercised_] = b.[Date_option_exercised_], ";
 			}
 			//Exercise_price_PerShare_
-			if(hs.Contains("Exercise_price_PerShare_"))
+			if(columnNames.Contains("Exercise_price_PerShare_"))
 			{
 				sql += "a.[Exercise_price_PerShare_] = b.[Exercise_price_PerShare_], ";
 			}
 			//FMV_PerShare_exercise_date_
-			if(hs.Contains("FMV_PerShare_exercise_date_"))
+			if(columnNames.Contains("FMV_PerShare_exercise_date_"))
 			{
 				sql += "a.[FMV_PerShare_exercise_date_] = b.[FMV_PerShare_exercise_date_], ";
 			}
 			//No_shares_transferred_
-			if(hs.Contains("No_shares_transferred_"))
+			if(columnNames.Contains("No_shares_transferred_"))
 			{
 				sql += "a.[No_shares_transferred_] = b.[No_shares_transferred_], ";
 			}
 			//Other_than_transferor_info_
-			if(hs.Contains("Other_than_transferor_info_"))
+			if(columnNames.Contains("Other_than_transferor_info_"))
 			{
 				sql += "a.[Other_than_transferor_info_] = b.[Other_than_transferor_info_], ";
 			}
 			//Account_number_
-			if(hs.Contains("Account_number_"))
+			if(columnNames.Contains("Account_number_"))
 			{
 				sql += "a.[Account_number_] = b.[Account_number_], ";
 			}
 			//TRANSFERORS_telephone_number_
-			if(hs.Contains("TRANSFERORS_telephone_number_"))
+			if(columnNames.Contains("TRANSFERORS_telephone_number_"))
 			{
 				sql += "a.[TRANSFERORS_telephone_number_] = b.[TRANSFERORS_telephone_number_], ";
 			}
 			//TRANSFERORS_state_
-			if(hs.Contains("TRANSFERORS_state_"))
+			if(columnNames.Contains("TRANSFERORS_state_"))
 			{
 				sql += "a.[TRANSFERORS_state_] = b.[TRANSFERORS_state_], ";
 			}
 			//TRANSFERORS_email_
-			if(hs.Contains("TRANSFERORS_email_"))
+			if(columnNames.Contains("TRANSFERORS_email_"))
 			{
 				sql += "a.[TRANSFERORS_email_] = b.[TRANSFERORS_email_], ";
 			}
 			//EMPLOYEES_email_
-			if(hs.Contains("EMPLOYEES_email_"))
+			if(columnNames.Contains("EMPLOYEES_email_"))
 			{
 				sql += "a.[EMPLOYEES_email_] = b.[EMPLOYEES_email_], ";
 			}
 			//EMPLOYEES_phone_
-			if(hs.Contains("EMPLOYEES_phone_"))
+			if(columnNames.Contains("EMPLOYEES_phone_"))
 			{
 				sql += "a.[EMPLOYEES_phone_] = b.[EMPLOYEES_phone_], ";
 			}
 			//TRANSFERORS_phone_
-			if(hs.Contains("TRANSFERORS_phone_"))
+			if(columnNames.Contains("TRANSFERORS_phone_"))
 			{
 				sql += "a.[TRANSFERORS_phone_] = b.[TRANSFERORS_phone_], ";
 			}
 			// This drops the trailing ", " left by the last SET pair before FROM is appended.
 			sql = sql.Substring(0, sql.Length - 2);
-			string completeSql = sql + fromSql + onSql; 
-			return completeSql; 
+			return sql + fromSql + onSql; 
 		}
 		private string GetSelectSql()
 		{
 			List<string> dataColumns = GetTableParameterColumnNames("Forms2022", "3921_tbl");
-			HashSet<string> hs = new HashSet<string>(); 
+			HashSet<string> columnNames = new HashSet<string>(); 
 			foreach (var column in dataColumns)
 			{
-				hs.Add(column); 
+				columnNames.Add(column); 
 			}
 			// Id is selected first and always, because FindDataObjectUsingDataRow needs it to map
 			// each row back to its object.
@@ -985,159 +981,158 @@ namespace RalriTo.Forms2022
 			string fromSql = " FROM [Forms2022].[3921] a INNER JOIN @rows b "; 
 			string onSql = "ON a.[Id] = b.Id";
 			//VOID_
-			if(hs.Contains("VOID_"))
+			if(columnNames.Contains("VOID_"))
 			{
 				sql += "a.[VOID_], ";
 			}
 			//CORRECTED_
-			if(hs.Contains("CORRECTED_"))
+			if(columnNames.Contains("CORRECTED_"))
 			{
 				sql += "a.[CORRECTED_], ";
 			}
 			//TRANSFERORS_Name1_
-			if(hs.Contains("TRANSFERORS_Name1_"))
+			if(columnNames.Contains("TRANSFERORS_Name1_"))
 			{
 				sql += "a.[TRANSFERORS_Name1_], ";
 			}
 			//TRANSFERORS_address_1_
-			if(hs.Contains("TRANSFERORS_address_1_"))
+			if(columnNames.Contains("TRANSFERORS_address_1_"))
 			{
 				sql += "a.[TRANSFERORS_address_1_], ";
 			}
 			//TRANSFERORS_address_2_
-			if(hs.Contains("TRANSFERORS_address_2_"))
+			if(columnNames.Contains("TRANSFERORS_address_2_"))
 			{
 				sql += "a.[TRANSFERORS_address_2_], ";
 			}
 			//TRANSFERORS_city_
-			if(hs.Contains("TRANSFERORS_city_"))
+			if(columnNames.Contains("TRANSFERORS_city_"))
 			{
 				sql += "a.[TRANSFERORS_city_], ";
 			}
 			//TRANSFERORS_country_code_
-			if(hs.Contains("TRANSFERORS_country_code_"))
+			if(columnNames.Contains("TRANSFERORS_country_code_"))
 			{
 				sql += "a.[TRANSFERORS_country_code_], ";
 			}
 			//TRANSFERORS_ZIP_code_
-			if(hs.Contains("TRANSFERORS_ZIP_code_"))
+			if(columnNames.Contains("TRANSFERORS_ZIP_code_"))
 			{
 				sql += "a.[TRANSFERORS_ZIP_code_], ";
 			}
 			//TRANSFERORS_TIN_
-			if(hs.Contains("TRANSFERORS_TIN_"))
+			if(columnNames.Contains("TRANSFERORS_TIN_"))
 			{
 				sql += "a.[TRANSFERORS_TIN_], ";
 			}
 			//EMPLOYEES_TIN_
-			if(hs.Contains("EMPLOYEES_TIN_"))
+			if(columnNames.Contains("EMPLOYEES_TIN_"))
 			{
 				sql += "a.[EMPLOYEES_TIN_], ";
 			}
 			//EMPLOYEES_Name1_
-			if(hs.Contains("EMPLOYEES_Name1_"))
+			if(columnNames.Contains("EMPLOYEES_Name1_"))
 			{
 				sql += "a.[EMPLOYEES_Name1_], ";
 			}
 			//EMPLOYEES_Name2_
-			if(hs.Contains("EMPLOYEES_Name2_"))
+			if(columnNames.Contains("EMPLOYEES_Name2_"))
 			{
 				sql += "a.[EMPLOYEES_Name2_], ";
 			}
 			//EMPLOYEES_address_1_
-			if(hs.Contains("EMPLOYEES_address_1_"))
+			if(columnNames.Contains("EMPLOYEES_address_1_"))
 			{
 				sql += "a.[EMPLOYEES_address_1_], ";
 			}
 			//EMPLOYEES_city_
-			if(hs.Contains("EMPLOYEES_city_"))
+			if(columnNames.Contains("EMPLOYEES_city_"))
 			{
 				sql += "a.[EMPLOYEES_city_], ";
 			}
 			//EMPLOYEES_state_
-			if(hs.Contains("EMPLOYEES_state_"))
+			if(columnNames.Contains("EMPLOYEES_state_"))
 			{
 				sql += "a.[EMPLOYEES_state_], ";
 			}
 			//EMPLOYEES_country_
-			if(hs.Contains("EMPLOYEES_country_"))
+			if(columnNames.Contains("EMPLOYEES_country_"))
 			{
 				sql += "a.[EMPLOYEES_country_], ";
 			}
 			//EMPLOYEES_ZIP_
-			if(hs.Contains("EMPLOYEES_ZIP_"))
+			if(columnNames.Contains("EMPLOYEES_ZIP_"))
 			{
 				sql += "a.[EMPLOYEES_ZIP_], ";
 			}
 			//Date_option_granted_
-			if(hs.Contains("Date_option_granted_"))
+			if(columnNames.Contains("Date_option_granted_"))
 			{
 				sql += "a.[Date_option_granted_], ";
 			}
 			//Date_option_exercised_
-			if(hs.Contains("Date_option_exercised_"))
+			if(columnNames.Contains("Date_option_exercised_"))
 			{
 				sql += "a.[Date_option_exercised_], ";
 			}
 			//Exercise_price_PerShare_
-			if(hs.Contains("Exercise_price_PerShare_"))
+			if(columnNames.Contains("Exercise_price_PerShare_"))
 			{
 				sql += "a.[Exercise_price_PerShare_], ";
 			}
 			//FMV_PerShare_exercise_date_
-			if(hs.Contains("FMV_PerShare_exercise_date_"))
+			if(columnNames.Contains("FMV_PerShare_exercise_date_"))
 			{
 				sql += "a.[FMV_PerShare_exercise_date_], ";
 			}
 			//No_shares_transferred_
-			if(hs.Contains("No_shares_transferred_"))
+			if(columnNames.Contains("No_shares_transferred_"))
 			{
 				sql += "a.[No_shares_transferred_], ";
 			}
 			//Other_than_transferor_info_
-			if(hs.Contains("Other_than_transferor_info_"))
+			if(columnNames.Contains("Other_than_transferor_info_"))
 			{
 				sql += "a.[Other_than_transferor_info_], ";
 			}
 			//Account_number_
-			if(hs.Contains("Account_number_"))
+			if(columnNames.Contains("Account_number_"))
 			{
 				sql += "a.[Account_number_], ";
 			}
 			//TRANSFERORS_telephone_number_
-			if(hs.Contains("TRANSFERORS_telephone_number_"))
+			if(columnNames.Contains("TRANSFERORS_telephone_number_"))
 			{
 				sql += "a.[TRANSFERORS_telephone_number_], ";
 			}
 			//TRANSFERORS_state_
-			if(hs.Contains("TRANSFERORS_state_"))
+			if(columnNames.Contains("TRANSFERORS_state_"))
 			{
 				sql += "a.[TRANSFERORS_state_], ";
 			}
 			//TRANSFERORS_email_
-			if(hs.Contains("TRANSFERORS_email_"))
+			if(columnNames.Contains("TRANSFERORS_email_"))
 			{
 				sql += "a.[TRANSFERORS_email_], ";
 			}
 			//EMPLOYEES_email_
-			if(hs.Contains("EMPLOYEES_email_"))
+			if(columnNames.Contains("EMPLOYEES_email_"))
 			{
 				sql += "a.[EMPLOYEES_email_], ";
 			}
 			//EMPLOYEES_phone_
-			if(hs.Contains("EMPLOYEES_phone_"))
+			if(columnNames.Contains("EMPLOYEES_phone_"))
 			{
 				sql += "a.[EMPLOYEES_phone_], ";
 			}
 			//TRANSFERORS_phone_
-			if(hs.Contains("TRANSFERORS_phone_"))
+			if(columnNames.Contains("TRANSFERORS_phone_"))
 			{
 				sql += "a.[TRANSFERORS_phone_], ";
 			}
 			// This drops the trailing ", " left after the last selected column.
 			sql = sql.Substring(0, sql.Length - 2);
-			string completeSql = sql + fromSql + onSql; 
-			return completeSql; 
+			return sql + fromSql + onSql; 
 		}
 		private string GetDeleteSql()
 		{
@@ -1146,8 +1141,7 @@ namespace RalriTo.Forms2022
 			string deleteSql = "DELETE a ";
 			string fromSql = "FROM [Forms2022].[3921] a INNER JOIN @rows b "; 
 			string onSql = "ON a.[Id] = b.Id";
-			string completeSql = deleteSql + fromSql + onSql; 
-			return completeSql; 
+			return deleteSql + fromSql + onSql; 
 		}
 		/// <summary>
 		/// This cache is static, so it is shared by every instance in the process. The first
