@@ -34,8 +34,7 @@ namespace LanviLor.Forms2022
             Type interfaceType = typeof(I_1098_E);
             // Filters by runtime type against I_1098_E; objects of other types are dropped without
             // an error.
-            var items = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
-            return items;
+            return objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
         }
 
         public System.IO.Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -48,31 +47,30 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
                 // Fields come from the concrete _1098_E, reached by casting the interface
                 // reference.
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
             // Groups records into pages before the template is opened.
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
             // The PDF is saved to a temp file and read back because the generator writes to a
             // path.
             var tempFile = System.IO.Path.GetTempFileName();
-            pdfGen.Save(tempFile);
+            generator.Save(tempFile);
             var ms = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(tempFile));
             ms.Position = 0; // must rewind or else you won't get any data from it
             // The file is deleted only after its bytes are copied into the returned stream.
@@ -89,29 +87,28 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
-            List<string> pdfPaths = pdfGen.SaveToFiles();
+            List<string> pdfPaths = generator.SaveToFiles();
 
             // Render the PDFs
-            Render output = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            output.PrintPdf();
+            Render render = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
 
         }
 
@@ -140,14 +137,14 @@ namespace LanviLor.Forms2022
                         // duplicate the row for N forms in a single page
                         foreach (FieldData cell in row)
                         {
-                            FieldData _cell = cell.Clone();
+                            FieldData clone = cell.Clone();
                             // Only "#" fields are per-slot; any other field appears once per copy
                             // under its original name.
-                            if (_cell.Name.Contains("#"))
+                            if (clone.Name.Contains("#"))
                             {
-                                _cell.Name = _cell.Name + i;
+                                clone.Name = clone.Name + i;
                             }
-                            copies.Add(_cell);
+                            copies.Add(clone);
                         }
                     }
 
@@ -158,35 +155,35 @@ namespace LanviLor.Forms2022
             {
                 // means that [Recipient A], [Recipient B], [Recipient C], [Recipient D] each have 
                 // respective fill locations
-                int runDataIndex = 1;
-                List<FieldData> _internalRow = new List<FieldData>();
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
                 foreach (List<FieldData> row in data)
                 {
                     foreach (FieldData cell in row)
                     {
-                        FieldData _cell = cell.Clone();
-                        if (_cell.Name.Contains("#"))
+                        FieldData clone = cell.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            _cell.Name = _cell.Name + runDataIndex;
+                            clone.Name = clone.Name + slot;
                         }
-                        _internalRow.Add(_cell);
+                        page.Add(clone);
                     }
 
                     // A page is pushed once it holds numberOfFormsPerPage records.
-                    if (runDataIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         // reset run
                         // don't forget to push the row data into the internal data object as a group
-                        internalData.Add(_internalRow);
-                        runDataIndex = 0;
-                        _internalRow = new List<FieldData>();
+                        internalData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    runDataIndex++;
+                    slot++;
                 }
                 // place the final batch of forms into the return group data for processing
-                if (_internalRow.Count > 0)
+                if (page.Count > 0)
                 {
-                    internalData.Add(_internalRow);
+                    internalData.Add(page);
                 }
             }
 
@@ -219,8 +216,7 @@ namespace LanviLor.Forms2022
         {
             Type interfaceType = typeof(I_1098_E);
             // Keeps only objects implementing I_1098_E, so other form types passed in are ignored.
-            var items = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
-            return items;
+            return objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
         }
 
         public System.IO.Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -233,11 +229,10 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
                 // ToFieldData lives on the concrete _1098_E, hence the cast.
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
@@ -245,18 +240,18 @@ namespace LanviLor.Forms2022
             // different records share a sheet.
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
             // The generator saves to a path, so a temp file carries the bytes into memory.
             var tempFile = System.IO.Path.GetTempFileName();
-            pdfGen.Save(tempFile);
+            generator.Save(tempFile);
             var ms = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(tempFile));
             ms.Position = 0; // must rewind or else you won't get any data from it
             // The file is removed once its contents are in memory.
@@ -273,29 +268,28 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
-            List<string> pdfPaths = pdfGen.SaveToFiles();
+            List<string> pdfPaths = generator.SaveToFiles();
 
             // Render the PDFs
-            Render output = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            output.PrintPdf();
+            Render render = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
 
         }
 
@@ -325,12 +319,12 @@ namespace LanviLor.Forms2022
                         {
                             // The clone is renamed per slot so the source fields keep their
                             // original names across copies.
-                            FieldData _cell = cell.Clone();
-                            if (_cell.Name.Contains("#"))
+                            FieldData clone = cell.Clone();
+                            if (clone.Name.Contains("#"))
                             {
-                                _cell.Name = _cell.Name + i;
+                                clone.Name = clone.Name + i;
                             }
-                            copies.Add(_cell);
+                            copies.Add(clone);
                         }
                     }
 
@@ -341,38 +335,38 @@ namespace LanviLor.Forms2022
             {
                 // means that [Recipient A], [Recipient B], [Recipient C], [Recipient D] each have 
                 // respective fill locations
-                int runDataIndex = 1;
-                List<FieldData> _internalRow = new List<FieldData>();
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
                 foreach (List<FieldData> row in data)
                 {
                     foreach (FieldData cell in row)
                     {
-                        FieldData _cell = cell.Clone();
-                        if (_cell.Name.Contains("#"))
+                        FieldData clone = cell.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            // runDataIndex is this record's slot (1 to 3) on the current page.
-                            _cell.Name = _cell.Name + runDataIndex;
+                            // slot is this record's slot (1 to 3) on the current page.
+                            clone.Name = clone.Name + slot;
                         }
-                        _internalRow.Add(_cell);
+                        page.Add(clone);
                     }
 
                     // On the third record the page is full and is pushed.
-                    if (runDataIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         // reset run
                         // don't forget to push the row data into the internal data object as a group
-                        internalData.Add(_internalRow);
+                        internalData.Add(page);
                         // The index is set to 0 so the increment below brings it to 1 for the next
                         // page.
-                        runDataIndex = 0;
-                        _internalRow = new List<FieldData>();
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    runDataIndex++;
+                    slot++;
                 }
                 // place the final batch of forms into the return group data for processing
-                if (_internalRow.Count > 0)
+                if (page.Count > 0)
                 {
-                    internalData.Add(_internalRow);
+                    internalData.Add(page);
                 }
             }
 

@@ -34,8 +34,7 @@ namespace LanviLor.Forms2022
             // Keeps any object whose runtime type implements I_1098_E, including subclasses, and
             // drops everything else without an error, so mixed form lists can be passed in.
             Type interfaceType = typeof(I_1098_E);
-            var items = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
-            return items;
+            return objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
         }
 
         public System.IO.Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -49,12 +48,11 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
                 // ToFieldData belongs to the concrete _1098_E, so each record is cast from the
                 // interface before its fields are read.
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
@@ -62,22 +60,22 @@ namespace LanviLor.Forms2022
             // one recipient or holds different recipients.
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             // The template stream, draft flag and service print type are given to the generator
             // before any page is filled.
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
                 // Each inner list becomes one page, in the order FillFormsData produced.
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
             // The generator saves to a path, so the PDF goes through a temp file and is read back
             // into memory.
             var tempFile = System.IO.Path.GetTempFileName();
-            pdfGen.Save(tempFile);
+            generator.Save(tempFile);
             var ms = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(tempFile));
             ms.Position = 0; // must rewind or else you won't get any data from it
             // The temp file is deleted only after its bytes are copied into the stream; the
@@ -95,32 +93,31 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
             // Direct printing renders the saved files instead of returning a stream.
-            List<string> pdfPaths = pdfGen.SaveToFiles();
+            List<string> pdfPaths = generator.SaveToFiles();
 
             // Render the PDFs
-            Render output = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            Render render = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             // The pre-printed offsets shift the output so fields line up with the boxes on
             // pre-printed stock.
-            output.PrintPdf();
+            render.PrintPdf();
 
         }
 
@@ -151,14 +148,14 @@ namespace LanviLor.Forms2022
                         {
                             // Each cell is cloned so that renaming it leaves the source record's
                             // fields unchanged.
-                            FieldData _cell = cell.Clone();
+                            FieldData clone = cell.Clone();
                             // Only names containing "#" are slot-specific and get the slot number;
                             // other fields are shared by the whole page and keep their name.
-                            if (_cell.Name.Contains("#"))
+                            if (clone.Name.Contains("#"))
                             {
-                                _cell.Name = _cell.Name + i;
+                                clone.Name = clone.Name + i;
                             }
-                            copies.Add(_cell);
+                            copies.Add(clone);
                         }
                     }
 
@@ -169,38 +166,38 @@ namespace LanviLor.Forms2022
             {
                 // means that [Recipient A], [Recipient B], [Recipient C], [Recipient D] each have 
                 // respective fill locations
-                int runDataIndex = 1;
+                int slot = 1;
                 // Collects the cells for the page being built until it reaches
                 // numberOfFormsPerPage records.
-                List<FieldData> _internalRow = new List<FieldData>();
+                List<FieldData> page = new List<FieldData>();
                 foreach (List<FieldData> row in data)
                 {
                     foreach (FieldData cell in row)
                     {
-                        FieldData _cell = cell.Clone();
-                        if (_cell.Name.Contains("#"))
+                        FieldData clone = cell.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            _cell.Name = _cell.Name + runDataIndex;
+                            clone.Name = clone.Name + slot;
                         }
-                        _internalRow.Add(_cell);
+                        page.Add(clone);
                     }
 
                     // A page closes once it holds numberOfFormsPerPage records. The index is set
                     // to 0 so the increment below starts the next page at slot 1.
-                    if (runDataIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         // reset run
                         // don't forget to push the row data into the internal data object as a group
-                        internalData.Add(_internalRow);
-                        runDataIndex = 0;
-                        _internalRow = new List<FieldData>();
+                        internalData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    runDataIndex++;
+                    slot++;
                 }
                 // place the final batch of forms into the return group data for processing
-                if (_internalRow.Count > 0)
+                if (page.Count > 0)
                 {
-                    internalData.Add(_internalRow);
+                    internalData.Add(page);
                 }
             }
 
@@ -232,8 +229,7 @@ namespace LanviLor.Forms2022
         {
             Type interfaceType = typeof(I_1098_E);
             // Only objects implementing I_1098_E are kept; other form types are skipped silently.
-            var items = objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
-            return items;
+            return objects.Where(q => interfaceType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
         }
 
         public System.IO.Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -247,11 +243,10 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
                 // The record is cast to the concrete _1098_E to reach ToFieldData.
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
@@ -259,18 +254,18 @@ namespace LanviLor.Forms2022
             // recipients.
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
             // The generator writes only to a file path, so the bytes pass through a temp file.
             var tempFile = System.IO.Path.GetTempFileName();
-            pdfGen.Save(tempFile);
+            generator.Save(tempFile);
             var ms = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(tempFile));
             ms.Position = 0; // must rewind or else you won't get any data from it
             // The temp file is removed once its bytes are in memory.
@@ -287,29 +282,28 @@ namespace LanviLor.Forms2022
             }
 
             List<List<FieldData>> consolidatedData = new List<List<FieldData>>();
-            foreach (I_1098_E printForm in printableItems)
+            foreach (I_1098_E form in printableItems)
             {
-                _1098_E data = printForm as _1098_E;
-                consolidatedData.Add(data.ToFieldData());
+                consolidatedData.Add((form as _1098_E).ToFieldData());
             }
 
 
             List<List<FieldData>> filledFormsData = FillFormsData(consolidatedData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 
-            Assembly asm = Assembly.GetExecutingAssembly();
-            Stream resourceStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            Generate pdfGen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Service);
 
             foreach (List<FieldData> pageData in filledFormsData)
             {
-                pdfGen.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(pageData);
             }
 
-            List<string> pdfPaths = pdfGen.SaveToFiles();
+            List<string> pdfPaths = generator.SaveToFiles();
 
             // Render the PDFs
-            Render output = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            output.PrintPdf();
+            Render render = new Render(pdfPaths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
 
         }
 
@@ -338,13 +332,13 @@ namespace LanviLor.Forms2022
                         {
                             // Cloning keeps the renamed copy separate from the record's own field
                             // list.
-                            FieldData _cell = cell.Clone();
+                            FieldData clone = cell.Clone();
                             // "#" marks a per-slot field; here the suffix is always 1.
-                            if (_cell.Name.Contains("#"))
+                            if (clone.Name.Contains("#"))
                             {
-                                _cell.Name = _cell.Name + i;
+                                clone.Name = clone.Name + i;
                             }
-                            copies.Add(_cell);
+                            copies.Add(clone);
                         }
                     }
 
@@ -355,37 +349,37 @@ namespace LanviLor.Forms2022
             {
                 // means that [Recipient A], [Recipient B], [Recipient C], [Recipient D] each have 
                 // respective fill locations
-                int runDataIndex = 1;
-                List<FieldData> _internalRow = new List<FieldData>();
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
                 foreach (List<FieldData> row in data)
                 {
                     foreach (FieldData cell in row)
                     {
-                        FieldData _cell = cell.Clone();
-                        if (_cell.Name.Contains("#"))
+                        FieldData clone = cell.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            _cell.Name = _cell.Name + runDataIndex;
+                            clone.Name = clone.Name + slot;
                         }
-                        _internalRow.Add(_cell);
+                        page.Add(clone);
                     }
 
                     // With one slot, this is true for every record, so each record closes its own
                     // page.
-                    if (runDataIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         // reset run
                         // don't forget to push the row data into the internal data object as a group
-                        internalData.Add(_internalRow);
+                        internalData.Add(page);
                         // The index is set to 0 so the increment below restarts it at 1.
-                        runDataIndex = 0;
-                        _internalRow = new List<FieldData>();
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    runDataIndex++;
+                    slot++;
                 }
                 // place the final batch of forms into the return group data for processing
-                if (_internalRow.Count > 0)
+                if (page.Count > 0)
                 {
-                    internalData.Add(_internalRow);
+                    internalData.Add(page);
                 }
             }
 

@@ -17,45 +17,42 @@ namespace LanviLor.Forms2022
     /// </summary>
     [FormType("1098-E")]
     [FormYear(2022)]
-    [FireFormInterfaces.Print("5185_L18EA-1098E-2022-OUTPUT.pdf")]
+    [Print("5185_L18EA-1098E-2022-OUTPUT.pdf")]
     public class Print_5185_L18EA_1098E_2022_OUTPUT : IPrint
     {
 		public const string RESOURCE_NAME = "bef2acfc-4b0a-4658-a5c8-c408cc9cbfb8";
 		public const int FORMS_PER_PAGE = 3;
 		public List<I_1098_E> ExtractOperableItems(List<object> objects)
 		{
-			Type t = typeof(I_1098_E);
-			var forms = objects.Where(q => t.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
-			return forms;
+			Type formType = typeof(I_1098_E);
+			return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
 		}
-		public Stream PrintToPDF(List<object> forms, FireFormInterfaces.PrintParameters parameters)
+		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-			var printer = this;
-			var fforms = printer.ExtractOperableItems(forms);
+			var printableForms = ExtractOperableItems(forms);
 
-			if (fforms.Count == 0)
+			if (printableForms.Count == 0)
 			{
 				throw new Exception("No printable forms found");
 			}
 			List<List<FieldData>> data = new List<List<FieldData>>();
 
-			foreach (var f in fforms)
+			foreach (var form in printableForms)
 			{
-				_1098_E form = f as RalriTo.Forms2022._1098_E;
-				data.Add(form.ToFieldData());
+				data.Add((form as RalriTo.Forms2022._1098_E).ToFieldData());
 
 			}
 
 			// In SameRecipientPerPage mode each recipient is repeated in all three slots of one
 			// page; otherwise recipients fill slots 1-3 in turn across pages.
-			List<List<FieldData>> fillForms = printer.FillFormsData(data, 3, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+			List<List<FieldData>> pages = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			Generate generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.OnDemand);
 
-			foreach (var row in fillForms)
+			foreach (var page in pages)
 			{
-				generator.ApplyDataToPage(row);
+				generator.ApplyDataToPage(page);
 
 			}
 			// Generate saves to a path, so the PDF is read back from a temp file into memory and
@@ -63,38 +60,36 @@ namespace LanviLor.Forms2022
 			var tempFile = Path.GetTempFileName();
 
 			generator.Save(tempFile);
-			var ret = new MemoryStream(File.ReadAllBytes(tempFile));
-			ret.Position = 0;
+			var outputStream = new MemoryStream(File.ReadAllBytes(tempFile));
+			outputStream.Position = 0;
 			File.Delete(tempFile);
 
-			return ret;
+			return outputStream;
 		}
-		public void Print(List<object> forms, FireFormInterfaces.PrintParameters parameters)
+		public void Print(List<object> forms, PrintParameters parameters)
         {
-			var printer = this;
-			var fforms = printer.ExtractOperableItems(forms);
+			var printableForms = ExtractOperableItems(forms);
 
-			if (fforms.Count == 0)
+			if (printableForms.Count == 0)
 			{
 				throw new Exception("No printable forms found");
 			}
 			List<List<FieldData>> data = new List<List<FieldData>>();
 
-			foreach (var f in fforms)
+			foreach (var form in printableForms)
 			{
-				_1098_E form = f as RalriTo.Forms2022._1098_E;
-				data.Add(form.ToFieldData());
+				data.Add((form as RalriTo.Forms2022._1098_E).ToFieldData());
 
 			}
 
-			List<List<FieldData>> fillForms = printer.FillFormsData(data, 3, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+			List<List<FieldData>> pages = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			Generate generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.OnDemand);
 
-			foreach (var row in fillForms)
+			foreach (var page in pages)
 			{
-				generator.ApplyDataToPage(row);
+				generator.ApplyDataToPage(page);
 
 			}
 			var files = generator.SaveToFiles();
@@ -115,20 +110,20 @@ namespace LanviLor.Forms2022
 				//Receipient first
 				foreach (var recipient in data)
 				{
-					var page = new List<FireFormInterfaces.FieldData>();
-					for (int i = 1; i <= numberOfFormsPerPage; i++)
+					var page = new List<FieldData>();
+					for (int slot = 1; slot <= numberOfFormsPerPage; slot++)
 					{
-						foreach (var d in recipient)
+						foreach (var field in recipient)
 						{
 
 							// Clone first so renaming never alters the recipient's field list
 							// reused for later slots.
-							var field = d.Clone();
-							if (field.Name.Contains("#"))
+							var clone = field.Clone();
+							if (clone.Name.Contains("#"))
 							{
-								field.Name += i;
+								clone.Name += slot;
 							}
-							page.Add(field);
+							page.Add(clone);
 
 						}
 					}
@@ -138,31 +133,31 @@ namespace LanviLor.Forms2022
 			else
 			{
 				//forms first
-				int i = 1;
-				var page = new List<FireFormInterfaces.FieldData>();
+				int slot = 1;
+				var page = new List<FieldData>();
 				foreach (var recipient in data)
 				{
 					
-					foreach (var d in recipient)
+					foreach (var field in recipient)
 					{
 
-						var field = d.Clone();
-						if (field.Name.Contains("#"))
+						var clone = field.Clone();
+						if (clone.Name.Contains("#"))
 						{
-							field.Name += i;
+							clone.Name += slot;
 						}
-						page.Add(field);
+						page.Add(clone);
 					}
-					// A full page is emitted and i reset to 0; the increment below restarts slots
+					// A full page is emitted and slot reset to 0; the increment below restarts slots
 					// at 1.
-					if (i >= numberOfFormsPerPage)
+					if (slot >= numberOfFormsPerPage)
 					{
-						i = 0;
+						slot = 0;
 						ret.Add(page);
-						page = new List<FireFormInterfaces.FieldData>();
+						page = new List<FieldData>();
 						
 					}
-					i++;
+					slot++;
 
 				}
 				// Emits a trailing page when the recipient count is not a multiple of three; its

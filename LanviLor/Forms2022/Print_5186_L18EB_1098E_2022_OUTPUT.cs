@@ -17,46 +17,43 @@ namespace LanviLor.Forms2022
     /// </summary>
     [FormType("1098-E")]
     [FormYear(2022)]
-    [FireFormInterfaces.Print("5186_L18EB-1098E-2022-OUTPUT.pdf")]
+    [Print("5186_L18EB-1098E-2022-OUTPUT.pdf")]
     public class Print_5186_L18EB_1098E_2022_OUTPUT : IPrint
     {
 		public const string RESOURCE_NAME = "57e993f7-154e-4ef9-9ee0-15a5272b5620";
 		public const int FORMS_PER_PAGE = 3;
 		public List<I_1098_E> ExtractOperableItems(List<object> objects)
 		{
-			Type t = typeof(I_1098_E);
-			var forms = objects.Where(q => t.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
-			return forms;
+			Type formType = typeof(I_1098_E);
+			return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_1098_E)q).ToList();
 		}
-		public Stream PrintToPDF(List<object> forms, FireFormInterfaces.PrintParameters parameters)
+		public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-			var printer = this;
-			var fforms = printer.ExtractOperableItems(forms);
+			var printableForms = ExtractOperableItems(forms);
 
-			if (fforms.Count == 0)
+			if (printableForms.Count == 0)
 			{
 				throw new Exception("No printable forms found");
 			}
 			List<List<FieldData>> data = new List<List<FieldData>>();
 
-			foreach (var f in fforms)
+			foreach (var form in printableForms)
 			{
-				_1098_E form = f as RalriTo.Forms2022._1098_E;
-				data.Add(form.ToFieldData());
+				data.Add((form as RalriTo.Forms2022._1098_E).ToFieldData());
 
 			}
 
 			// SameRecipientPerPage repeats each recipient in slots 1-3 of its own page; otherwise
 			// recipients fill slots in turn, e.g. 7 recipients give 3 pages with slots 3, 3 and 1
 			// filled.
-			List<List<FieldData>> fillForms = printer.FillFormsData(data, 3, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+			List<List<FieldData>> pages = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			Generate generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.OnDemand);
 
-			foreach (var row in fillForms)
+			foreach (var page in pages)
 			{
-				generator.ApplyDataToPage(row);
+				generator.ApplyDataToPage(page);
 
 			}
 			// The generator saves to a path, so output is buffered through a temp file and rewound
@@ -64,38 +61,36 @@ namespace LanviLor.Forms2022
 			var tempFile = Path.GetTempFileName();
 
 			generator.Save(tempFile);
-			var ret = new MemoryStream(File.ReadAllBytes(tempFile));
-			ret.Position = 0;
+			var outputStream = new MemoryStream(File.ReadAllBytes(tempFile));
+			outputStream.Position = 0;
 			File.Delete(tempFile);
 
-			return ret;
+			return outputStream;
 		}
-		public void Print(List<object> forms, FireFormInterfaces.PrintParameters parameters)
+		public void Print(List<object> forms, PrintParameters parameters)
         {
-			var printer = this;
-			var fforms = printer.ExtractOperableItems(forms);
+			var printableForms = ExtractOperableItems(forms);
 
-			if (fforms.Count == 0)
+			if (printableForms.Count == 0)
 			{
 				throw new Exception("No printable forms found");
 			}
 			List<List<FieldData>> data = new List<List<FieldData>>();
 
-			foreach (var f in fforms)
+			foreach (var form in printableForms)
 			{
-				_1098_E form = f as RalriTo.Forms2022._1098_E;
-				data.Add(form.ToFieldData());
+				data.Add((form as RalriTo.Forms2022._1098_E).ToFieldData());
 
 			}
 
-			List<List<FieldData>> fillForms = printer.FillFormsData(data, 3, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+			List<List<FieldData>> pages = FillFormsData(data, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
 			Assembly assembly = Assembly.GetExecutingAssembly();
 			Stream resource = assembly.GetManifestResourceStream(RESOURCE_NAME);
 			Generate generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.OnDemand);
 
-			foreach (var row in fillForms)
+			foreach (var page in pages)
 			{
-				generator.ApplyDataToPage(row);
+				generator.ApplyDataToPage(page);
 
 			}
 			var files = generator.SaveToFiles();
@@ -116,20 +111,20 @@ namespace LanviLor.Forms2022
 				//Receipient first
 				foreach (var recipient in data)
 				{
-					var page = new List<FireFormInterfaces.FieldData>();
-					for (int i = 1; i <= numberOfFormsPerPage; i++)
+					var page = new List<FieldData>();
+					for (int slot = 1; slot <= numberOfFormsPerPage; slot++)
 					{
-						foreach (var d in recipient)
+						foreach (var field in recipient)
 						{
 
 							// Cloning keeps the suffix from piling up on the shared field, which
 							// would give "Name#12" instead of "Name#2".
-							var field = d.Clone();
-							if (field.Name.Contains("#"))
+							var clone = field.Clone();
+							if (clone.Name.Contains("#"))
 							{
-								field.Name += i;
+								clone.Name += slot;
 							}
-							page.Add(field);
+							page.Add(clone);
 
 						}
 					}
@@ -139,31 +134,31 @@ namespace LanviLor.Forms2022
 			else
 			{
 				//forms first
-				int i = 1;
-				var page = new List<FireFormInterfaces.FieldData>();
+				int slot = 1;
+				var page = new List<FieldData>();
 				foreach (var recipient in data)
 				{
 					
-					foreach (var d in recipient)
+					foreach (var field in recipient)
 					{
 
-						var field = d.Clone();
-						if (field.Name.Contains("#"))
+						var clone = field.Clone();
+						if (clone.Name.Contains("#"))
 						{
-							field.Name += i;
+							clone.Name += slot;
 						}
-						page.Add(field);
+						page.Add(clone);
 					}
-					// After slot 3 the page is closed and i is set to 0, so the increment below
+					// After slot 3 the page is closed and slot is set to 0, so the increment below
 					// makes the next recipient slot 1.
-					if (i >= numberOfFormsPerPage)
+					if (slot >= numberOfFormsPerPage)
 					{
-						i = 0;
+						slot = 0;
 						ret.Add(page);
-						page = new List<FireFormInterfaces.FieldData>();
+						page = new List<FieldData>();
 						
 					}
-					i++;
+					slot++;
 
 				}
 				// Leftover recipients fewer than three still produce a page.
