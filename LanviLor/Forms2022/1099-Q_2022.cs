@@ -13,9 +13,9 @@ namespace LanviLor.Forms2022
     /// The form type, year and template name attributes describe which 1099-Q layout this printer
     /// handles.
     /// </summary>
-    [global::FireFormInterfaces.FormTypeAttribute("1099-Q")]
-    [global::FireFormInterfaces.FormYearAttribute(2022)]
-    [global::FireFormInterfaces.PrintAttribute("5195_LQB-1099Q-2022-FrVwng.pdf")]
+    [FormType("1099-Q")]
+    [FormYear(2022)]
+    [Print("5195_LQB-1099Q-2022-FrVwng.pdf")]
     public class Print_5195_LQB_1099Q_2022_FrVwng : IPrint
     {
         public const string RESOURCE_NAME = "c639ce14-d93e-48c6-b6b0-1a813015c6a3";
@@ -38,17 +38,16 @@ namespace LanviLor.Forms2022
             // Thrown before any template is opened, so an input with no 1099-Q items leaves no
             // temp file and sends nothing to the printer.
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
                 // The field names come from the concrete 2022 data class, so each item is read as
                 // that type to call ToFieldData.
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
             // Copy mode repeats each recipient within its page; any other FormKind packs different
             // recipients onto the page.
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
@@ -57,18 +56,18 @@ namespace LanviLor.Forms2022
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             // Draft and corrected markings are fixed for the whole run and apply to every page
             // that follows.
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
                 // Pages are applied in the order FillFormsData built them, which keeps recipients
                 // in input order.
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
 
             // Generate writes to a file path, so the result goes through a temp file and is read
             // back into memory.
             string tempFileName = System.IO.Path.GetTempFileName();
-            gen.Save(tempFileName);
+            generator.Save(tempFileName);
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempFileName));
             // Rewound so the caller reads the PDF from its first byte.
             stream.Position = 0;
@@ -81,28 +80,27 @@ namespace LanviLor.Forms2022
         {
             List<I_1099_Q> printableForms = ExtractOperableItems(forms);
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
             // Printing uses the files from SaveToFiles rather than one saved PDF.
-            List<String> mapPath = gen.SaveToFiles();
+            List<String> tempFiles = generator.SaveToFiles();
             // The pre-printed offsets shift the output so the data lands in the boxes of the
             // pre-printed stock.
-            Render pdf = new Render(mapPath, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            pdf.PrintPdf();
+            Render render = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
 
         /// <summary>
@@ -117,20 +115,20 @@ namespace LanviLor.Forms2022
             if (sameRecipientPerPage)
             {
 
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    List<FieldData> pageFieldData = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
 
                     // In copy mode one recipient's fields are repeated once per slot, so with 2
                     // per page a field named "Amount#" appears as "Amount#1" and "Amount#2" on the
                     // same page.
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (FieldData fieldData in dataForm)
+                        foreach (FieldData fieldData in recipient)
                         {
                             // Each slot gets a clone, because renaming the shared FieldData would
                             // change the name again for the next slot or page.
-                            FieldData clonedField = fieldData.Clone() as FieldData;
+                            FieldData clonedField = fieldData.Clone();
 
                             // Only names with "#" are numbered per slot; fields without it are
                             // added unchanged each time, so with more than one slot the page can
@@ -142,58 +140,58 @@ namespace LanviLor.Forms2022
                                 clonedField.Name = clonedField.Name + i;
                             }
 
-                            pageFieldData.Add(clonedField);
+                            page.Add(clonedField);
                         }
                     }
 
-                    allPagesData.Add(pageFieldData);
+                    allPagesData.Add(page);
                 }
             }
             else
             {
 
                 // Slot number of the next recipient on the current page, counted from 1.
-                int pageIndex = 1;
+                int slot = 1;
 
-                List<FieldData> pageFieldData = new List<FieldData>();
+                List<FieldData> page = new List<FieldData>();
 
                 //for each recipient
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    foreach (FieldData fieldData in dataForm)
+                    foreach (FieldData fieldData in recipient)
                     {
-                        FieldData clonedField = fieldData.Clone() as FieldData;
+                        FieldData clonedField = fieldData.Clone();
 
                         //append copy n to names containing #
                         if (clonedField.Name.Contains("#"))
                         {
                             // Suffix is the slot on the page, not the recipient's position in the
                             // whole list, so the fourth recipient at 3 per page gets suffix 1.
-                            clonedField.Name = clonedField.Name + pageIndex;
+                            clonedField.Name = clonedField.Name + slot;
                         }
 
-                        pageFieldData.Add(clonedField);
+                        page.Add(clonedField);
                     }
 
                     // Once the page holds numberOfFormsPerPage recipients it is closed and a new
                     // one begins, so with 3 per page and 7 recipients the pages hold 3, 3 and 1.
-                    if (pageIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
 
-                        allPagesData.Add(pageFieldData);
+                        allPagesData.Add(page);
                         // Reset to 0 because the increment below brings it back to 1, so the first
                         // recipient on the next page again gets suffix 1.
-                        pageIndex = 0;
-                        pageFieldData = new List<FieldData>();
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
 
-                    pageIndex++;
+                    slot++;
 
                 }
 
                 // Keeps a last page that was only partly filled; when recipients divide evenly the
                 // list is empty here and no extra page is added.
-                if (pageFieldData.Count > 0) allPagesData.Add(pageFieldData);
+                if (page.Count > 0) allPagesData.Add(page);
             }
             return allPagesData;
         }
@@ -204,9 +202,9 @@ namespace LanviLor.Forms2022
     /// <summary>
     /// Same steps as the front printer above, but filled into the backer template.
     /// </summary>
-    [global::FireFormInterfaces.FormTypeAttribute("1099-Q")]
-    [global::FireFormInterfaces.FormYearAttribute(2022)]
-    [global::FireFormInterfaces.PrintAttribute("5196_LQC-1099Q-2022-Backer-FrVwing.pdf")]
+    [FormType("1099-Q")]
+    [FormYear(2022)]
+    [Print("5196_LQC-1099Q-2022-Backer-FrVwing.pdf")]
     public class Print_5196_LQC_1099Q_2022_Backer_FrVwing : IPrint
     {
         public const string RESOURCE_NAME = "7b11175c-560d-4168-872a-e88d2f4a615b";
@@ -221,29 +219,28 @@ namespace LanviLor.Forms2022
         {
             List<I_1099_Q> printableForms = ExtractOperableItems(forms);
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
             // With one form per page, both modes give one page per recipient.
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             // Resource name differs from the other printers; each class loads only its own
             // template.
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
 
             string tempFileName = System.IO.Path.GetTempFileName();
             // Saved to a temp file first and read back, as in the front printer.
-            gen.Save(tempFileName);
+            generator.Save(tempFileName);
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempFileName));
             stream.Position = 0;
             File.Delete(tempFileName);
@@ -253,26 +250,25 @@ namespace LanviLor.Forms2022
         {
             List<I_1099_Q> printableForms = ExtractOperableItems(forms);
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
-            List<String> mapPath = gen.SaveToFiles();
+            List<String> tempFiles = generator.SaveToFiles();
             // Offsets apply to the pre-printed stock as in the other printers.
-            Render pdf = new Render(mapPath, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            pdf.PrintPdf();
+            Render render = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
 
         private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
@@ -282,65 +278,65 @@ namespace LanviLor.Forms2022
             if (sameRecipientPerPage)
             {
 
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    List<FieldData> pageFieldData = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
 
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (FieldData fieldData in dataForm)
+                        foreach (FieldData fieldData in recipient)
                         {
-                            FieldData clonedField = fieldData.Clone() as FieldData;
+                            FieldData clonedField = fieldData.Clone();
 
                             if (clonedField.Name.Contains("#"))
                             {
                                 clonedField.Name = clonedField.Name + i;
                             }
 
-                            pageFieldData.Add(clonedField);
+                            page.Add(clonedField);
                         }
                     }
 
-                    allPagesData.Add(pageFieldData);
+                    allPagesData.Add(page);
                 }
             }
             else
             {
 
-                int pageIndex = 1;
+                int slot = 1;
 
-                List<FieldData> pageFieldData = new List<FieldData>();
+                List<FieldData> page = new List<FieldData>();
 
                 //for each recipient
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    foreach (FieldData fieldData in dataForm)
+                    foreach (FieldData fieldData in recipient)
                     {
-                        FieldData clonedField = fieldData.Clone() as FieldData;
+                        FieldData clonedField = fieldData.Clone();
 
                         //append copy n to names containing #
                         if (clonedField.Name.Contains("#"))
                         {
-                            clonedField.Name = clonedField.Name + pageIndex;
+                            clonedField.Name = clonedField.Name + slot;
                         }
 
-                        pageFieldData.Add(clonedField);
+                        page.Add(clonedField);
                     }
 
                     // With FORMS_PER_PAGE of 1 this closes a page after every recipient.
-                    if (pageIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
 
-                        allPagesData.Add(pageFieldData);
-                        pageIndex = 0;
-                        pageFieldData = new List<FieldData>();
+                        allPagesData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
 
-                    pageIndex++;
+                    slot++;
 
                 }
 
-                if (pageFieldData.Count > 0) allPagesData.Add(pageFieldData);
+                if (page.Count > 0) allPagesData.Add(page);
             }
             return allPagesData;
         }
@@ -351,9 +347,9 @@ namespace LanviLor.Forms2022
     /// <summary>
     /// Backer printer whose page layout takes no numbered slots.
     /// </summary>
-    [global::FireFormInterfaces.FormTypeAttribute("1099-Q")]
-    [global::FireFormInterfaces.FormYearAttribute(2022)]
-    [global::FireFormInterfaces.PrintAttribute("5196_LQC-1099Q-2022-Backer.pdf")]
+    [FormType("1099-Q")]
+    [FormYear(2022)]
+    [Print("5196_LQC-1099Q-2022-Backer.pdf")]
     public class Print_5196_LQC_1099Q_2022_Backer : IPrint
     {
         public const string RESOURCE_NAME = "957753d1-3e59-4b9d-a4f9-e9cc3ede035b";
@@ -373,26 +369,25 @@ namespace LanviLor.Forms2022
         {
             List<I_1099_Q> printableForms = ExtractOperableItems(forms);
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
             // The 0 passed here decides the page shapes described at FORMS_PER_PAGE.
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
 
             string tempFileName = System.IO.Path.GetTempFileName();
-            gen.Save(tempFileName);
+            generator.Save(tempFileName);
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempFileName));
             stream.Position = 0;
             File.Delete(tempFileName);
@@ -402,25 +397,24 @@ namespace LanviLor.Forms2022
         {
             List<I_1099_Q> printableForms = ExtractOperableItems(forms);
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
-            List<String> mapPath = gen.SaveToFiles();
-            Render pdf = new Render(mapPath, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            pdf.PrintPdf();
+            List<String> tempFiles = generator.SaveToFiles();
+            Render render = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
 
         private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
@@ -430,66 +424,66 @@ namespace LanviLor.Forms2022
             if (sameRecipientPerPage)
             {
 
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    List<FieldData> pageFieldData = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
 
                     // Runs zero times when numberOfFormsPerPage is 0, leaving the page list empty.
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (FieldData fieldData in dataForm)
+                        foreach (FieldData fieldData in recipient)
                         {
-                            FieldData clonedField = fieldData.Clone() as FieldData;
+                            FieldData clonedField = fieldData.Clone();
 
                             if (clonedField.Name.Contains("#"))
                             {
                                 clonedField.Name = clonedField.Name + i;
                             }
 
-                            pageFieldData.Add(clonedField);
+                            page.Add(clonedField);
                         }
                     }
 
-                    allPagesData.Add(pageFieldData);
+                    allPagesData.Add(page);
                 }
             }
             else
             {
 
-                int pageIndex = 1;
+                int slot = 1;
 
-                List<FieldData> pageFieldData = new List<FieldData>();
+                List<FieldData> page = new List<FieldData>();
 
                 //for each recipient
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    foreach (FieldData fieldData in dataForm)
+                    foreach (FieldData fieldData in recipient)
                     {
-                        FieldData clonedField = fieldData.Clone() as FieldData;
+                        FieldData clonedField = fieldData.Clone();
 
                         //append copy n to names containing #
                         if (clonedField.Name.Contains("#"))
                         {
-                            clonedField.Name = clonedField.Name + pageIndex;
+                            clonedField.Name = clonedField.Name + slot;
                         }
 
-                        pageFieldData.Add(clonedField);
+                        page.Add(clonedField);
                     }
 
                     // True on every recipient when numberOfFormsPerPage is 0 or 1.
-                    if (pageIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
 
-                        allPagesData.Add(pageFieldData);
-                        pageIndex = 0;
-                        pageFieldData = new List<FieldData>();
+                        allPagesData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
 
-                    pageIndex++;
+                    slot++;
 
                 }
 
-                if (pageFieldData.Count > 0) allPagesData.Add(pageFieldData);
+                if (page.Count > 0) allPagesData.Add(page);
             }
             return allPagesData;
         }
@@ -500,9 +494,9 @@ namespace LanviLor.Forms2022
     /// <summary>
     /// Front printer for this template, again one recipient per page.
     /// </summary>
-    [global::FireFormInterfaces.FormTypeAttribute("1099-Q")]
-    [global::FireFormInterfaces.FormYearAttribute(2022)]
-    [global::FireFormInterfaces.PrintAttribute("5196_LQC-1099Q-2022-FrVwng.pdf")]
+    [FormType("1099-Q")]
+    [FormYear(2022)]
+    [Print("5196_LQC-1099Q-2022-FrVwng.pdf")]
     public class Print_5196_LQC_1099Q_2022_FrVwng : IPrint
     {
         public const string RESOURCE_NAME = "3181d469-2f9e-4eba-bbde-fd0e4c2e3770";
@@ -521,26 +515,25 @@ namespace LanviLor.Forms2022
         {
             List<I_1099_Q> printableForms = ExtractOperableItems(forms);
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             // Loads this class's own template; each printer is tied to one resource name.
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
 
             string tempFileName = System.IO.Path.GetTempFileName();
-            gen.Save(tempFileName);
+            generator.Save(tempFileName);
             MemoryStream stream = new MemoryStream(File.ReadAllBytes(tempFileName));
             // Rewound so the caller reads from the start.
             stream.Position = 0;
@@ -551,26 +544,25 @@ namespace LanviLor.Forms2022
         {
             List<I_1099_Q> printableForms = ExtractOperableItems(forms);
             if (printableForms.Count == 0) throw new Exception("No printable forms found");
-            List<List<FieldData>> list = new List<List<FieldData>>();
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
             foreach (I_1099_Q form in printableForms)
             {
-                RalriTo.Forms2022._1099_Q temp = form as RalriTo.Forms2022._1099_Q;
-                list.Add(temp.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_Q).ToFieldData());
             }
-            List<List<FieldData>> filledData = FillFormsData(list, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
+            List<List<FieldData>> filledData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy);
 
             Assembly assembly = Assembly.GetExecutingAssembly();
 
             Stream resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate gen = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
-            foreach (List<FieldData> formData in filledData)
+            Generate generator = new Generate(resourceStream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.CORRECT);
+            foreach (List<FieldData> page in filledData)
             {
-                gen.ApplyDataToPage(formData);
+                generator.ApplyDataToPage(page);
             }
-            List<String> mapPath = gen.SaveToFiles();
+            List<String> tempFiles = generator.SaveToFiles();
             // Output goes straight to the printer; nothing is returned.
-            Render pdf = new Render(mapPath, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            pdf.PrintPdf();
+            Render render = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
 
         private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
@@ -580,66 +572,66 @@ namespace LanviLor.Forms2022
             if (sameRecipientPerPage)
             {
 
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    List<FieldData> pageFieldData = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
 
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (FieldData fieldData in dataForm)
+                        foreach (FieldData fieldData in recipient)
                         {
-                            FieldData clonedField = fieldData.Clone() as FieldData;
+                            FieldData clonedField = fieldData.Clone();
 
                             if (clonedField.Name.Contains("#"))
                             {
                                 clonedField.Name = clonedField.Name + i;
                             }
 
-                            pageFieldData.Add(clonedField);
+                            page.Add(clonedField);
                         }
                     }
 
-                    allPagesData.Add(pageFieldData);
+                    allPagesData.Add(page);
                 }
             }
             else
             {
 
-                int pageIndex = 1;
+                int slot = 1;
 
-                List<FieldData> pageFieldData = new List<FieldData>();
+                List<FieldData> page = new List<FieldData>();
 
                 //for each recipient
-                foreach (List<FieldData> dataForm in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    foreach (FieldData fieldData in dataForm)
+                    foreach (FieldData fieldData in recipient)
                     {
-                        FieldData clonedField = fieldData.Clone() as FieldData;
+                        FieldData clonedField = fieldData.Clone();
 
                         //append copy n to names containing #
                         if (clonedField.Name.Contains("#"))
                         {
-                            clonedField.Name = clonedField.Name + pageIndex;
+                            clonedField.Name = clonedField.Name + slot;
                         }
 
-                        pageFieldData.Add(clonedField);
+                        page.Add(clonedField);
                     }
 
                     // Closes the page after every recipient here, since FORMS_PER_PAGE is 1.
-                    if (pageIndex >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
 
-                        allPagesData.Add(pageFieldData);
-                        pageIndex = 0;
-                        pageFieldData = new List<FieldData>();
+                        allPagesData.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
 
-                    pageIndex++;
+                    slot++;
 
                 }
 
                 // Adds nothing extra when every page was already closed in the loop.
-                if (pageFieldData.Count > 0) allPagesData.Add(pageFieldData);
+                if (page.Count > 0) allPagesData.Add(page);
             }
             return allPagesData;
         }
