@@ -33,71 +33,68 @@ namespace LanviLor.Forms2022
         public List<I_1099_PATR> ExtractOperableItems(List<object> objects)
         {
             //run through all the items and separat whats printable here from whats not 
-            var type = typeof(FireFormInterfaces.Forms2022.I_1099_PATR);
-            var extracted = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q=> (I_1099_PATR)q).ToList();
-            return extracted; 
+            var type = typeof(I_1099_PATR);
+            return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q=> (I_1099_PATR)q).ToList(); 
         }
 
         public System.IO.Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
             //extract data
-            var data = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
             // Runs before any template is opened, so an input with no 1099-PATR items never
             // reaches the PDF code.
-            if (data.Count == 0) throw new System.Exception("No printable forms found");
+            if (printableForms.Count == 0) throw new System.Exception("No printable forms found");
             List<List<FieldData>> fieldsList = new List<List<FieldData>>();
-            foreach (var source_1099_PATR in data)
+            foreach (var form in printableForms)
             {
                 // An item that implements the interface but is not a _1099_PATR becomes null here,
                 // and ToFieldData then throws NullReferenceException.
-                var source = source_1099_PATR as _1099_PATR;
-                fieldsList.Add(source.ToFieldData());
+                fieldsList.Add((form as _1099_PATR).ToFieldData());
             }
             // Only RecipientCopy repeats one recipient across a page. Every other kind places
             // forms one after another.
-            var fields = FillFormsData(fieldsList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.RecipientCopy);
+            var pages = FillFormsData(fieldsList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.RecipientCopy);
 
             //print to stream
-            var _assembly = Assembly.GetExecutingAssembly();
-            var resourceStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var pdfDoc = new Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
-            foreach (var page in fields)
+            var assembly = Assembly.GetExecutingAssembly();
+            var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
+            foreach (var page in pages)
             {
-                pdfDoc.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
             // The document is saved to a temp file and read back into memory. The file can then be
             // deleted and the caller gets a stream that does not depend on it.
-            var path = System.IO.Path.GetTempFileName();
-            pdfDoc.Save(path);
+            var tempFile = System.IO.Path.GetTempFileName();
+            generator.Save(tempFile);
             //turn into safe memory stream 
-            MemoryStream stream2 = new MemoryStream(System.IO.File.ReadAllBytes(path));
-            stream2.Position = 0;
-            System.IO.File.Delete(path);
-            return stream2;
+            MemoryStream outputStream = new MemoryStream(System.IO.File.ReadAllBytes(tempFile));
+            outputStream.Position = 0;
+            System.IO.File.Delete(tempFile);
+            return outputStream;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
         {
             //extract data
-            var data = ExtractOperableItems(forms);
-            if (data.Count == 0) throw new System.Exception("No printable forms found");
+            var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0) throw new System.Exception("No printable forms found");
             List<List<FieldData>> fieldsList = new List<List<FieldData>>();
-            foreach (var source_1099_PATR in data)
+            foreach (var form in printableForms)
             {
-                var source = source_1099_PATR as _1099_PATR;
-                fieldsList.Add(source.ToFieldData());
+                fieldsList.Add((form as _1099_PATR).ToFieldData());
             }
-            var fields = FillFormsData(fieldsList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.RecipientCopy);
+            var pages = FillFormsData(fieldsList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.RecipientCopy);
 
             //print to file 
-            var _assembly = Assembly.GetExecutingAssembly();
-            var resourceStream = _assembly.GetManifestResourceStream(RESOURCE_NAME);
-            var pdfDoc = new Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
-            foreach (var page in fields)
+            var assembly = Assembly.GetExecutingAssembly();
+            var resourceStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(resourceStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Web));
+            foreach (var page in pages)
             {
-                pdfDoc.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
-            var paths = pdfDoc.SaveToFiles();
+            var paths = generator.SaveToFiles();
             //print to printer
             var render = new Render(paths, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
@@ -114,57 +111,57 @@ namespace LanviLor.Forms2022
             if (sameRecipientPerPage)
             {
                 //here we have multiple formsets per page, all the same
-                foreach (var set in data)
+                foreach (var recipient in data)
                 {
-                    var newSet = new List<FieldData>();
+                    var page = new List<FieldData>();
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (var element in set)
+                        foreach (var field in recipient)
                         {
                             // Each copy is cloned so renaming one slot never changes the source
-                            // element or another copy.
-                            var el = element.Clone();
-                            if (el.Name.Contains("#"))
+                            // field or another copy.
+                            var clone = field.Clone();
+                            if (clone.Name.Contains("#"))
                             {
-                                el.Name = el.Name + i.ToString();
+                                clone.Name = clone.Name + i.ToString();
                             }
-                            newSet.Add(el);
+                            page.Add(clone);
                         }
                     }
-                    output.Add(newSet);
+                    output.Add(page);
                 }
             }
             else
             {
-                int iter = 1;
-                var newSet = new List<FieldData>();
-                foreach (var set in data)
+                int slot = 1;
+                var page = new List<FieldData>();
+                foreach (var recipient in data)
                 {
                     //here we have multiple formsets per page, all different
-                    foreach (var element in set)
+                    foreach (var field in recipient)
                     {
-                        var el = element.Clone();
-                        if (el.Name.Contains("#"))
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            el.Name = el.Name + iter.ToString();
+                            clone.Name = clone.Name + slot.ToString();
                         }
-                        newSet.Add(el);
+                        page.Add(clone);
                     }
-                    // iter is the slot just filled. When it reaches the per-page count the page is
+                    // slot is the one just filled. When it reaches the per-page count the page is
                     // closed and counting restarts at 1. With a count of 1 this is true for every
                     // form, so three forms make three pages.
-                    if (iter >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        output.Add(newSet);
-                        iter = 0;
-                        newSet = new List<FieldData>();
+                        output.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    iter++;
+                    slot++;
                 }
-                //add last set if avaliable (non-full page)
-                if (newSet.Count > 0)
+                //add last page if avaliable (non-full page)
+                if (page.Count > 0)
                 {
-                    output.Add(newSet);
+                    output.Add(page);
                 }
             }
             return output;

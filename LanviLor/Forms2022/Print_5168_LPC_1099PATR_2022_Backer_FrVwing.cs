@@ -33,8 +33,8 @@ namespace LanviLor.Forms2022
         /// </summary>
         public List<I_1099_PATR> ExtractOperableItems(List<object> objects)
         {
-            Type t = typeof(I_1099_PATR);
-            return objects.Where(q => t.IsAssignableFrom(q.GetType()))
+            Type formType = typeof(I_1099_PATR);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType()))
                 .Select(q => (I_1099_PATR)q)
                 .ToList();
         }
@@ -45,35 +45,34 @@ namespace LanviLor.Forms2022
         /// </summary>
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-            var items = ExtractOperableItems(forms);
-            if (items.Count == 0)
+            var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0)
                 throw new Exception("No printable forms found");
 
-            List<List<FieldData>> pagesData = new List<List<FieldData>>();
-            foreach (var record in items)
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
+            foreach (var form in printableForms)
             {
                 // The cast needs the concrete _1099_PATR type because ToFieldData is called on it.
-                var rec = record as _1099_PATR;
-                pagesData.Add(rec.ToFieldData());
+                formsData.Add((form as _1099_PATR).ToFieldData());
             }
-            List<List<FieldData>> data = FillFormsData(pagesData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ONE_RECIPIENT_PER_PAGE);
+            List<List<FieldData>> pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ONE_RECIPIENT_PER_PAGE);
             
-            var thisAssembly = Assembly.GetExecutingAssembly();
-            var stream = thisAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            var assembly = Assembly.GetExecutingAssembly();
+            var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             
-            Generate g = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.MULTIPLE_FORMS_PER_PAGE);
-            foreach (var pageData in data)
+            Generate generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.MULTIPLE_FORMS_PER_PAGE);
+            foreach (var page in pages)
             {
-                g.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(page);
             }
             // Generate writes only to a file. The bytes are read into memory so the temp file can
             // be removed before returning.
             string tempFile = System.IO.Path.GetTempFileName();
-            g.Save(tempFile);
-            var memory = new MemoryStream(File.ReadAllBytes(tempFile));
-            memory.Position = 0;
+            generator.Save(tempFile);
+            var outputStream = new MemoryStream(File.ReadAllBytes(tempFile));
+            outputStream.Position = 0;
             System.IO.File.Delete(tempFile);
-            return memory;
+            return outputStream;
         }
 
         /// <summary>
@@ -81,29 +80,28 @@ namespace LanviLor.Forms2022
         /// </summary>
         public void Print(List<object> forms, PrintParameters parameters)
         {
-            var items = ExtractOperableItems(forms);
-            if (items.Count == 0)
+            var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0)
                 throw new Exception("No printable forms found");
-            List<List<FieldData>> pagesData = new List<List<FieldData>>();
-            foreach (var record in items)
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
+            foreach (var form in printableForms)
             {
-                var rec = record as _1099_PATR;
-                pagesData.Add(rec.ToFieldData());
+                formsData.Add((form as _1099_PATR).ToFieldData());
             }
-            List<List<FieldData>> data = FillFormsData(pagesData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ONE_RECIPIENT_PER_PAGE);
+            List<List<FieldData>> pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.ONE_RECIPIENT_PER_PAGE);
 
-            var thisAssembly = Assembly.GetExecutingAssembly();            
-            var stream = thisAssembly.GetManifestResourceStream(RESOURCE_NAME);
+            var assembly = Assembly.GetExecutingAssembly();            
+            var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
-            Generate g = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.MULTIPLE_FORMS_PER_PAGE);
-            foreach (var pageData in data)
+            Generate generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.MULTIPLE_FORMS_PER_PAGE);
+            foreach (var page in pages)
             {
-                g.ApplyDataToPage(pageData);
+                generator.ApplyDataToPage(page);
             }
 
-            List<string> pdfFilesNames = g.SaveToFiles();
-            Render r = new Render(pdfFilesNames, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            r.PrintPdf();
+            List<string> tempFiles = generator.SaveToFiles();
+            Render render = new Render(tempFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
 
         /// <summary>
@@ -115,59 +113,59 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> arrangedData = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (List<FieldData> record in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    List<FieldData> pageData = new List<FieldData>();
+                    List<FieldData> page = new List<FieldData>();
                     // With one slot, this loop runs once, so one-recipient mode gives the same
                     // pages as the other mode.
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (FieldData field in record)
+                        foreach (FieldData field in recipient)
                         {
-                            FieldData recordField = field.Clone();
-                            if (recordField.Name.Contains("#"))
+                            FieldData clone = field.Clone();
+                            if (clone.Name.Contains("#"))
                             {
-                                recordField.Name = $"{recordField.Name}{i}";
+                                clone.Name = $"{clone.Name}{i}";
                             }
-                            pageData.Add(recordField);
+                            page.Add(clone);
                         }
                     }
-                    arrangedData.Add(pageData);
+                    arrangedData.Add(page);
                 }
             }
             else
             {
                 // Slots are numbered from 1. With a single slot, a page closes after every record.
-                int index = 1;
-                List<FieldData> pageData = new List<FieldData>();
-                foreach (List<FieldData> record in data)
+                int slot = 1;
+                List<FieldData> page = new List<FieldData>();
+                foreach (List<FieldData> recipient in data)
                 {
 
-                    foreach (FieldData field in record)
+                    foreach (FieldData field in recipient)
                     {
-                        FieldData recordField = field.Clone();
-                        if (recordField.Name.Contains("#"))
+                        FieldData clone = field.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            recordField.Name = $"{recordField.Name}{index}";
+                            clone.Name = $"{clone.Name}{slot}";
                         }
-                        pageData.Add(recordField);
+                        page.Add(clone);
 
                     }
-                    if (index >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
-                        arrangedData.Add(pageData);
-                        // Set to 0 so the index++ below brings it back to 1 for the next page.
-                        index = 0;
-                        pageData = new List<FieldData>();
+                        arrangedData.Add(page);
+                        // Set to 0 so the slot++ below brings it back to 1 for the next page.
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
 
-                    index++;
+                    slot++;
                 }
                 // Here this is always empty at the end, because each page is closed as soon as its
                 // one slot is filled.
-                if (pageData.Count > 0)
+                if (page.Count > 0)
                 {
-                    arrangedData.Add(pageData);
+                    arrangedData.Add(page);
                 }
                 
             }
