@@ -20,16 +20,16 @@ namespace LanviLor.Forms2022
         public const string RESOURCE_NAME = "f3a985c4-6be9-43b8-b211-023d314281ff";
         /// <summary>
         /// With 0, the combined loop runs no copies and each recipient gives an empty page. In the
-        /// other mode recNum &gt;= 0 is always true, so each recipient gets a page of its own.
+        /// other mode slot &gt;= 0 is always true, so each recipient gets a page of its own.
         /// </summary>
         public const int FORMS_PER_PAGE = 0;
 
         public List<I_1099_CAP> ExtractOperableItems(List<object> objects)
         {
-            var printableType = typeof(I_1099_CAP);
+            var formType = typeof(I_1099_CAP);
             // Forms that don't implement I_1099_CAP are dropped silently. A null element throws
             // here, because GetType is called on it.
-            return objects.Where(q => printableType.IsAssignableFrom(q.GetType())).Select(q => (I_1099_CAP)q).ToList();
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_1099_CAP)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -46,34 +46,33 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                RalriTo.Forms2022._1099_CAP frm = form as RalriTo.Forms2022._1099_CAP;
-                formsData.Add(frm.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_CAP).ToFieldData());
             }
             // Combined puts every copy of one recipient on a page. Otherwise pages are filled with
             // successive recipients.
-            var dataCombined = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
 
-            Assembly a = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // Load tax form from resource stream
-            var baseStream = a.GetManifestResourceStream(RESOURCE_NAME);
+            var baseStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
             // The last argument is true only for PrintTypeEnum.Copy. IsDraft is passed through
             // unchanged.
             Generate generator = new Generate(baseStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Copy));
-            foreach (var pg in dataCombined)
+            foreach (var page in pages)
             {
-                generator.ApplyDataToPage(pg);
+                generator.ApplyDataToPage(page);
             }
 
             // Save writes to a path, so the PDF goes through a temp file. It is read fully into
             // memory before the delete, so the returned stream does not depend on the file.
-            var fileTempName = Path.GetTempFileName();
+            var tempFile = Path.GetTempFileName();
 
-            generator.Save(fileTempName);
-            var ms = new MemoryStream(File.ReadAllBytes(fileTempName));
+            generator.Save(tempFile);
+            var ms = new MemoryStream(File.ReadAllBytes(tempFile));
             // Rewinds to the start so callers read the whole PDF.
             ms.Position = 0;
-            File.Delete(fileTempName);
+            File.Delete(tempFile);
 
             return ms;
         }
@@ -94,19 +93,18 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                RalriTo.Forms2022._1099_CAP frm = form as RalriTo.Forms2022._1099_CAP;
-                formsData.Add(frm.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_CAP).ToFieldData());
             }
-            var dataCombined = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
 
-            Assembly a = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // Load tax form from resource stream
-            var baseStream = a.GetManifestResourceStream(RESOURCE_NAME);
+            var baseStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
             Generate generator = new Generate(baseStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Copy));
-            foreach (var pg in dataCombined)
+            foreach (var page in pages)
             {
-                generator.ApplyDataToPage(pg);
+                generator.ApplyDataToPage(page);
             }
             
             List<string> files = generator.SaveToFiles();
@@ -130,10 +128,10 @@ namespace LanviLor.Forms2022
             // The form is not changed in any way. 
             var res = new List<List<FieldData>>();
             // The fields have to be named appropriately though, since there definetly will be multiple fields withr the same name
-            if (sameRecipientPerPage == true)
+            if (sameRecipientPerPage)
             {
                 // Fill out all the copies for one recipient first
-                foreach (var rec in data)
+                foreach (var recipient in data)
                 {
                     // Each page holds all copies of one recipient. Copy i renames every '#' field
                     // to end in i, so with 3 per page "Name#" becomes "Name#1", "Name#2" and
@@ -141,16 +139,16 @@ namespace LanviLor.Forms2022
                     var copyPage = new List<FieldData>();
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (var pair in rec)
+                        foreach (var field in recipient)
                         {
-                            var newPair = pair.Clone();
+                            var clone = field.Clone();
                             // Only names containing '#' get a slot number. Other fields are added
                             // once per copy under the same name.
-                            if (newPair.Name.Contains("#"))
+                            if (clone.Name.Contains("#"))
                             {
-                                newPair.Name = newPair.Name + i;
+                                clone.Name = clone.Name + i;
                             }
-                            copyPage.Add(newPair);                            
+                            copyPage.Add(clone);                            
                         }
                     }
                     res.Add(copyPage);
@@ -158,31 +156,31 @@ namespace LanviLor.Forms2022
             } else
             {
                 // Fill out one of each recipient and start again
-                int recNum = 1;
-                // recNum is the 1-based slot of the current recipient on the page. It resets to 0
+                int slot = 1;
+                // slot is the 1-based position of the current recipient on the page. It resets to 0
                 // and then increments to 1 when a page is closed.
                 List<FieldData> currentPage = new List<FieldData>();
-                foreach (var rec in data)
+                foreach (var recipient in data)
                 {
-                    foreach (var pair in rec)
+                    foreach (var field in recipient)
                     {
-                        var newPair = pair.Clone();
-                        if (newPair.Name.Contains("#"))
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            newPair.Name = newPair.Name + recNum;
+                            clone.Name = clone.Name + slot;
                         }
-                        currentPage.Add(newPair);
+                        currentPage.Add(clone);
                     }
                     // A page is emitted once it holds numberOfFormsPerPage recipients. With 3 per
                     // page and 7 recipients, the pages hold 3, 3 and 1.
-                    if (recNum >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         res.Add(currentPage);
-                        recNum = 0;
+                        slot = 0;
                         currentPage = new List<FieldData>();
                     }
 
-                    recNum++;
+                    slot++;
                 }
                 // Flushes a partly filled last page. The Count check avoids adding an empty page
                 // when the recipients divide evenly.

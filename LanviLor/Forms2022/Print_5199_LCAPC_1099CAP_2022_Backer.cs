@@ -25,8 +25,8 @@ namespace LanviLor.Forms2022
 
         public List<I_1099_CAP> ExtractOperableItems(List<object> objects)
         {
-            var printableType = typeof(I_1099_CAP);
-            return objects.Where(q => printableType.IsAssignableFrom(q.GetType())).Select(q => (I_1099_CAP)q).ToList();
+            var formType = typeof(I_1099_CAP);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_1099_CAP)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
@@ -41,30 +41,29 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                RalriTo.Forms2022._1099_CAP frm = form as RalriTo.Forms2022._1099_CAP;
-                formsData.Add(frm.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_CAP).ToFieldData());
             }
             // The page count equals the recipient count in both modes here, because of the 0 per
             // page.
-            var dataCombined = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
 
-            Assembly a = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // Load tax form from resource stream
-            var baseStream = a.GetManifestResourceStream(RESOURCE_NAME);
+            var baseStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
             Generate generator = new Generate(baseStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Copy));
-            foreach (var pg in dataCombined)
+            foreach (var page in pages)
             {
-                generator.ApplyDataToPage(pg);
+                generator.ApplyDataToPage(page);
             }
 
             // The PDF is staged in a temp file and loaded into memory before the file is deleted.
-            var fileTempName = Path.GetTempFileName();
+            var tempFile = Path.GetTempFileName();
 
-            generator.Save(fileTempName);
-            var ms = new MemoryStream(File.ReadAllBytes(fileTempName));
+            generator.Save(tempFile);
+            var ms = new MemoryStream(File.ReadAllBytes(tempFile));
             ms.Position = 0;
-            File.Delete(fileTempName);
+            File.Delete(tempFile);
 
             return ms;
         }
@@ -84,19 +83,18 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                RalriTo.Forms2022._1099_CAP frm = form as RalriTo.Forms2022._1099_CAP;
-                formsData.Add(frm.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_CAP).ToFieldData());
             }
-            var dataCombined = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, (parameters.FormKind == PrintParameters.FormKindEnum.Combined));
 
-            Assembly a = Assembly.GetExecutingAssembly();
+            Assembly assembly = Assembly.GetExecutingAssembly();
             // Load tax form from resource stream
-            var baseStream = a.GetManifestResourceStream(RESOURCE_NAME);
+            var baseStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 
             Generate generator = new Generate(baseStream, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Copy));
-            foreach (var pg in dataCombined)
+            foreach (var page in pages)
             {
-                generator.ApplyDataToPage(pg);
+                generator.ApplyDataToPage(page);
             }
             
             List<string> files = generator.SaveToFiles();
@@ -120,22 +118,22 @@ namespace LanviLor.Forms2022
             // The form is not changed in any way. 
             var res = new List<List<FieldData>>();
             // The fields have to be named appropriately though, since there definetly will be multiple fields withr the same name
-            if (sameRecipientPerPage == true)
+            if (sameRecipientPerPage)
             {
                 // Fill out all the copies for one recipient first
-                foreach (var rec in data)
+                foreach (var recipient in data)
                 {
                     var copyPage = new List<FieldData>();
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (var pair in rec)
+                        foreach (var field in recipient)
                         {
-                            var newPair = pair.Clone();
-                            if (newPair.Name.Contains("#"))
+                            var clone = field.Clone();
+                            if (clone.Name.Contains("#"))
                             {
-                                newPair.Name = newPair.Name + i;
+                                clone.Name = clone.Name + i;
                             }
-                            copyPage.Add(newPair);                            
+                            copyPage.Add(clone);                            
                         }
                     }
                     res.Add(copyPage);
@@ -143,28 +141,28 @@ namespace LanviLor.Forms2022
             } else
             {
                 // Fill out one of each recipient and start again
-                int recNum = 1;
+                int slot = 1;
                 List<FieldData> currentPage = new List<FieldData>();
-                foreach (var rec in data)
+                foreach (var recipient in data)
                 {
-                    foreach (var pair in rec)
+                    foreach (var field in recipient)
                     {
-                        var newPair = pair.Clone();
-                        if (newPair.Name.Contains("#"))
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#"))
                         {
-                            newPair.Name = newPair.Name + recNum;
+                            clone.Name = clone.Name + slot;
                         }
-                        currentPage.Add(newPair);
+                        currentPage.Add(clone);
                     }
                     // Always true with 0, so every recipient is flushed right away under suffix 1.
-                    if (recNum >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         res.Add(currentPage);
-                        recNum = 0;
+                        slot = 0;
                         currentPage = new List<FieldData>();
                     }
 
-                    recNum++;
+                    slot++;
                 }
                 // Never true here, because each page was flushed inside the loop.
                 if (currentPage.Count != 0)
