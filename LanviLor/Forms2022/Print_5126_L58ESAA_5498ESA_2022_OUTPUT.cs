@@ -11,7 +11,7 @@ namespace LanviLor.Forms2022 {
 /// as OUTPUT, placed three records to a sheet.
 /// </summary>
 [FormType("5498-ESA")]
-[FormYear((short)2022)]
+[FormYear(2022)]
 [Print("5126_L58ESAA-5498ESA-2022-OUTPUT.pdf")]
 public class Print_5126_L58ESAA_5498ESA_2022_OUTPUT : IPrint { 
 	public const string RESOURCE_NAME = "a843612f-7e26-495a-bc4e-786d5dcd965e";
@@ -24,28 +24,26 @@ public class Print_5126_L58ESAA_5498ESA_2022_OUTPUT : IPrint {
 		var type = typeof(I_5498_ESA);
 		// Objects not implementing I_5498_ESA are dropped silently, so mixed input lists are
 		// allowed.
-		var parms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_ESA)q).ToList();
-		return parms;
+		return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_ESA)q).ToList();
 	}	
 	public Stream PrintToPDF(List<object> forms, PrintParameters parameters) {
-		var parmss = ExtractOperableItems(forms);
+		var printableForms = ExtractOperableItems(forms);
 		// An empty result is treated as an error rather than producing a blank PDF.
-		if (parmss.Count == 0) {
+		if (printableForms.Count == 0) {
 			throw new Exception("No printable forms found");
 		}
-		var fields = new List<List<FieldData>>();
-		foreach (var formToPrint in parmss) {
-            var form_5498_ESA = formToPrint as _5498_ESA;
-			fields.Add(form_5498_ESA.ToFieldData());
+		var formsData = new List<List<FieldData>>();
+		foreach (var form in printableForms) {
+            formsData.Add((form as _5498_ESA).ToFieldData());
 		}
 		// Recipient copies repeat one record in every slot of its page; any other kind packs
 		// different records three to a page.
-		var formToRender = FillFormsData(fields, 3, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-		var asm = System.Reflection.Assembly.GetExecutingAssembly();
-		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
-		foreach (var formData in formToRender) {
-			generator.ApplyDataToPage(formData);
+		foreach (var page in pages) {
+			generator.ApplyDataToPage(page);
 		}
 		// The generator writes to a path, so the PDF goes through a temp file and is read back
 		// into memory before that file is deleted.
@@ -58,21 +56,20 @@ public class Print_5126_L58ESAA_5498ESA_2022_OUTPUT : IPrint {
         return ms;
 	}
 	public void Print(List<object> forms, PrintParameters parameters) {
-		var parmss = ExtractOperableItems(forms);
-		if (parmss.Count == 0) {
+		var printableForms = ExtractOperableItems(forms);
+		if (printableForms.Count == 0) {
 			throw new Exception("No printable forms found");
 		}
-		var fields = new List<List<FieldData>>();
-		foreach (var formToPrint in parmss) {
-            var form_5498_ESA = formToPrint as _5498_ESA;
-			fields.Add(form_5498_ESA.ToFieldData());
+		var formsData = new List<List<FieldData>>();
+		foreach (var form in printableForms) {
+            formsData.Add((form as _5498_ESA).ToFieldData());
 		}
-		var formToRender = FillFormsData(fields, 3, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-		var asm = System.Reflection.Assembly.GetExecutingAssembly();
-		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
-		foreach (var formData in formToRender) {
-			generator.ApplyDataToPage(formData);
+		foreach (var page in pages) {
+			generator.ApplyDataToPage(page);
 		}
 		var files = generator.SaveToFiles();
         var renderer = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset); renderer.PrintPdf();
@@ -82,50 +79,50 @@ public class Print_5126_L58ESAA_5498ESA_2022_OUTPUT : IPrint {
     /// (1..numberOfFormsPerPage), which is how each copy lands in its own slot on the template.
     /// </summary>
     private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage) {
-        var forms = new List<List<FieldData>>();
+        var pages = new List<List<FieldData>>();
         if (sameRecipientPerPage) {
-            foreach (var item in data) {
+            foreach (var recipient in data) {
                 var page = new List<FieldData>();
                 for (var i = 1; i <= numberOfFormsPerPage; i++) {
-                    foreach (var field in item) {
-                        var temp = field.Clone();
+                    foreach (var field in recipient) {
+                        var clone = field.Clone();
                         // Fields without "#" keep their name, so every slot shares them.
-                        if (temp.Name.Contains("#")) { 
-                            temp.Name += i;
+                        if (clone.Name.Contains("#")) { 
+                            clone.Name += i;
                         }
-                        page.Add(temp);
+                        page.Add(clone);
                     }
                 }
-                forms.Add(page);
+                pages.Add(page);
             }
         } else {
-            // The counter is the next slot number. After a full page it is set to 0, then the
+            // slot is the next slot number. After a full page it is set to 0, then the
             // increment below brings it back to 1. Example with 7 records and 3 per page: pages
             // hold 3, 3 and 1 records, with suffixes 1,2,3 | 1,2,3 | 1.
-            var counter = 1;
+            var slot = 1;
             List<FieldData> page = new List<FieldData>();
-            foreach (var item in data) {
-                foreach (var field in item) {
-                    var temp = field.Clone();
-                    if (temp.Name.Contains("#")) { 
-                        temp.Name += counter;
+            foreach (var recipient in data) {
+                foreach (var field in recipient) {
+                    var clone = field.Clone();
+                    if (clone.Name.Contains("#")) { 
+                        clone.Name += slot;
                     }
-                    page.Add(temp);
+                    page.Add(clone);
                 }
-                if (counter >= numberOfFormsPerPage) {
-                    forms.Add(page);
-                    counter = 0;
+                if (slot >= numberOfFormsPerPage) {
+                    pages.Add(page);
+                    slot = 0;
                     page = new List<FieldData>();
                 }
-                counter++;
+                slot++;
             }
             // Keeps the last partly filled page. It is empty only when the record count is an
             // exact multiple of the page size.
             if (page.Count > 0) {
-                forms.Add(page);
+                pages.Add(page);
             }
         }
-        return forms;
+        return pages;
     }	
  }
 }

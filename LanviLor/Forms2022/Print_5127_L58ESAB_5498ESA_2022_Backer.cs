@@ -10,7 +10,7 @@ namespace LanviLor.Forms2022 {
 /// Backer sheet for the 5127 layout. With 0 forms per page, each record gets its own page.
 /// </summary>
 [FormType("5498-ESA")]
-[FormYear((short)2022)]
+[FormYear(2022)]
 [Print("5127_L58ESAB-5498ESA-2022-Backer.pdf")]
 public class Print_5127_L58ESAB_5498ESA_2022_Backer : IPrint { 
 	public const string RESOURCE_NAME = "a949ffe8-ad73-4274-bd2d-1ac3443dc601";
@@ -20,28 +20,26 @@ public class Print_5127_L58ESAB_5498ESA_2022_Backer : IPrint {
 	public const int FORMS_PER_PAGE = 0;
 	public List<I_5498_ESA> ExtractOperableItems(List<object> objects) {
 		var type = typeof(I_5498_ESA);
-		var parms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_ESA)q).ToList();
-		return parms;
+		return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_ESA)q).ToList();
 	}	
 	public Stream PrintToPDF(List<object> forms, PrintParameters parameters) {
-		var parmss = ExtractOperableItems(forms);
-		if (parmss.Count == 0) {
+		var printableForms = ExtractOperableItems(forms);
+		if (printableForms.Count == 0) {
 			throw new Exception("No printable forms found");
 		}
-		var fields = new List<List<FieldData>>();
-		foreach (var formToPrint in parmss) {
-            var form_5498_ESA = formToPrint as _5498_ESA;
-			fields.Add(form_5498_ESA.ToFieldData());
+		var formsData = new List<List<FieldData>>();
+		foreach (var form in printableForms) {
+            formsData.Add((form as _5498_ESA).ToFieldData());
 		}
 		// With 0 slots, Recipient mode runs the inner loop zero times, so each record yields an
 		// empty field list (one blank backer page per record). Other kinds give one page per
-		// record, with "#" fields suffixed 1, because counter 1 >= 0 always holds.
-		var formToRender = FillFormsData(fields, 0, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-		var asm = System.Reflection.Assembly.GetExecutingAssembly();
-		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		// record, with "#" fields suffixed 1, because slot 1 >= 0 always holds.
+		var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
-		foreach (var formData in formToRender) {
-			generator.ApplyDataToPage(formData);
+		foreach (var page in pages) {
+			generator.ApplyDataToPage(page);
 		}
 		// Saved to a temp file, buffered into memory, then the file is deleted.
 		string outputFile = Path.GetTempFileName();
@@ -57,21 +55,20 @@ public class Print_5127_L58ESAB_5498ESA_2022_Backer : IPrint {
 	/// pre-printed offsets.
 	/// </summary>
 	public void Print(List<object> forms, PrintParameters parameters) {
-		var parmss = ExtractOperableItems(forms);
-		if (parmss.Count == 0) {
+		var printableForms = ExtractOperableItems(forms);
+		if (printableForms.Count == 0) {
 			throw new Exception("No printable forms found");
 		}
-		var fields = new List<List<FieldData>>();
-		foreach (var formToPrint in parmss) {
-            var form_5498_ESA = formToPrint as _5498_ESA;
-			fields.Add(form_5498_ESA.ToFieldData());
+		var formsData = new List<List<FieldData>>();
+		foreach (var form in printableForms) {
+            formsData.Add((form as _5498_ESA).ToFieldData());
 		}
-		var formToRender = FillFormsData(fields, 0, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-		var asm = System.Reflection.Assembly.GetExecutingAssembly();
-		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
-		foreach (var formData in formToRender) {
-			generator.ApplyDataToPage(formData);
+		foreach (var page in pages) {
+			generator.ApplyDataToPage(page);
 		}
 		var files = generator.SaveToFiles();
         var renderer = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset); renderer.PrintPdf();
@@ -80,48 +77,48 @@ public class Print_5127_L58ESAB_5498ESA_2022_Backer : IPrint {
     /// One field list per page. "#" field names take the slot index as a suffix.
     /// </summary>
     private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage) {
-        var forms = new List<List<FieldData>>();
+        var pages = new List<List<FieldData>>();
         if (sameRecipientPerPage) {
-            foreach (var item in data) {
+            foreach (var recipient in data) {
                 var page = new List<FieldData>();
                 for (var i = 1; i <= numberOfFormsPerPage; i++) {
-                    foreach (var field in item) {
-                        var temp = field.Clone();
-                        if (temp.Name.Contains("#")) { 
-                            temp.Name += i;
+                    foreach (var field in recipient) {
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#")) { 
+                            clone.Name += i;
                         }
-                        page.Add(temp);
+                        page.Add(clone);
                     }
                 }
-                forms.Add(page);
+                pages.Add(page);
             }
         } else {
-            var counter = 1;
+            var slot = 1;
             List<FieldData> page = new List<FieldData>();
-            foreach (var item in data) {
-                foreach (var field in item) {
-                    var temp = field.Clone();
-                    if (temp.Name.Contains("#")) { 
-                        temp.Name += counter;
+            foreach (var recipient in data) {
+                foreach (var field in recipient) {
+                    var clone = field.Clone();
+                    if (clone.Name.Contains("#")) { 
+                        clone.Name += slot;
                     }
-                    page.Add(temp);
+                    page.Add(clone);
                 }
                 // With numberOfFormsPerPage 0 this test is true for every record, so each page is
                 // closed immediately.
-                if (counter >= numberOfFormsPerPage) {
-                    forms.Add(page);
-                    counter = 0;
+                if (slot >= numberOfFormsPerPage) {
+                    pages.Add(page);
+                    slot = 0;
                     page = new List<FieldData>();
                 }
-                counter++;
+                slot++;
             }
             // Only non-empty pages are added here. With a page size of 0, the page is always empty
             // at this point.
             if (page.Count > 0) {
-                forms.Add(page);
+                pages.Add(page);
             }
         }
-        return forms;
+        return pages;
     }	
  }
 }

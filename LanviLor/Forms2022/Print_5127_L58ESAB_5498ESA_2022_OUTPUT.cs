@@ -11,7 +11,7 @@ namespace LanviLor.Forms2022 {
 /// sheet.
 /// </summary>
 [FormType("5498-ESA")]
-[FormYear((short)2022)]
+[FormYear(2022)]
 [Print("5127_L58ESAB-5498ESA-2022-OUTPUT.pdf")]
 public class Print_5127_L58ESAB_5498ESA_2022_OUTPUT : IPrint { 
 	public const string RESOURCE_NAME = "ca3268b9-a313-4793-8dce-e2037b1fa33c";
@@ -22,28 +22,26 @@ public class Print_5127_L58ESAB_5498ESA_2022_OUTPUT : IPrint {
 	public List<I_5498_ESA> ExtractOperableItems(List<object> objects) {
 		var type = typeof(I_5498_ESA);
 		// Objects that are not I_5498_ESA are skipped without error.
-		var parms = objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_ESA)q).ToList();
-		return parms;
+		return objects.Where(q => type.IsAssignableFrom(q.GetType())).Select(q => (I_5498_ESA)q).ToList();
 	}	
 	public Stream PrintToPDF(List<object> forms, PrintParameters parameters) {
-		var parmss = ExtractOperableItems(forms);
+		var printableForms = ExtractOperableItems(forms);
 		// No matching records raises an exception instead of returning an empty document.
-		if (parmss.Count == 0) {
+		if (printableForms.Count == 0) {
 			throw new Exception("No printable forms found");
 		}
-		var fields = new List<List<FieldData>>();
-		foreach (var formToPrint in parmss) {
-            var form_5498_ESA = formToPrint as _5498_ESA;
-			fields.Add(form_5498_ESA.ToFieldData());
+		var formsData = new List<List<FieldData>>();
+		foreach (var form in printableForms) {
+            formsData.Add((form as _5498_ESA).ToFieldData());
 		}
 		// The Recipient kind fills all three slots on a page with the same record; other kinds
 		// pack consecutive records.
-		var formToRender = FillFormsData(fields, 3, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-		var asm = System.Reflection.Assembly.GetExecutingAssembly();
-		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
-		foreach (var formData in formToRender) {
-			generator.ApplyDataToPage(formData);
+		foreach (var page in pages) {
+			generator.ApplyDataToPage(page);
 		}
 		// The PDF is saved to a temp file, copied into memory, and the file is removed before the
 		// stream is returned.
@@ -55,21 +53,20 @@ public class Print_5127_L58ESAB_5498ESA_2022_OUTPUT : IPrint {
         return ms;
 	}
 	public void Print(List<object> forms, PrintParameters parameters) {
-		var parmss = ExtractOperableItems(forms);
-		if (parmss.Count == 0) {
+		var printableForms = ExtractOperableItems(forms);
+		if (printableForms.Count == 0) {
 			throw new Exception("No printable forms found");
 		}
-		var fields = new List<List<FieldData>>();
-		foreach (var formToPrint in parmss) {
-            var form_5498_ESA = formToPrint as _5498_ESA;
-			fields.Add(form_5498_ESA.ToFieldData());
+		var formsData = new List<List<FieldData>>();
+		foreach (var form in printableForms) {
+            formsData.Add((form as _5498_ESA).ToFieldData());
 		}
-		var formToRender = FillFormsData(fields, 3, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
-		var asm = System.Reflection.Assembly.GetExecutingAssembly();
-		var stream = asm.GetManifestResourceStream(RESOURCE_NAME);
+		var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Recipient);
+		var assembly = System.Reflection.Assembly.GetExecutingAssembly();
+		var stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
 		var generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Transmittal);
-		foreach (var formData in formToRender) {
-			generator.ApplyDataToPage(formData);
+		foreach (var page in pages) {
+			generator.ApplyDataToPage(page);
 		}
 		var files = generator.SaveToFiles();
         var renderer = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset); renderer.PrintPdf();
@@ -79,47 +76,47 @@ public class Print_5127_L58ESAB_5498ESA_2022_OUTPUT : IPrint {
     /// field for that slot is filled.
     /// </summary>
     private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage) {
-        var forms = new List<List<FieldData>>();
+        var pages = new List<List<FieldData>>();
         if (sameRecipientPerPage) {
-            foreach (var item in data) {
+            foreach (var recipient in data) {
                 var page = new List<FieldData>();
                 for (var i = 1; i <= numberOfFormsPerPage; i++) {
-                    foreach (var field in item) {
-                        var temp = field.Clone();
-                        if (temp.Name.Contains("#")) { 
-                            temp.Name += i;
+                    foreach (var field in recipient) {
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#")) { 
+                            clone.Name += i;
                         }
-                        page.Add(temp);
+                        page.Add(clone);
                     }
                 }
-                forms.Add(page);
+                pages.Add(page);
             }
         } else {
             // The slot number runs 1..3. The reset to 0 is followed by the increment, so a new
             // page starts at 1. Example: 4 records give pages of 3 and 1.
-            var counter = 1;
+            var slot = 1;
             List<FieldData> page = new List<FieldData>();
-            foreach (var item in data) {
-                foreach (var field in item) {
-                    var temp = field.Clone();
-                    if (temp.Name.Contains("#")) { 
-                        temp.Name += counter;
+            foreach (var recipient in data) {
+                foreach (var field in recipient) {
+                    var clone = field.Clone();
+                    if (clone.Name.Contains("#")) { 
+                        clone.Name += slot;
                     }
-                    page.Add(temp);
+                    page.Add(clone);
                 }
-                if (counter >= numberOfFormsPerPage) {
-                    forms.Add(page);
-                    counter = 0;
+                if (slot >= numberOfFormsPerPage) {
+                    pages.Add(page);
+                    slot = 0;
                     page = new List<FieldData>();
                 }
-                counter++;
+                slot++;
             }
             // Adds the remainder page, if any records are left over.
             if (page.Count > 0) {
-                forms.Add(page);
+                pages.Add(page);
             }
         }
-        return forms;
+        return pages;
     }	
  }
 }
