@@ -4,13 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Text.RegularExpressions;
 using FireFormInterfaces;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
 
-// Writes one template per printer class into templates/ (a numbered part's own while it has one),
-// named as its [Print] attribute: a Letter page with the form's name, and per slot a labelled box with an AcroForm text
+// Writes one template per printer class into templates/, named as its [Print]
+// attribute: a Letter page with the form's name, and per slot a labelled box with an AcroForm text
 // field for each field that the form's ToFieldData names ("Name#1", "Name#2" ...). Backer layouts
 // (FORMS_PER_PAGE 0) carry no fields. Templates.props lists them for the build under RESOURCE_NAME.
 namespace Generator
@@ -21,22 +20,17 @@ namespace Generator
         {
             string root = FindRoot();
             Assembly plugin = typeof(RalriTo.Forms2022.FormFields).Assembly;
-            string[] sources = Directory.GetFiles(root, "*.cs", SearchOption.AllDirectories)
-                .Where(f => Regex.IsMatch(Path.GetRelativePath(root, f), @"^(0\d\d_|LanviLor)")).ToArray();
             StringBuilder props = new StringBuilder("<Project>\n  <ItemGroup>\n");
             foreach (Type printer in plugin.GetTypes().Where(t => t.GetCustomAttribute<PrintAttribute>() != null).OrderBy(t => t.Name))
             {
-                string source = sources.First(f => Regex.IsMatch(File.ReadAllText(f), @"\bclass\s+" + printer.Name + @"\b"));
-                string part = Path.GetRelativePath(root, source).Split(Path.DirectorySeparatorChar)[0];
-                string folder = part.StartsWith("0") ? part + "/templates" : "templates";
                 string templateName = printer.GetCustomAttribute<PrintAttribute>().TemplateName;
                 string formType = printer.GetCustomAttribute<FormTypeAttribute>().FormType;
                 string resourceName = (string)printer.GetField("RESOURCE_NAME").GetValue(null);
                 int slots = (int)printer.GetField("FORMS_PER_PAGE").GetValue(null);
                 Type data = Example.Program.DataClass(formType);
                 List<FieldData> fields = (List<FieldData>)data.GetMethod("ToFieldData").Invoke(Activator.CreateInstance(data), null);
-                string relative = folder + "/" + templateName;
-                Directory.CreateDirectory(Path.Combine(root, folder));
+                string relative = "templates/" + templateName;
+                Directory.CreateDirectory(Path.Combine(root, "templates"));
                 File.WriteAllBytes(Path.Combine(root, relative), Template(formType + "  " + templateName, fields.Select(f => f.Name).ToList(), slots));
                 props.Append("    <EmbeddedResource Include=\"" + relative + "\" LogicalName=\"" + resourceName + "\" />\n");
                 Console.WriteLine(relative);
