@@ -13,7 +13,7 @@ namespace LanviLor.Forms2022
     /// Class registered as the 1099-LTC 2022 recipient-copy layout, filling the embedded template
     /// with up to three returns per page.
     /// </summary>
-    [FormType("1099-LTC"), FormYear((short)2022), Print("5190_LLTCA-1099LTC-2022-OUTPUT.pdf")]
+    [FormType("1099-LTC"), FormYear(2022), Print("5190_LLTCA-1099LTC-2022-OUTPUT.pdf")]
     public class Print_5190_LLTCA_1099LTC_2022_OUTPUT : IPrint
     {
         public const string RESOURCE_NAME = "4f71ed1f-ff5c-4cb1-b14d-1376d55835ae";
@@ -30,82 +30,79 @@ namespace LanviLor.Forms2022
         /// </summary>
         public List<I_1099_LTC> ExtractOperableItems(List<object> objects)
         {
-            var d = typeof(I_1099_LTC);
-            var data = objects.Where(q => d.IsAssignableFrom(q.GetType())).Select(q => (I_1099_LTC)q).ToList();
-            return data;
+            var formType = typeof(I_1099_LTC);
+            return objects.Where(q => formType.IsAssignableFrom(q.GetType())).Select(q => (I_1099_LTC)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-            var data = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
 
-            if (data.Count == 0)
+            if (printableForms.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
-            List<List<FieldData>> finalData = new List<List<FieldData>>();
-            foreach (I_1099_LTC obj in data)
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
+            foreach (I_1099_LTC form in printableForms)
             {
                 // Only _1099_LTC instances can be filled. Any other I_1099_LTC implementation
                 // gives null here, and ToFieldData then throws.
-                _1099_LTC internalData = obj as _1099_LTC;
-                finalData.Add(internalData.ToFieldData());
+                formsData.Add((form as _1099_LTC).ToFieldData());
             }
             // Original copies repeat each return in every slot of its own page. Other kinds pack
             // different returns into the slots.
-            List<List<FieldData>> fieldMatrix = FillFormsData(finalData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Original);
+            List<List<FieldData>> pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Original);
 
 
-            var a = Assembly.GetExecutingAssembly();
+            var assembly = Assembly.GetExecutingAssembly();
             // GetManifestResourceStream returns null when no resource has this name, so the name
             // must match the embedded template.
-            Stream stream = a.GetManifestResourceStream(RESOURCE_NAME);
+            Stream stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             Generate generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Centered);
-            foreach (var page in fieldMatrix)
+            foreach (var page in pages)
             {
                 generator.ApplyDataToPage(page);
             }
             // Generate saves to a path, so the PDF goes through a temp file that is read fully
             // into memory and then deleted.
-            var file = Path.GetTempFileName();
-            generator.Save(file);
-            var rtn = new MemoryStream(File.ReadAllBytes(file));
+            var tempFile = Path.GetTempFileName();
+            generator.Save(tempFile);
+            var outputStream = new MemoryStream(File.ReadAllBytes(tempFile));
             // Rewound so the caller reads from the first byte.
-            rtn.Position = 0;
-            File.Delete(file);
-            return rtn;
+            outputStream.Position = 0;
+            File.Delete(tempFile);
+            return outputStream;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
         {
-            var data = ExtractOperableItems(forms);
+            var printableForms = ExtractOperableItems(forms);
 
-            if (data.Count == 0)
+            if (printableForms.Count == 0)
             {
                 throw new Exception("No printable forms found");
             }
 
-            List<List<FieldData>> finalData = new List<List<FieldData>>();
-            foreach (I_1099_LTC obj in data)
+            List<List<FieldData>> formsData = new List<List<FieldData>>();
+            foreach (I_1099_LTC form in printableForms)
             {
-                _1099_LTC internalData = obj as _1099_LTC;
-                finalData.Add(internalData.ToFieldData());
+                formsData.Add((form as _1099_LTC).ToFieldData());
             }
-            List<List<FieldData>> fieldMatrix = FillFormsData(finalData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Original);
+            List<List<FieldData>> pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Original);
 
 
-            var a = Assembly.GetExecutingAssembly();
-            Stream stream = a.GetManifestResourceStream(RESOURCE_NAME);
+            var assembly = Assembly.GetExecutingAssembly();
+            Stream stream = assembly.GetManifestResourceStream(RESOURCE_NAME);
             Generate generator = new Generate(stream, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Centered);
-            foreach (var page in fieldMatrix)
+            foreach (var page in pages)
             {
                 generator.ApplyDataToPage(page);
             }
             var pdfFiles = generator.SaveToFiles();
             // The offsets shift and scale the output to line up with pre-printed paper.
-            Render printer = new Render(pdfFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            printer.PrintPdf();
+            Render render = new Render(pdfFiles, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
 
 
@@ -119,12 +116,12 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> finalData = new List<List<FieldData>>();
             if (sameRecipientPerPage)
             {
-                foreach (List<FieldData> pageOfData in data)
+                foreach (List<FieldData> recipient in data)
                 {
                     List<FieldData> pageData = new List<FieldData>();
                     for (int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (FieldData field in pageOfData)
+                        foreach (FieldData field in recipient)
                         {
                             // Each field is cloned so that renaming it never alters the caller's
                             // list or another slot's copy.
@@ -139,26 +136,26 @@ namespace LanviLor.Forms2022
             }
             else
             {
-                int pageCounter = 1;
+                int slot = 1;
                 List<FieldData> pageData = new List<FieldData>();
-                foreach (List<FieldData> pageOfData in data)
+                foreach (List<FieldData> recipient in data)
                 {
-                    foreach (FieldData field in pageOfData)
+                    foreach (FieldData field in recipient)
                     {
                         var clonedField = field.Clone();
                         if (clonedField.Name.Contains("#"))
-                            clonedField.Name += pageCounter;
+                            clonedField.Name += slot;
                         pageData.Add(clonedField);
                     }
-                    if (pageCounter >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         finalData.Add(pageData);
                         // The counter is set to 0 and then incremented below, so the next page
                         // starts at slot 1.
-                        pageCounter = 0;
+                        slot = 0;
                         pageData = new List<FieldData>();
                     }
-                    pageCounter++;
+                    slot++;
                 }
                 // A last page that is only partly filled is still emitted.
                 if (pageData.Count > 0)

@@ -28,38 +28,36 @@ namespace LanviLor.Forms2022
         public List<FireFormInterfaces.Forms2022.I_1099_LTC> ExtractOperableItems(List<object> objects)
         {
             var type = typeof(FireFormInterfaces.Forms2022.I_1099_LTC);
-            var ofType = objects.Where(q => type.IsAssignableFrom(q.GetType()))
-            .Select(q => (FireFormInterfaces.Forms2022.I_1099_LTC)q);
-            return ofType.ToList();
+            return objects.Where(q => type.IsAssignableFrom(q.GetType()))
+            .Select(q => (FireFormInterfaces.Forms2022.I_1099_LTC)q).ToList();
         }
 
         public Stream PrintToPDF(List<object> forms, PrintParameters parameters)
         {
-            var operableForms = ExtractOperableItems(forms);
-            if (operableForms.Count == 0)
+            var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0)
                 throw new Exception("No printable forms found");
 
-            var dataBundles = new List<List<FieldData>>();
+            var formsData = new List<List<FieldData>>();
 
-            foreach (var form in operableForms)
+            foreach (var form in printableForms)
             {
-                RalriTo.Forms2022._1099_LTC f = form as RalriTo.Forms2022._1099_LTC;
-                dataBundles.Add(f.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_LTC).ToFieldData());
             }
             // Each inner list is one page's field data, grouped by FORMS_PER_PAGE.
-            var formsToPrint = FillFormsData(dataBundles, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
             var assembly = Assembly.GetExecutingAssembly();
            
             var pdfTemplate = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate p = new Generate(pdfTemplate, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Form));
-            foreach (var form in formsToPrint)
+            Generate generator = new Generate(pdfTemplate, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Form));
+            foreach (var page in pages)
             {
-                p.ApplyDataToPage(form);
+                generator.ApplyDataToPage(page);
             }
             // The generator saves to a path, so the PDF goes through a temporary file whose bytes
             // are copied into memory before the file is deleted.
             string tempFile = Path.GetTempFileName();
-            p.Save(tempFile);
+            generator.Save(tempFile);
             var returnStream = new MemoryStream(File.ReadAllBytes(tempFile));
             // Rewound so the caller reads from the start.
             returnStream.Position = 0;
@@ -69,27 +67,26 @@ namespace LanviLor.Forms2022
 
         public void Print(List<object> forms, PrintParameters parameters)
         {
-            var operableForms = ExtractOperableItems(forms);
-            if (operableForms.Count == 0)
+            var printableForms = ExtractOperableItems(forms);
+            if (printableForms.Count == 0)
                 throw new Exception("No printable forms found");
 
-            var dataBundles = new List<List<FieldData>>();
+            var formsData = new List<List<FieldData>>();
 
-            foreach (var form in operableForms)
+            foreach (var form in printableForms)
             {
-                RalriTo.Forms2022._1099_LTC f = form as RalriTo.Forms2022._1099_LTC;
-                dataBundles.Add(f.ToFieldData());
+                formsData.Add((form as RalriTo.Forms2022._1099_LTC).ToFieldData());
             }
-            var formsToPrint = FillFormsData(dataBundles, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
+            var pages = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.SameRecipientPerPage);
             var assembly = Assembly.GetExecutingAssembly();
            
             var pdfTemplate = assembly.GetManifestResourceStream(RESOURCE_NAME);
-            Generate p = new Generate(pdfTemplate, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Form));
-            foreach (var form in formsToPrint)
+            Generate generator = new Generate(pdfTemplate, parameters.IsDraft, (parameters.PrintType == PrintParameters.PrintTypeEnum.Form));
+            foreach (var page in pages)
             {
-                p.ApplyDataToPage(form);
+                generator.ApplyDataToPage(page);
             }
-            var filenames = p.SaveToFiles();
+            var filenames = generator.SaveToFiles();
             Render render = new Render(filenames, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             render.PrintPdf();
         
@@ -102,65 +99,65 @@ namespace LanviLor.Forms2022
         /// </summary>
         private List<List<FieldData>> FillFormsData(List<List<FieldData>> data, int numberOfFormsPerPage, bool sameRecipientPerPage)
         {
-            List<List<FieldData>> formsToPrint = new List<List<FieldData>>();
+            List<List<FieldData>> pages = new List<List<FieldData>>();
             // Same-recipient mode gives each form its own page, repeated in every slot; with 3 per
             // page, "Box#" becomes "Box#1", "Box#2" and "Box#3".
             if (sameRecipientPerPage)
             {
-                foreach (var r in data)
+                foreach (var recipient in data)
                 {
-                    var formInstances = new List<FieldData>();
+                    var page = new List<FieldData>();
                     for(int i = 1; i <= numberOfFormsPerPage; i++)
                     {
-                        foreach (var d in r)
+                        foreach (var field in recipient)
                         {
                             // Fields are cloned so renaming never alters the caller's field data
                             // or another slot's copy.
-                            var c = d.Clone();
-                            if (c.Name.Contains("#"))
+                            var clone = field.Clone();
+                            if (clone.Name.Contains("#"))
                             {
-                                c.Name = c.Name + i;
+                                clone.Name = clone.Name + i;
                             }
-                            formInstances.Add(c);   
+                            page.Add(clone);   
                         }  
                     }
-                    formsToPrint.Add(formInstances);
+                    pages.Add(page);
                 }
             }
             else
             {
                 // The counter runs 1..numberOfFormsPerPage; after a full page it drops to 0 and
                 // the increment below brings it back to 1.
-                int counter = 1;
-                var formInstances = new List<FieldData>();
-                foreach(var r in data)
+                int slot = 1;
+                var page = new List<FieldData>();
+                foreach(var recipient in data)
                 {
-                    foreach(var d in r)
+                    foreach(var field in recipient)
                     {
-                        var c = d.Clone();
-                        if(c.Name.Contains("#"))
+                        var clone = field.Clone();
+                        if(clone.Name.Contains("#"))
                         {
-                            c.Name = c.Name + counter;
+                            clone.Name = clone.Name + slot;
                         }
-                        formInstances.Add(c); 
+                        page.Add(clone); 
                     }
                     // With 3 per page, 7 forms give pages of 3, 3 and 1, the last page using only
                     // slot 1.
-                    if(counter >= numberOfFormsPerPage)
+                    if(slot >= numberOfFormsPerPage)
                     {
-                        formsToPrint.Add(formInstances);
-                        counter = 0;
-                        formInstances = new List<FieldData>();
+                        pages.Add(page);
+                        slot = 0;
+                        page = new List<FieldData>();
                     }
-                    counter++;
+                    slot++;
                 }
                 // Flushes the last, partly filled page; an empty input yields no pages.
-                if(formInstances.Count > 0)
+                if(page.Count > 0)
                 {
-                    formsToPrint.Add(formInstances);
+                    pages.Add(page);
                 }
             }
-            return formsToPrint;
+            return pages;
         }
     }
 }
