@@ -40,8 +40,7 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 
 
@@ -49,26 +48,26 @@ namespace LanviLor.Forms2022
   // 1.
   var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
-            var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+            var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
             foreach (var page in pagesOfData)
             {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
              // The generator only saves to a path, so the bytes are copied into memory and the
              // temp file is removed before returning.
              var fileName = Path.GetTempFileName();
             
-            gen.Save(fileName);
-            var res = new MemoryStream(File.ReadAllBytes(fileName));
+            generator.Save(fileName);
+            var outputStream = new MemoryStream(File.ReadAllBytes(fileName));
             // Resets the position so callers read the stream from the start.
-            res.Position = 0;
+            outputStream.Position = 0;
 
             File.Delete(fileName);
-            return res;
+            return outputStream;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
@@ -80,24 +79,23 @@ if (printableForms.Count == 0)
 var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 // Builds the same page data as PrintToPDF, so printing and exporting stay consistent.
 var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
 
- var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+ var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
 foreach (var page in pagesOfData)
          {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
 
-var files = gen.SaveToFiles();
+var files = generator.SaveToFiles();
 // The preprinted offsets move the fields so they align with forms already on the paper.
 var render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
 render.PrintPdf();
@@ -118,12 +116,12 @@ render.PrintPdf();
  var pageRecipient = new List<FieldData>();
                     for (var i = 1; i <= numberOfFormsPerPage; i++)
                     {
-foreach(var rec in recipient)
+foreach(var field in recipient)
  {
- var pcopy = rec.Clone();
-  if (pcopy.Name.Contains("#"))
-                                pcopy.Name += i;
- pageRecipient.Add(pcopy);
+ var clone = field.Clone();
+  if (clone.Name.Contains("#"))
+                                clone.Name += i;
+ pageRecipient.Add(clone);
 }
 }
 res.Add(pageRecipient);
@@ -131,29 +129,29 @@ res.Add(pageRecipient);
 }
 else
             {
-                var idx = 1;
+                var slot = 1;
                 var pageData = new List<FieldData>();
                 foreach (var recipient in data)
                 {
-                    foreach (var fd in recipient)
+                    foreach (var field in recipient)
                     {
-                        var pcopy = fd.Clone();
-                        if (pcopy.Name.Contains("#"))
-                            pcopy.Name += idx;
-                        pageData.Add(pcopy);
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#"))
+                            clone.Name += slot;
+                        pageData.Add(clone);
                     }
 
                     // With FORMS_PER_PAGE = 1 this check is true for every recipient, so each
                     // recipient gets its own page.
-                    if (idx >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         res.Add(pageData);
                         // Set to 0 so that the increment below restarts the next page at slot 1.
-                        idx = 0;
+                        slot = 0;
                         pageData = new List<FieldData>();
                     }
 
-                    idx++;
+                    slot++;
                 }
 
                 // Adds any trailing page that was not completed.

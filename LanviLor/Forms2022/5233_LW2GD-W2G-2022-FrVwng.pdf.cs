@@ -39,34 +39,33 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 
 
   // With one form per page, each recipient fills one page whether or not CopyB is set.
   var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
-            var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+            var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
             foreach (var page in pagesOfData)
             {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
              // Generate writes to disk, so the output takes a round trip through a temp file that
              // is deleted once its bytes are in memory.
              var fileName = Path.GetTempFileName();
             
-            gen.Save(fileName);
-            var res = new MemoryStream(File.ReadAllBytes(fileName));
+            generator.Save(fileName);
+            var outputStream = new MemoryStream(File.ReadAllBytes(fileName));
             // Resets the position so the returned stream reads from the beginning.
-            res.Position = 0;
+            outputStream.Position = 0;
 
             File.Delete(fileName);
-            return res;
+            return outputStream;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
@@ -78,24 +77,23 @@ if (printableForms.Count == 0)
 var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 // Uses the same paging as PrintToPDF, so printed and exported output match.
 var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
 
- var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+ var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
 foreach (var page in pagesOfData)
          {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
 
-var files = gen.SaveToFiles();
+var files = generator.SaveToFiles();
 // The offsets adjust placement to fit paper that has the form already printed on it.
 var render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
 render.PrintPdf();
@@ -116,12 +114,12 @@ render.PrintPdf();
  var pageRecipient = new List<FieldData>();
                     for (var i = 1; i <= numberOfFormsPerPage; i++)
                     {
-foreach(var rec in recipient)
+foreach(var field in recipient)
  {
- var pcopy = rec.Clone();
-  if (pcopy.Name.Contains("#"))
-                                pcopy.Name += i;
- pageRecipient.Add(pcopy);
+ var clone = field.Clone();
+  if (clone.Name.Contains("#"))
+                                clone.Name += i;
+ pageRecipient.Add(clone);
 }
 }
 res.Add(pageRecipient);
@@ -129,29 +127,29 @@ res.Add(pageRecipient);
 }
 else
             {
-                var idx = 1;
+                var slot = 1;
                 var pageData = new List<FieldData>();
                 foreach (var recipient in data)
                 {
-                    foreach (var fd in recipient)
+                    foreach (var field in recipient)
                     {
-                        var pcopy = fd.Clone();
-                        if (pcopy.Name.Contains("#"))
-                            pcopy.Name += idx;
-                        pageData.Add(pcopy);
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#"))
+                            clone.Name += slot;
+                        pageData.Add(clone);
                     }
 
                     // With one slot per page this check is always true, so every recipient becomes
                     // a separate page.
-                    if (idx >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         res.Add(pageData);
                         // Reset to 0 so that after the increment the next page starts at slot 1.
-                        idx = 0;
+                        slot = 0;
                         pageData = new List<FieldData>();
                     }
 
-                    idx++;
+                    slot++;
                 }
 
                 // Keeps a last page that ended before all its slots were filled.

@@ -39,8 +39,7 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 
 
@@ -48,26 +47,26 @@ namespace LanviLor.Forms2022
   // share a page.
   var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
-            var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+            var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
             foreach (var page in pagesOfData)
             {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
              // The generator saves to a path, so the PDF goes through a temp file that is deleted
              // after its bytes are copied into memory.
              var fileName = Path.GetTempFileName();
             
-            gen.Save(fileName);
-            var res = new MemoryStream(File.ReadAllBytes(fileName));
+            generator.Save(fileName);
+            var outputStream = new MemoryStream(File.ReadAllBytes(fileName));
             // Rewinds the stream so the caller starts reading at byte 0.
-            res.Position = 0;
+            outputStream.Position = 0;
 
             File.Delete(fileName);
-            return res;
+            return outputStream;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
@@ -79,24 +78,23 @@ if (printableForms.Count == 0)
 var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 // Uses paging identical to PrintToPDF, so the printed result matches the PDF.
 var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
 
- var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+ var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
 foreach (var page in pagesOfData)
          {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
 
-var files = gen.SaveToFiles();
+var files = generator.SaveToFiles();
 // The preprinted offsets shift the fields to line up with the pre-printed form on the paper.
 var render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
 render.PrintPdf();
@@ -117,12 +115,12 @@ render.PrintPdf();
  var pageRecipient = new List<FieldData>();
                     for (var i = 1; i <= numberOfFormsPerPage; i++)
                     {
-foreach(var rec in recipient)
+foreach(var field in recipient)
  {
- var pcopy = rec.Clone();
-  if (pcopy.Name.Contains("#"))
-                                pcopy.Name += i;
- pageRecipient.Add(pcopy);
+ var clone = field.Clone();
+  if (clone.Name.Contains("#"))
+                                clone.Name += i;
+ pageRecipient.Add(clone);
 }
 }
 res.Add(pageRecipient);
@@ -130,29 +128,29 @@ res.Add(pageRecipient);
 }
 else
             {
-                var idx = 1;
+                var slot = 1;
                 var pageData = new List<FieldData>();
                 foreach (var recipient in data)
                 {
-                    foreach (var fd in recipient)
+                    foreach (var field in recipient)
                     {
-                        var pcopy = fd.Clone();
-                        if (pcopy.Name.Contains("#"))
-                            pcopy.Name += idx;
-                        pageData.Add(pcopy);
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#"))
+                            clone.Name += slot;
+                        pageData.Add(clone);
                     }
 
                     // Five recipients at two per page give three pages: A and B, then C and D,
                     // then E alone in slot 1.
-                    if (idx >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         res.Add(pageData);
                         // Set to 0 so that the following increment starts the next page at slot 1.
-                        idx = 0;
+                        slot = 0;
                         pageData = new List<FieldData>();
                     }
 
-                    idx++;
+                    slot++;
                 }
 
                 // Adds a trailing page that is only half full.

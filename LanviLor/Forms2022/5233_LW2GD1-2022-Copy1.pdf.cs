@@ -41,8 +41,7 @@ namespace LanviLor.Forms2022
             var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 
 
@@ -50,26 +49,26 @@ namespace LanviLor.Forms2022
   // recipients are packed two to a page.
   var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
-            var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+            var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
             foreach (var page in pagesOfData)
             {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
              // The generator writes to a file, so the result is saved to a temp file, read back
              // into memory and then deleted. The caller gets a stream that no file depends on.
              var fileName = Path.GetTempFileName();
             
-            gen.Save(fileName);
-            var res = new MemoryStream(File.ReadAllBytes(fileName));
+            generator.Save(fileName);
+            var outputStream = new MemoryStream(File.ReadAllBytes(fileName));
             // Rewinds the stream so the caller reads it from the first byte.
-            res.Position = 0;
+            outputStream.Position = 0;
 
             File.Delete(fileName);
-            return res;
+            return outputStream;
         }
 
         public void Print(List<object> forms, PrintParameters parameters)
@@ -81,24 +80,23 @@ if (printableForms.Count == 0)
 var formsData = new List<List<FieldData>>();
             foreach (var form in printableForms)
             {
-                W_2G pForm = form as W_2G;
-                formsData.Add(pForm.ToFieldData());
+                formsData.Add((form as W_2G).ToFieldData());
             }
 // The paging rules match PrintToPDF, so printed output and PDF output have the same layout.
 var pagesOfData = FillFormsData(formsData, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.CopyB);
 
 
- var asm = Assembly.GetExecutingAssembly();
-            var pdfStream = asm.GetManifestResourceStream(RESOURCE_NAME);
-            var gen = new Generate(pdfStream, parameters.IsDraft,
+ var assembly = Assembly.GetExecutingAssembly();
+            var pdfStream = assembly.GetManifestResourceStream(RESOURCE_NAME);
+            var generator = new Generate(pdfStream, parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.Printing);
 foreach (var page in pagesOfData)
          {
-gen.ApplyDataToPage(page);
+generator.ApplyDataToPage(page);
 }
 
 
-var files = gen.SaveToFiles();
+var files = generator.SaveToFiles();
 // The preprinted offsets shift the output to line up with forms already printed on the paper.
 var render = new Render(files, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
 render.PrintPdf();
@@ -119,12 +117,12 @@ render.PrintPdf();
  var pageRecipient = new List<FieldData>();
                     for (var i = 1; i <= numberOfFormsPerPage; i++)
                     {
-foreach(var rec in recipient)
+foreach(var field in recipient)
  {
- var pcopy = rec.Clone();
-  if (pcopy.Name.Contains("#"))
-                                pcopy.Name += i;
- pageRecipient.Add(pcopy);
+ var clone = field.Clone();
+  if (clone.Name.Contains("#"))
+                                clone.Name += i;
+ pageRecipient.Add(clone);
 }
 }
 res.Add(pageRecipient);
@@ -132,29 +130,29 @@ res.Add(pageRecipient);
 }
 else
             {
-                var idx = 1;
+                var slot = 1;
                 var pageData = new List<FieldData>();
                 foreach (var recipient in data)
                 {
-                    foreach (var fd in recipient)
+                    foreach (var field in recipient)
                     {
-                        var pcopy = fd.Clone();
-                        if (pcopy.Name.Contains("#"))
-                            pcopy.Name += idx;
-                        pageData.Add(pcopy);
+                        var clone = field.Clone();
+                        if (clone.Name.Contains("#"))
+                            clone.Name += slot;
+                        pageData.Add(clone);
                     }
 
                     // With 2 per page and recipients A, B, C: page 1 holds A in slot 1 and B in
                     // slot 2, and page 2 holds C alone in slot 1.
-                    if (idx >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         res.Add(pageData);
-                        // Resets to 0 because the idx++ below brings the next page back to slot 1.
-                        idx = 0;
+                        // Resets to 0 because the slot++ below brings the next page back to slot 1.
+                        slot = 0;
                         pageData = new List<FieldData>();
                     }
 
-                    idx++;
+                    slot++;
                 }
 
                 // Emits a final page that is only partly filled.

@@ -61,8 +61,8 @@ namespace LanviLor.Forms2022
 			// The last two arguments turn on draft output and image output.
 			var generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
 
-			foreach (var recipientForm in allDataFormatted)
-				generator.ApplyDataToPage(recipientForm);
+			foreach (var page in allDataFormatted)
+				generator.ApplyDataToPage(page);
 
 			//Save in a temp location and return as a stream.
 			var tempName = Path.GetTempFileName();
@@ -100,8 +100,8 @@ namespace LanviLor.Forms2022
 
 			var generator = new Generate(resource, parameters.IsDraft, parameters.PrintType == PrintParameters.PrintTypeEnum.Image);
 
-			foreach (var recipientForm in allDataFormatted)
-				generator.ApplyDataToPage(recipientForm);
+			foreach (var page in allDataFormatted)
+				generator.ApplyDataToPage(page);
 
 			//Save in a temp location and then save the file paths for the Render
 			var files = generator.SaveToFiles();
@@ -141,7 +141,7 @@ namespace LanviLor.Forms2022
 				return result;
 			}
 
-			var counter = 1;
+			var slot = 1;
 			var page = new List<FieldData>();
 			foreach (var recipient in data)
 			{
@@ -149,20 +149,20 @@ namespace LanviLor.Forms2022
 				{
 					var clone = fd.Clone();
 					if (clone.Name.Contains("#"))
-						clone.Name += counter;
+						clone.Name += slot;
 					page.Add(clone);
 				}
 
 				// With 2 per page and 3 statements, this gives pages [1,2] and [3], and the third
 				// statement reuses slot 1.
-				if (counter < numberOfFormsPerPage)
+				if (slot < numberOfFormsPerPage)
 				{
-					counter++;
+					slot++;
 					continue;
 				}
 
 				result.Add(page);
-				counter = 1;
+				slot = 1;
 				page = new List<FieldData>();
 			}
 
