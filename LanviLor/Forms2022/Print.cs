@@ -63,7 +63,7 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> filledData = FillFormsData(formsFieldDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy_A);
 
             // Create the PDF
-            Generate pdfCreator = new Generate(
+            Generate generator = new Generate(
                 System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME),
                 parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.CorrectedRECIPIENT
@@ -72,13 +72,13 @@ namespace LanviLor.Forms2022
             // Print every set of data
             foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
 
             // Save writes to a path, so the document goes through a temporary file and is read
             // back into memory before the file is deleted.
             string tempFileName = Path.GetTempFileName();
-            pdfCreator.Save(tempFileName);
+            generator.Save(tempFileName);
 
             var result = new MemoryStream(File.ReadAllBytes(tempFileName));
             // The MemoryStream built from a byte array already starts at position 0; this makes
@@ -114,7 +114,7 @@ namespace LanviLor.Forms2022
             List<List<FieldData>> filledData = FillFormsData(formsFieldDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy_A);
 
             // Create the PDF
-            Generate pdfCreator = new Generate(
+            Generate generator = new Generate(
                 System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME),
                 parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.CorrectedRECIPIENT
@@ -123,12 +123,12 @@ namespace LanviLor.Forms2022
             // Print every set of data
             foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
 
             // The filled pages go to the printer as files here, rather than as one in-memory
             // document as in PrintToPDF.
-            List<string> fileNames = pdfCreator.SaveToFiles();
+            List<string> fileNames = generator.SaveToFiles();
 
             // The pre-printed offsets are passed straight to the renderer to line up output with
             // pre-printed stock.
@@ -268,7 +268,7 @@ namespace LanviLor.Forms2022
 
             List<List<FieldData>> filledData = FillFormsData(formsFieldDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy_A);
 
-            Generate pdfCreator = new Generate(
+            Generate generator = new Generate(
                 System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME),
                 parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.CorrectedRECIPIENT
@@ -276,13 +276,13 @@ namespace LanviLor.Forms2022
 
             foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
 
             // Save writes to a path, so the document goes through a temporary file and is read
             // back into memory before the file is deleted.
             string tempFileName = Path.GetTempFileName();
-            pdfCreator.Save(tempFileName);
+            generator.Save(tempFileName);
 
             var result = new MemoryStream(File.ReadAllBytes(tempFileName));
             result.Position = 0;
@@ -313,7 +313,7 @@ namespace LanviLor.Forms2022
 
             List<List<FieldData>> filledData = FillFormsData(formsFieldDataList, FORMS_PER_PAGE, parameters.FormKind == PrintParameters.FormKindEnum.Copy_A);
 
-            Generate pdfCreator = new Generate(
+            Generate generator = new Generate(
                 System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(RESOURCE_NAME),
                 parameters.IsDraft,
                 parameters.PrintType == PrintParameters.PrintTypeEnum.CorrectedRECIPIENT
@@ -321,10 +321,10 @@ namespace LanviLor.Forms2022
 
             foreach (List<FieldData> page in filledData)
             {
-                pdfCreator.ApplyDataToPage(page);
+                generator.ApplyDataToPage(page);
             }
 
-            List<string> fileNames = pdfCreator.SaveToFiles();
+            List<string> fileNames = generator.SaveToFiles();
 
             Render renderer = new Render(fileNames, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
             renderer.PrintPdf();

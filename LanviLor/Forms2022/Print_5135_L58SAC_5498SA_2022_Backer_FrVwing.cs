@@ -92,8 +92,8 @@ namespace LanviLor.Forms2022
             List<string> fileList = generator.SaveToFiles();
             // The pre-printed position and size offsets apply only to physical printing, not to
             // PDF output.
-            Render pdfRender = new Render(fileList, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            pdfRender.PrintPdf();
+            Render render = new Render(fileList, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
         /// <summary>
         /// Fields whose names contain "#" get the 1-based slot number appended, so each copy fills

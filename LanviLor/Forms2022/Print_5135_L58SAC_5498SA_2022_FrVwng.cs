@@ -95,8 +95,8 @@ namespace LanviLor.Forms2022
             List<string> fileList = generator.SaveToFiles();
             // The pre-printed offsets are used only when printing, so output on stock can be
             // aligned. PDF output ignores them.
-            Render pdfRender = new Render(fileList, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
-            pdfRender.PrintPdf();
+            Render render = new Render(fileList, parameters.PrePrintedOffset, parameters.PrePrintedSizeOffset);
+            render.PrintPdf();
         }
         /// <summary>
         /// Field names containing "#" get a slot number appended, starting at 1 (for example

@@ -129,7 +129,7 @@ namespace LanviLor.Forms2022
                  */
 
                 //this is the position of the form on the current page
-                int i = 1;
+                int slot = 1;
                 List<FieldData> page = new List<FieldData>();
 
                 foreach (var recipient in data)
@@ -138,20 +138,20 @@ namespace LanviLor.Forms2022
                     {
                         var clone = field.Clone();
                         if (clone.Name.Contains("#"))
-                            clone.Name += i;
+                            clone.Name += slot;
 
                         page.Add(clone);
                     }
 
-                    if (i >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         pages.Add(page);
                         // Zeroed so the following increment restarts at slot 1.
-                        i = 0;
+                        slot = 0;
                         page = new List<FieldData>();
                     }
 
-                    i++;
+                    slot++;
                 }
 
                 // Adds the half-filled final page when the recipient count is odd.

@@ -131,7 +131,7 @@ namespace LanviLor.Forms2022
                  */
 
                 //this is the position of the form on the current page
-                int i = 1;
+                int slot = 1;
                 List<FieldData> page = new List<FieldData>();
 
                 foreach (var recipient in data)
@@ -140,21 +140,21 @@ namespace LanviLor.Forms2022
                     {
                         var clone = field.Clone();
                         if (clone.Name.Contains("#"))
-                            clone.Name += i;
+                            clone.Name += slot;
 
                         page.Add(clone);
                     }
 
                     // The page closes after slot 2 is filled.
-                    if (i >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         pages.Add(page);
                         // Zeroed so the increment below makes the next recipient slot 1.
-                        i = 0;
+                        slot = 0;
                         page = new List<FieldData>();
                     }
 
-                    i++;
+                    slot++;
                 }
 
                 // With an odd recipient count the last page holds only slot 1 and is added here.

@@ -144,7 +144,7 @@ namespace LanviLor.Forms2022
                  */
 
                 //this is the position of the form on the current page
-                int i = 1;
+                int slot = 1;
                 List<FieldData> page = new List<FieldData>();
 
                 foreach (var recipient in data)
@@ -153,23 +153,23 @@ namespace LanviLor.Forms2022
                     {
                         var clone = field.Clone();
                         if (clone.Name.Contains("#"))
-                            clone.Name += i;
+                            clone.Name += slot;
 
                         page.Add(clone);
                     }
 
                     // With one form per page this is true every time, so each recipient gets its
                     // own page.
-                    if (i >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         pages.Add(page);
                         // Reset to 0 because the increment below brings it back to 1 for the next
                         // page's first slot.
-                        i = 0;
+                        slot = 0;
                         page = new List<FieldData>();
                     }
 
-                    i++;
+                    slot++;
                 }
 
                 // Flushes a partly filled last page; with no recipients no page is added.

@@ -135,7 +135,7 @@ namespace LanviLor.Forms2022
                  */
 
                 //this is the position of the form on the current page
-                int i = 1;
+                int slot = 1;
                 List<FieldData> page = new List<FieldData>();
 
                 foreach (var recipient in data)
@@ -144,21 +144,21 @@ namespace LanviLor.Forms2022
                     {
                         var clone = field.Clone();
                         if (clone.Name.Contains("#"))
-                            clone.Name += i;
+                            clone.Name += slot;
 
                         page.Add(clone);
                     }
 
                     // FORMS_PER_PAGE is 1 here, so each recipient closes its page at once.
-                    if (i >= numberOfFormsPerPage)
+                    if (slot >= numberOfFormsPerPage)
                     {
                         pages.Add(page);
                         // Set to 0 so the increment that follows restarts the slot count at 1.
-                        i = 0;
+                        slot = 0;
                         page = new List<FieldData>();
                     }
 
-                    i++;
+                    slot++;
                 }
 
                 // Adds the trailing partial page, if any.
